@@ -1,0 +1,5 @@
+public enum BuffStatus
+{
+	Unused,
+	Used
+};

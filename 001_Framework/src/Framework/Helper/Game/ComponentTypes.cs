@@ -1,0 +1,86 @@
+/// Define the component categories.
+public enum ComponentCategory : int
+{
+	/// The weapons like cannon etc.
+	Weapon=0,
+	
+	/// Core part.
+	Core=(int )( 1 ),
+	
+	/// Wall.
+	Wall=(int )( 2 ),
+	
+	/// Holder for the weapon.
+	WeaponHolder=(int )( 3 ),
+	
+	/// Defense.
+	Defense=(int )( 4 ),
+	
+	/// Item for the look & feel, but without effect.
+	VanityItem=(int )( 5 ),
+	
+	/// No component
+	None=(int )( 6 ),
+	
+	/// Special room
+	SpecialWeaponRoom=(int )( 10 ),
+	
+	/// Special room
+	SpecialTreasureRoom=(int )( 11 ),
+} ;
+
+/// Define the component flags.
+[System.Flags]
+public enum ComponentFlags
+{
+	/// In case the component have no flag.
+	None=0,
+	
+	// general weapon
+	Weapon=1,
+	
+	/// The weapon is an cannon.
+	Cannon=2,
+	
+	/// The weapon is an catapult.
+	Catapult=4,
+	
+	/// The weapon is an dragon.
+	Dragon=8,
+	
+	/// The weapon is an glider.
+	Glider=16,
+	
+	/// The weapon is an mage.
+	Mage=32,
+	
+	/// The component as the category wall.
+	Wall=256,
+	
+	/// This wall is the top onr.
+	WallTop=512,
+	
+	/// This wall is the middle one.
+	WallMiddle=1024,
+	
+	/// The wall is set on the bottom.
+	WallBase=2048,
+	
+	/// If its an core.
+	Core=4096,
+	
+	/// If its an shield.
+	Shield=8192,
+	
+	/// Do we have an weapon holder (for a weapon)?
+	WeaponHolder=16384,
+	
+	/// Top shield part
+	ShieldTop=32768,
+
+	/// Side shield parts
+	ShieldSide=65536,
+	
+	/// If its an vanity item.
+	VanityItem=262144,
+} ;

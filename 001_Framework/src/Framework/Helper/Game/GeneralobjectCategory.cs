@@ -1,0 +1,15 @@
+/// Define the general object categories.
+public enum GeneralobjectCategory : int
+{
+	/// Object is a component.
+	Component=0,
+	
+	/// Object is ammo.
+	Ammo=1,
+	
+	/// Object is a buff.
+	Buff=2,
+	
+	/// Object is a vanity item.
+	VanityItem=3,
+} ;

@@ -1,0 +1,9 @@
+/// Define the progress types.
+public enum ProgressType : int
+{
+	/// Process is an achievement.
+	Achievement,
+	
+	/// Process is an quest.
+	Quest,
+} ;

@@ -1,0 +1,9 @@
+/// Define the weapon status.
+public enum WeaponStatus : int
+{
+	/// Ready to fire.
+	Ready,
+	
+	/// Needs to reload.
+	Reload,
+}

@@ -1,0 +1,12 @@
+/// Define the wind directions.
+public enum WindDirection : int
+{
+	/// More wind to left.
+	Left,
+	
+	/// More wind to rigtht.
+	Right,
+	
+	/// Both directions possible.
+	Both,
+} ;

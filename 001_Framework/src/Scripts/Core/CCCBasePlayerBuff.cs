@@ -1,0 +1,7 @@
+public class CCCBasePlayerBuff : CCCBaseInventoryItem
+{
+    public CCCBasePlayerBuff()
+    {
+        this.GeneralobjectCategory = GeneralobjectCategory.Buff;
+    }
+}

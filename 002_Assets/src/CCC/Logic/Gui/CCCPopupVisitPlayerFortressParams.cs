@@ -1,0 +1,4 @@
+public class CCCPopupVisitPlayerFortressParams : CCCPopupRequesterParams 
+{
+	public int								m_PlayerId;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CCCPopupWaitingForPaymentParams : CLogicParams
+{
+	public string		m_PopupMessage;
+	public string		m_SceneName;
+}

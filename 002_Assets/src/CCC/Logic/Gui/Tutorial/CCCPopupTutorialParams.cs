@@ -1,0 +1,4 @@
+internal class CCCPopupTutorialParams : CLogicParams
+{
+	public CCCTutorial		m_Tutorial;
+}

@@ -1,0 +1,7 @@
+public class CCCScrollInfoObject : UnityEngine.MonoBehaviour
+{
+    protected void Awake()
+    {
+        this.gameObject.SetActive(true);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class CharacterAnimationDefinition
+{
+	public string							State;
+	public List<tk2dAnimatedSprite>			AnimatedSprite;
+}

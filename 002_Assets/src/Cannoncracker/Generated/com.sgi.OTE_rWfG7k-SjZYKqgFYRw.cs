@@ -1,0 +1,9 @@
+public class CMenuCreditsParams : CLogicParams
+{
+    public CMenuCreditsParams()
+    {
+        gameEndMode = false;
+    }
+	
+	public bool gameEndMode { get; set; }
+}

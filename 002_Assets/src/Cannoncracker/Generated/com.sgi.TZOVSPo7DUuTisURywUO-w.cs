@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum ComponentPositionType
+{
+	EndLeftSidedSprite,
+	EndRightSidedSprite,
+	EndDoubleSidedSprite,
+	Middle
+};

@@ -1,0 +1,6 @@
+public class ComponentPositionDefinition 
+{
+	public UnityEngine.Vector2				Position;
+	public CCCComponent						Component;
+	public ObjectDimensions					ObjectDimensions;
+}

@@ -1,0 +1,8 @@
+public enum CCCMenuItemInfoCategory
+{
+    Defense,
+    Anchorpoints,
+    Buildslots,
+    Attackpoints,
+    Reloadtime
+}

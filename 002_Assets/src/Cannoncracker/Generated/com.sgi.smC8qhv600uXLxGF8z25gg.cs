@@ -1,0 +1,8 @@
+public enum BoostBuffType
+{
+    XP = 0,
+    VC,
+    HONOR,
+    Defense,
+    Offense,
+}

@@ -1,0 +1,6 @@
+public enum CCEPricingSpecial
+{
+	None = 0,
+    New,
+    Discount,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+internal class CCCMenuGameResultsResult : CLogicResult
+{
+    public CCCMenuGameResultsResult() : base()
+    {
+       
+    }
+}

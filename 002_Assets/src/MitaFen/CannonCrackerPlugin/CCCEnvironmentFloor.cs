@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[AddComponentMenu("DRALAVIAGame/EnvironmentFloor")]
+public class CCCEnvironmentFloor : CCCEnvironment
+{
+    protected override void Awake()
+    {
+        CUnityUtils.SetAllColliderTriggerFlag(gameObject, true);
+    }
+}

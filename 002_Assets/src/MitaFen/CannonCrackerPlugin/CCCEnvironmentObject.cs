@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[AddComponentMenu("DRALAVIAGame/EnvironmentObject")]
+public class CCCEnvironmentObject : CCCEnvironment
+{
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+
+//------------------------------------------------------------------------------
+// 
+//------------------------------------------------------------------------------
+internal class CCCPopupCouponResult : CLogicResult
+{
+    public CCCPopupCouponResult()
+    {
+
+    }
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+using System.Reflection;
+[Obfuscation(Exclude = true)]
+public class CCCFortressEditorBase : MonoBehaviour{}

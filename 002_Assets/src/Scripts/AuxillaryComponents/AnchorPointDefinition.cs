@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class AnchorPointDefinition
+{
+	public GameObject Anchorpoint;
+
+	public string Comment;
+}

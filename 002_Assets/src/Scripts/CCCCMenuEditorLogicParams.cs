@@ -1,0 +1,9 @@
+public class CCCCMenuEditorLogicParams : CLogicParams
+{
+    public int m_iFortressIdx;
+
+    public CCCCMenuEditorLogicParams(int _FortressIdx)
+    {
+        m_iFortressIdx = _FortressIdx;
+    }
+}

@@ -1,0 +1,7 @@
+namespace CCC
+{
+	public interface ILeaderBoardCallback
+	{
+		void LeaderBoardChanged(CCCLeaderBoardBase _LeaderBoard);
+	}
+}

@@ -1,0 +1,7 @@
+namespace CCC
+{
+	public interface IPlayerStatisticCallback
+	{
+		void PlayerStatisticChanged(CCCPlayerStatistics _PlayerStatistics);
+	}
+}

@@ -1,0 +1,11 @@
+namespace PRGP3115
+{
+	public enum EnvironmentInteractiveType
+	{
+		None,
+		ObjectFallsDown,
+		ObjectFliesAway,
+		BonusAppears,
+		ExplosionIsTriggered
+	}
+}

@@ -1,0 +1,9 @@
+namespace PRGP3115
+{
+	public enum MatchType
+	{
+		Campaign,
+		AsyncMultiplayer,
+		SyncOnlineMultiplayer
+	}
+}

@@ -1,0 +1,9 @@
+namespace PRGP3115
+{
+	public enum PurchaseValidationStatus
+	{
+		Purchased,
+		Canceled,
+		Refunded
+	}
+}

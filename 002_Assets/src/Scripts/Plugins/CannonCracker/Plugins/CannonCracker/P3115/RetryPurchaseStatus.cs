@@ -1,0 +1,9 @@
+namespace PRGP3115
+{
+	public enum RetryPurchaseStatus
+	{
+		Disabled = -1,
+		Enabled,
+		Active
+	}
+}

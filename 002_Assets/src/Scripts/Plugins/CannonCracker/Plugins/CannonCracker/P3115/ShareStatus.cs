@@ -1,0 +1,9 @@
+namespace PRGP3115
+{
+	public enum ShareStatus
+	{
+		None,
+		Active,
+		Done
+	}
+}

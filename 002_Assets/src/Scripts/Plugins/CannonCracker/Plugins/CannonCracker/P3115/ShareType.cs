@@ -1,0 +1,8 @@
+namespace PRGP3115
+{
+	public enum ShareType
+	{
+		Facebook,
+		Line
+	}
+}

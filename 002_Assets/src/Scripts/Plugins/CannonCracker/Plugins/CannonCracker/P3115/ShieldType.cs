@@ -1,0 +1,8 @@
+namespace PRGP3115
+{
+	public enum ShieldType
+	{
+		GlobalDefense,
+		GlobalOffense
+	}
+}

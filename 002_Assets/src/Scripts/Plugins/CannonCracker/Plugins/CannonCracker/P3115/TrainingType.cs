@@ -1,0 +1,11 @@
+namespace PRGP3115
+{
+	public enum TrainingType
+	{
+		None,
+		Wookas,
+		WookasWithWalls,
+		FortressDeactivatedAI,
+		FortressAddBuff
+	}
+}

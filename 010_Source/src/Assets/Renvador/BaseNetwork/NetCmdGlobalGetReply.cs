@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+
+namespace MinoMex.Server
+{
+	public class NetCmdGlobalGetReply : DataPacket
+	{
+		public int m_propKey;
+		public int m_propKey2;
+		public string m_propVal;
+		
+		public NetCmdGlobalGetReply()
+		{
+		}
+		
+		public override byte GetCommandId()
+		{
+			return 129;
+		}
+
+		public override void Exec(INetCmdExec e)
+		{
+			e.OnNetCmdGlobalGetReply(this);
+		}
+
+
+		public override void Deserialize(BinaryReader r)
+		{
+			m_propKey = r.ReadInt32();
+			m_propKey2 = r.ReadInt32();
+			m_propVal = ReadUtf8(r);
+		}
+
+
+		protected override void Serialize(BinaryWriter w)
+		{
+			w.Write(m_propKey);
+			w.Write(m_propKey2);
+			WriteUtf8(w, m_propVal);
+		}
+
+		public override string ToString()
+		{
+			// Automatically generated
+			string s = "NetCmdGlobalGetReply";
+			s += ": PropKey=["; s += String.Format("{0}", m_propKey); s += "]";
+			s += ", PropKey2=["; s += String.Format("{0}", m_propKey2); s += "]";
+			s += ", PropVal=["; s += m_propVal; s += "]";
+			return s;
+		}
+	}
+}

@@ -1,0 +1,59 @@
+using System.Diagnostics.CodeAnalysis;
+using System.IO;
+
+namespace MinoMex
+{
+namespace Server
+{
+public class NetCmdClanRankReply : DataPacket {
+
+
+	public int m_userId;
+	public int m_clanRank;
+
+	// Default constructor
+	public NetCmdClanRankReply() 
+	{
+	}
+
+	public override byte GetCommandId()
+	{
+		return (byte)(NetCmdId.ClanRankReply); 
+	}
+
+	public override void Exec(INetCmdExec e)
+	{
+		e.OnNetCmdClanRankReply(this);
+	}
+
+	public override void Deserialize(BinaryReader r)
+	{
+		m_userId = r.ReadInt32();
+		m_clanRank = r.ReadInt32();
+	}
+
+	protected override void Serialize(BinaryWriter w)
+	{
+		w.Write((int)m_userId);
+		w.Write((int)m_clanRank);
+	}
+
+
+
+	// ToString
+	public override string ToString()
+	{
+		string str = "NetCmdClanRankReply";
+		str += ": UserId=[";
+		str += string.Format("{0}", (int)(m_userId));
+		str += "]";
+		str += ", ClanRank=[";
+		str += string.Format("{0}", (int)(m_clanRank));
+		str += "]";
+		return str;
+	}
+
+};
+
+} // namespace Server
+} // namespace MinoMex

@@ -1,0 +1,51 @@
+using System.IO;
+
+using MinoMex.Server;
+
+namespace MinoMex.Server
+{
+	public class NetCmdUserPropSet : DataPacket
+	{
+		public int m_propKey ;
+		public int m_propKey2 ;
+		public string m_propVal ;
+
+		public NetCmdUserPropSet()
+			: base()
+		{
+		}
+
+		public override byte GetCommandId()
+		{
+			return 24;
+		}
+		
+		public override void Exec(INetCmdExec e)
+		{
+		}
+		
+		public override void Deserialize(BinaryReader r )
+		{
+			m_propKey = r.ReadInt32();
+			m_propKey2 = r.ReadInt32();
+			m_propVal = ReadUtf8(r);
+		}
+		
+		protected override void Serialize(BinaryWriter w)
+		{
+			w.Write(m_propKey);
+			w.Write(m_propKey2);
+			WriteUtf8(w, m_propVal);
+		}
+		
+		public override string ToString()
+		{
+			string s = "NetCmdUserPropSet";
+			s += ": PropKey=["; s += string.Format("{0}", m_propKey); s += "]";
+			s += ", PropKey2=["; s += string.Format("{0}", m_propKey2); s += "]";
+			s += ", PropVal=["; s += m_propVal; s += "]";
+			return s;
+		}
+	}
+	
+}

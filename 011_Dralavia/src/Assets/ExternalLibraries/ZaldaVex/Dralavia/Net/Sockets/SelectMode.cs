@@ -1,0 +1,9 @@
+namespace Dralavia.Net.Sockets
+{
+    public enum SelectMode
+    {
+        SelectRead,
+        SelectWrite,
+        SelectError
+    }
+}

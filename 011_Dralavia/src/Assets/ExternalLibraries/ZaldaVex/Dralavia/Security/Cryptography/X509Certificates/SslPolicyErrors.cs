@@ -1,0 +1,6 @@
+namespace Dralavia.Security.Cryptography.X509Certificates
+{
+    public class SslPolicyErrors
+    {
+    }
+}
