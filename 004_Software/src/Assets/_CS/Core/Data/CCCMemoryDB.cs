@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using Dralavia.Xml;
-using Dralavia.Xml.Bindings;
 
 public static class CCCMemoryDB
 {

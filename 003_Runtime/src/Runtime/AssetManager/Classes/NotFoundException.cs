@@ -1,0 +1,6 @@
+using System;
+
+public class NotFoundException : Exception {
+  public NotFoundException (string message) : base (message) {
+  }
+}

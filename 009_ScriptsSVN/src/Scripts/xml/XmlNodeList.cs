@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Dralavia.Xml
+{
+    public class XmlNodeList : List<XmlNode>
+    {
+    }
+}

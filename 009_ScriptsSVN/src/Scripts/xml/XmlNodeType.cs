@@ -1,0 +1,9 @@
+namespace Dralavia.Xml
+{
+    public enum XmlNodeType
+    {
+        Element,
+        Attribute,
+        CDATA
+    }
+}
