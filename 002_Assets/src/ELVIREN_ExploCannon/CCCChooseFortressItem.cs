@@ -1,10 +1,4 @@
 using System;
-using IxviBex.Common;
-using IxviBex.Common.Data;
-using IxviBex.Common.Logic;
-using IxviBex.Common.Network;
-using IxviBex.Common.Platform;
-using IxviBex.Common.Source;
 using UnityEngine;
 
 namespace CCMonoBehaviour

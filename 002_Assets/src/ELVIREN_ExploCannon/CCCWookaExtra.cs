@@ -1,11 +1,3 @@
-using IxviBex.Common;
-using IxviBex.Common.Data;
-using IxviBex.Common.Debugging;
-using IxviBex.Common.Logic;
-using IxviBex.Common.Network;
-using IxviBex.Common.Platform;
-using IxviBex.Common.Source;
-using IxviBex.Common.Utils;
 using UnityEngine;
 
 public class CCCWookaExtra : CCCWooka

@@ -1,8 +1,4 @@
 using System;
-using IxviBex.Common;
-using IxviBex.Common.Debugging;
-using IxviBex.Common.Platform;
-using IxviBex.Common.Utils;
 using UnityEngine;
 
 public class CClippingSettings

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Runtime.CompilerServices;
 using MinoMex.Server;
-using CoreX.Client;
 
 public class CChatRoomInfo {
 	#region event

@@ -1,4 +1,3 @@
-using Core;
 using System.Collections.Generic;
 using System;
 using UnityEngine;

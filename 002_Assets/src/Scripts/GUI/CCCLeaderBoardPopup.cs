@@ -1,4 +1,3 @@
-using Core;
 using UnityEngine;
 
 public class CCCLeaderboardPopup : CCCPopupObjectBase

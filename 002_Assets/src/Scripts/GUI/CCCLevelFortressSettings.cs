@@ -1,5 +1,4 @@
 using System.Reflection;
-using Core;
 using UnityEngine;
 
 [AddComponentMenu("DRALAVIACore/Level Fortress Power Settings")]

@@ -1,4 +1,3 @@
-using Core;
 
 public class CCCLogicEditor : CLogic
 {

@@ -1,4 +1,3 @@
-using Core;
 
 public class CCCLogicGuiTutorial : CLogicGui
 {

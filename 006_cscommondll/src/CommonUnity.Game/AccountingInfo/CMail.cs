@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Ext;
 using MinoMex;
 using MinoMex.Server;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Ext;
 using System.Collections.Generic;
 using MinoMex;
 using MinoMex.Server;

@@ -22,7 +22,7 @@ public class CDralaviaLogFileManager : CDralaviaManagerBase
     /// <summary>
     /// Called when manager is added to the control
     /// </summary>
-    protected internal override void OnAddManager()
+    protected override void OnAddManager()
     {
         //Open a stream to the file so we're ready to write out changes when ever
 
@@ -46,7 +46,7 @@ public class CDralaviaLogFileManager : CDralaviaManagerBase
     /// <summary>
     /// Called when manager is removed from the control
     /// </summary>
-    protected internal override void OnRemoveManager()
+    protected override void OnRemoveManager()
     {
         CDralaviaDebug.RemoveLogEvent(new CDralaviaDebug.OnLogDelegate(Log));
         m_FileStream.Close();
@@ -56,7 +56,7 @@ public class CDralaviaLogFileManager : CDralaviaManagerBase
     /// Called every frame to update the manager
     /// </summary>
     /// <param name="aTimeElapsed">Time since last update call</param>
-    protected internal override void OnUpdateManager(float aTimeElapsed)
+    protected override void OnUpdateManager(float aTimeElapsed)
     {
     }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Dralavia.Collections.Generic;
 
 /// <summary>
 /// Erbt von HashSet um in den Tests die Performance vergleichen zu können.

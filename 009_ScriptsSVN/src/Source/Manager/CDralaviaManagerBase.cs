@@ -33,13 +33,13 @@ public class CDralaviaManagerBase
     /// Called upon the add to the manager.
     /// This base implementation doesn't do anything but is helpful for specialized version.
     /// </summary>
-    protected internal virtual void OnAddManager() { }
+    protected virtual void OnAddManager() { }
 
     /// <summary>
     /// This base implemetation doesn't do anything either but it's means for the derived class
     /// to know when the manager is going to be removed.
     /// </summary>
-    protected internal virtual void OnRemoveManager() { }
+    protected virtual void OnRemoveManager() { }
 
 	/// <summary>
 	/// Executed during the MasterController's update loop.
@@ -47,11 +47,23 @@ public class CDralaviaManagerBase
     /// to know when the manager is going to be updated.
 	/// </summary>
 	/// <param name="aTimeElapsed">The time elapsed since the last update cycle.</param>
-    protected internal virtual void OnUpdateManager(float aTimeElapsed) { }
+    protected virtual void OnUpdateManager(float aTimeElapsed) { }
 
-    protected internal virtual void OnLateUpdateManager() { }
+    protected virtual void OnLateUpdateManager() { }
 
-    protected internal virtual void OnApplicationFocus(bool _Focus) { }
+    protected virtual void OnApplicationFocus(bool _Focus) { }
 
-    protected internal virtual void OnApplicationPause(bool _PauseStatus) { }
+    protected virtual void OnApplicationPause(bool _PauseStatus) { }
+
+    internal void CallOnAddManager() { OnAddManager(); }
+
+    internal void CallOnRemoveManager() { OnRemoveManager(); }
+
+    internal void CallOnUpdateManager(float aTimeElapsed) { OnUpdateManager(aTimeElapsed); }
+
+    internal void CallOnLateUpdateManager() { OnLateUpdateManager(); }
+
+    internal void CallOnApplicationFocus(bool _Focus) { OnApplicationFocus(_Focus); }
+
+    internal void CallOnApplicationPause(bool _PauseStatus) { OnApplicationPause(_PauseStatus); }
 }

@@ -91,7 +91,7 @@ public class CDralaviaMasterManager
         m_Managers.Add(new CManagerEntry(theManager));
 
         CDralaviaStopWatch.Start("OnAddManager:" + theManager.Name);
-        theManager.OnAddManager();
+        theManager.CallOnAddManager();
         CDralaviaStopWatch.StopAndRemove("OnAddManager:" + theManager.Name);
 
         return theManager;
@@ -176,7 +176,7 @@ public class CDralaviaMasterManager
             if (m_Managers[i].m_Manager.Name == aManagerName)
             {
                 CDralaviaDebug.Log("Removing manager: \"" + m_Managers[i].m_Manager.Name + "\"");
-                m_Managers[i].m_Manager.OnRemoveManager();
+                m_Managers[i].m_Manager.CallOnRemoveManager();
                 m_Managers.Remove(m_Managers[i]);
                 return true;
             }
@@ -190,7 +190,7 @@ public class CDralaviaMasterManager
     {
         for (int i = m_Managers.Count - 1; i >= 0; i--)
         {
-            m_Managers[i].m_Manager.OnRemoveManager();
+            m_Managers[i].m_Manager.CallOnRemoveManager();
         }
             
         m_Managers.Clear();
@@ -224,7 +224,7 @@ public class CDralaviaMasterManager
                 CManagerEntry manager = m_ManagersCopy[i];
                 if (manager.m_UpdateActive)
                 {
-                    manager.m_Manager.OnUpdateManager(timeElapsed);
+                    manager.m_Manager.CallOnUpdateManager(timeElapsed);
                 }
             }
         }
@@ -241,7 +241,7 @@ public class CDralaviaMasterManager
             {
                 if (m_ManagersCopy[i].m_LateUpdateActive)
                 {
-                    m_ManagersCopy[i].m_Manager.OnLateUpdateManager();
+                    m_ManagersCopy[i].m_Manager.CallOnLateUpdateManager();
                 }
             }
         }
@@ -305,7 +305,7 @@ public class CDralaviaMasterManager
 
             for (int i = 0; i < count; i++)
             {
-                m_ManagersCopy[i].m_Manager.OnApplicationFocus(_Focus);
+                m_ManagersCopy[i].m_Manager.CallOnApplicationFocus(_Focus);
             }
         }
 
@@ -332,7 +332,7 @@ public class CDralaviaMasterManager
 
             for (int i = 0; i < count; i++)
             {
-                m_ManagersCopy[i].m_Manager.OnApplicationPause(_PauseStatus);
+                m_ManagersCopy[i].m_Manager.CallOnApplicationPause(_PauseStatus);
             }
         }
 

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Brarano_PRG_CommonUnity_P31_NetworkGaming;
-using Brarano_PRG_CommonUnity_P31_DataManagement;
-using Brarano_PRG_CommonUnity.NetworkingX;
-using Brarano_PRG_CommonDataManagement;
-using Brarano_PRG_CommonDataManagement_P31;
 
 public class CCCFortressManager : CDralaviaManagerBase
 {

@@ -1,6 +1,4 @@
-using Dralavia.Helpers;
 using Dralavia.Xml;
-using PRG;
 using System;
 using System.Collections.Generic;
 

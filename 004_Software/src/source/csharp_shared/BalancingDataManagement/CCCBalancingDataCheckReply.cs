@@ -10,6 +10,10 @@ public class CCCBalancingDataCheckReply : CPluginMessage
 		m_PluginId = (int)CConnectionPlugin.PluginIds.ExchangeShapeTeaser;
 	}
 
+	protected override void SerializeData()
+	{
+	}
+
 	protected override void DeSerializeData()
 	{
 		m_Files = new CCCBalancingNetworkFile[ReadInt()];

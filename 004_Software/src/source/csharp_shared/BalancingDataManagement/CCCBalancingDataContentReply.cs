@@ -10,6 +10,10 @@ public class CCCBalancingDataContentReply : CLargePluginMessage
 		m_PluginId = (int)CConnectionPlugin.PluginIds.ExchangeShapeTeaser;
 	}
 
+	protected override void SerializeData()
+	{
+	}
+
 	protected override void DeSerializeCompleteData()
 	{
 		m_Files = new CCCBalancingNetworkFile[ReadInt()];

@@ -10,6 +10,10 @@ public class CCCBalancingDataContentRequest : CPluginMessage
 		m_PluginId = (int)CConnectionPlugin.PluginIds.ExchangeShapeTeaser;
 	}
 
+	protected override void DeSerializeData()
+	{
+	}
+
 	protected override void SerializeData()
 	{
 		Write(m_Files.Length);

@@ -1,12 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ELVIRENConfigFile;
-using ELVIREN.Utils.Math;
-using ELVIREN.UAL.Primitive;
-using ELVIREN.UAL.ClientAppLib;
-using ELVIREN.UAL.CDralaviaToUnityCommandMapper;
-using ELVIREN.UAL.GameProgram;
 
 public class CMailOutBox
 {

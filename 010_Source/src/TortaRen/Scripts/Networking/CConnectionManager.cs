@@ -1,5 +1,4 @@
 using MinoMex.Server;
-using TortaRen.Scripts.Networking.CRC;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,8 +9,6 @@ using System.Security.Authentication;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
-using ELVIREN_UnityLordaRelNet.Scripts;
-using ELVIREN_UnityLordaRelNet.Managers;
 
 public class CConnectionManager : CDralaviaManagerBase
 {

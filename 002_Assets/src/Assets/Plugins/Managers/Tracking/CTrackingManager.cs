@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using com.adjust.sdk;
-using SGP31;
 
 public class CTrackingManager : CDralaviaManagerBase {
 

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-using ELVIREN_CannonCrackerBase;
-using DesignPattern;
 
 public class CCCControllerActive : CCCController
 {

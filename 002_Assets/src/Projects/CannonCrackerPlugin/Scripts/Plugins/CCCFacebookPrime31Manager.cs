@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using PRG.Util;
 using UnityEngine;
 
 public class CCCFacebookPrime31Manager : CFacebookPrime31Manager

@@ -4,10 +4,7 @@ using System.Linq;
 
 using UnityEngine;
 
-using DataManagement;
 
-using PRGCommon.UnityComponent;
-using PRGCommonUnity.Utils;
 
 #region PRG Usings
 

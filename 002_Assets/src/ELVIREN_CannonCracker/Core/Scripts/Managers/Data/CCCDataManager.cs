@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using ELVIREN_CannonCrackerBase;
 
 public class CCCDataManager : CDralaviaManagerBase
 {

@@ -4,7 +4,6 @@ namespace CCMonoBehaviour
 
     using System.Xml.Serialization;
 
-    using CannonCracker.Common;
 
     using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using ELVIREN.Utils.Math;
 
 /// <summary>
 /// Network plugin message with packetlayout:

@@ -1,4 +1,4 @@
-using Dralavia.IO;
+using System.IO;
 using Dralavia.Security.Cryptography.X509Certificates;
 
 namespace Dralavia.Net.Security

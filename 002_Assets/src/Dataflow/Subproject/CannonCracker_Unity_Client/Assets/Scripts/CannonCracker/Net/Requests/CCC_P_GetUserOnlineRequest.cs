@@ -1,5 +1,3 @@
-using PRG.Net;
-using PRG.Util;
 
 public class CCCGetUserOnlineRequest : CPluginMessage
 {

@@ -1,0 +1,8 @@
+public class CConnectionPlugin
+{
+	public enum PluginIds
+	{
+		DynamicData = 104,
+		ExchangeShapeTeaser = 105,
+	}
+}

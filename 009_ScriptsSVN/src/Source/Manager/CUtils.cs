@@ -1,0 +1,182 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Security.Cryptography;
+
+public static class CUtils
+{
+	public static byte[] ToBigEndianArray(int _Value)
+	{
+		return ToBigEndian(BitConverter.GetBytes(_Value));
+	}
+
+	public static byte[] ToBigEndianArray(uint _Value)
+	{
+		return ToBigEndian(BitConverter.GetBytes(_Value));
+	}
+
+	public static byte[] ToBigEndianArray(short _Value)
+	{
+		return ToBigEndian(BitConverter.GetBytes(_Value));
+	}
+
+	public static byte[] ToBigEndianArray(long _Value)
+	{
+		return ToBigEndian(BitConverter.GetBytes(_Value));
+	}
+
+	public static byte[] ToBigEndianArray(float _Value)
+	{
+		return ToBigEndian(BitConverter.GetBytes(_Value));
+	}
+
+	public static byte[] ToBigEndianArray(double _Value)
+	{
+		return ToBigEndian(BitConverter.GetBytes(_Value));
+	}
+
+	private static byte[] ToBigEndian(byte[] _Bytes)
+	{
+		if (BitConverter.IsLittleEndian)
+		{
+			Array.Reverse(_Bytes);
+		}
+		return _Bytes;
+	}
+
+	private static byte[] ReadBigEndian(Stream _Stream, int _Size)
+	{
+		return ToBigEndian(ReadBytes(_Stream, _Size));
+	}
+
+	private static byte[] ReadBytes(Stream _Stream, int _Size)
+	{
+		byte[] bytes = new byte[_Size];
+		int read = 0;
+		while (read < _Size)
+		{
+			int count = _Stream.Read(bytes, read, _Size - read);
+			if (count <= 0)
+			{
+				throw new EndOfStreamException();
+			}
+			read += count;
+		}
+		return bytes;
+	}
+
+	public static void WriteToStream(Stream _Stream, byte[] _Value, int _Offset, int _Count)
+	{
+		_Stream.Write(_Value, _Offset, _Count);
+	}
+
+	public static void WriteToStream(Stream _Stream, byte _Value)
+	{
+		_Stream.WriteByte(_Value);
+	}
+
+	public static void WriteToStream(Stream _Stream, bool _Value)
+	{
+		_Stream.WriteByte((byte)(_Value ? 1 : 0));
+	}
+
+	public static void WriteToStream(Stream _Stream, char _Value)
+	{
+		WriteToStream(_Stream, (short)_Value);
+	}
+
+	public static void WriteToStream(Stream _Stream, short _Value)
+	{
+		_Stream.Write(ToBigEndianArray(_Value), 0, 2);
+	}
+
+	public static void WriteToStream(Stream _Stream, int _Value)
+	{
+		_Stream.Write(ToBigEndianArray(_Value), 0, 4);
+	}
+
+	public static void WriteToStream(Stream _Stream, long _Value)
+	{
+		_Stream.Write(ToBigEndianArray(_Value), 0, 8);
+	}
+
+	public static void WriteToStream(Stream _Stream, float _Value)
+	{
+		_Stream.Write(ToBigEndianArray(_Value), 0, 4);
+	}
+
+	public static void WriteToStream(Stream _Stream, double _Value)
+	{
+		_Stream.Write(ToBigEndianArray(_Value), 0, 8);
+	}
+
+	public static void WriteToStream(Stream _Stream, string _Value)
+	{
+		byte[] bytes = Encoding.UTF8.GetBytes(_Value ?? string.Empty);
+		WriteToStream(_Stream, bytes.Length);
+		_Stream.Write(bytes, 0, bytes.Length);
+	}
+
+	public static byte ReadFromStreamByte(Stream _Stream)
+	{
+		return ReadBytes(_Stream, 1)[0];
+	}
+
+	public static bool ReadFromStreamBool(Stream _Stream)
+	{
+		return ReadFromStreamByte(_Stream) != 0;
+	}
+
+	public static char ReadFromStreamChar(Stream _Stream)
+	{
+		return (char)ReadFromStreamShort(_Stream);
+	}
+
+	public static short ReadFromStreamShort(Stream _Stream)
+	{
+		return BitConverter.ToInt16(ReadBigEndian(_Stream, 2), 0);
+	}
+
+	public static int ReadFromStreamInt(Stream _Stream)
+	{
+		return BitConverter.ToInt32(ReadBigEndian(_Stream, 4), 0);
+	}
+
+	public static long ReadFromStreamLong(Stream _Stream)
+	{
+		return BitConverter.ToInt64(ReadBigEndian(_Stream, 8), 0);
+	}
+
+	public static float ReadFromStreamFloat(Stream _Stream)
+	{
+		return BitConverter.ToSingle(ReadBigEndian(_Stream, 4), 0);
+	}
+
+	public static double ReadFromStreamDouble(Stream _Stream)
+	{
+		return BitConverter.ToDouble(ReadBigEndian(_Stream, 8), 0);
+	}
+
+	public static string ReadFromStreamString(Stream _Stream)
+	{
+		return Encoding.UTF8.GetString(ReadBytes(_Stream, ReadFromStreamInt(_Stream)));
+	}
+
+	public static byte[] MD5Sum(byte[] _Data)
+	{
+		using (MD5 md5 = MD5.Create())
+		{
+			return md5.ComputeHash(_Data);
+		}
+	}
+
+	public static string MD5Sum(string _Text)
+	{
+		StringBuilder result = new StringBuilder();
+		foreach (byte b in MD5Sum(Encoding.UTF8.GetBytes(_Text)))
+		{
+			result.Append(b.ToString("x2"));
+		}
+		return result.ToString();
+	}
+}

@@ -1,0 +1,4 @@
+public interface IDralaviaEventListener
+{
+	void OnDralaviaEvent(object aSource, int aEventId, object aEventData);
+}
