@@ -33,6 +33,7 @@ public enum CCCAIParam : int
 	
 	/// < AI buff probability.
 	BuffProbability,
+	STEERING_FORCE = 11,
 } ;
 
 /// AI parameter curve types.
@@ -46,6 +47,7 @@ public enum CCCAIParamType : int
 	
 	/// < Logarithmic curve
 	Logarithmic=2,
+	TYPE_INDEPENDENT = 3,
 } ;
 
 /// Stats or categories.

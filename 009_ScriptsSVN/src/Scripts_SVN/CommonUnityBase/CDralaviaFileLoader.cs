@@ -9,7 +9,9 @@ public class CDralaviaFileLoader : CSingleton< CDralaviaFileLoader >
 	public enum LoadMode
 	{
 		Resources,
-		WWW
+		WWW,
+		Default = Resources,
+		LM_RESOURCES = Resources,
 	};
 	
 	public T LoadFile< T >( LoadMode _loadMode, string _filename, System.Type _type ) where T : UnityEngine.Object

@@ -5,6 +5,39 @@ using System.Security.Cryptography;
 
 public static class CUtils
 {
+	private static System.Random s_Random = new System.Random();
+
+	public static float DeltaTime
+	{
+		get { return UnityEngine.Time.deltaTime; }
+	}
+
+	public static float DeltaTimeUnaffected
+	{
+		get { return UnityEngine.Time.unscaledDeltaTime; }
+	}
+
+	public static float UpdateTimer()
+	{
+		return UnityEngine.Time.deltaTime;
+	}
+
+	public static string GetSystemStringPrefix(string _Name)
+	{
+		return _Name;
+	}
+
+	public static string GetRandomAlphaNumericString(int _Length)
+	{
+		const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+		StringBuilder result = new StringBuilder(_Length);
+		for (int i = 0; i < _Length; i++)
+		{
+			result.Append(chars[s_Random.Next(chars.Length)]);
+		}
+		return result.ToString();
+	}
+
 	public static byte[] ToBigEndianArray(int _Value)
 	{
 		return ToBigEndian(BitConverter.GetBytes(_Value));

@@ -102,7 +102,7 @@ namespace MinoMex.Server
 				return n2;
 			}
 
-			return SwapEndian(r.ReadInt32());
+			return r.ReadInt32();
 
 		}
 		#endregion

@@ -33,4 +33,5 @@ public enum AmmoCategory : int
 	
 	/// Empty ammo type.
 	None,
+	CAT_COMMON_BALLISTIC = General,
 } ;

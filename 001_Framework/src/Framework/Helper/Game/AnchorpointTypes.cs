@@ -19,6 +19,7 @@ public enum AnchorpointOrientation : int
 	
 	/// The anchorpoint will be placed horizontal.
 	Horizontal=2,
+	ORIENTATION_UNDEFINED = None,
 }
 
 /// Define the anchorpoints types.
@@ -70,5 +71,6 @@ public enum AnchorpointType : int
 	Bridge,
 	
 	/// Anchor point for the vanity item (shield).
-	VanityShieldMode
+	VanityShieldMode,
+	TYPE_SYSTEM = General,
 } ;

@@ -12,4 +12,6 @@ public enum Faction : int
 	
 	///Pirates Fortress.
 	Pirates,
+	FACTION_NEUTRAL = None,
+	Player = 4,
 } ;

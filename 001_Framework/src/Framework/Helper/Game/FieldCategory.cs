@@ -9,4 +9,5 @@ public enum FieldCategory : int
 	
 	/// Field for single and multiplayer.
 	Both=2,
+	Enemy = 3,
 } ;

@@ -9,4 +9,5 @@ public enum FieldDistance : int
 	
 	/// Big distance.
 	Big=2,
+	Close = Small,
 } ;

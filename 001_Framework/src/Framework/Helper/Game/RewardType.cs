@@ -51,4 +51,5 @@ public enum RewardType : int
 	
 	/// Interaction flying object (Bird).
 	InteractiveFlyingObject,
+	Permanent = 17,
 } ;

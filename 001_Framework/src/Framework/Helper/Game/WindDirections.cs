@@ -9,4 +9,5 @@ public enum WindDirection : int
 	
 	/// Both directions possible.
 	Both,
+	Balanced = Both,
 } ;

@@ -174,7 +174,7 @@ public abstract class CPluginMessage
     {
         // start with lenght 512 so we only have to reallocate extra long messages
         m_MemStream = new MemoryStream(512);
-        m_MemStream.Write(BitConverter.GetBytes(m_PluginId), 0, 1);
+        m_MemStream.Write(BitConverter.GetBytes((int)m_PluginId), 0, 1);
         m_MemStream.Write(BitConverter.GetBytes(m_Type), 0, 1);
 
         SerializeData();

@@ -140,8 +140,11 @@ public abstract class CCCBaseConfiguration
 	{
 		T_FLOAT,
 		T_INT,
-		T_STRING
-	}
+		T_STRING,
+		VALUE_FLOAT = T_FLOAT,
+		VALUE_INT = T_INT,
+		VALUE_STRING = T_STRING,
+}
 
 	public CCCBaseConfiguration()
 	{
