@@ -580,6 +580,12 @@ public class CDataStorage
             {
                 CDataBlock curblock = block;
                 int nextblockidx = curblock.m_NextBlockIdx < 0 ? GetEmptyBlockIdx() : curblock.m_NextBlockIdx;
+                if (curblock.m_NextBlockIdx != nextblockidx)
+                {
+                    // the link is new: the unchanged block must be written again
+                    curblock.IsDirty = true;
+                    dataheader.IsDirty = true;
+                }
                 curblock.m_NextBlockIdx = nextblockidx;
                 block = m_Blocks[nextblockidx];
                 dataOffset = block.CopyFromArray(_Data, dataOffset, m_BlockDataSize);
@@ -587,6 +593,20 @@ public class CDataStorage
                 {
                     dataheader.IsDirty = true;
                 }
+            }
+
+            // free the blocks left over from longer data
+            if (block.m_NextBlockIdx >= 0)
+            {
+                for (CDataBlock freeblock = GetNextBlockForBlock(block); freeblock != null; )
+                {
+                    CDataBlock nextblock = GetNextBlockForBlock(freeblock);
+                    freeblock.Clear();
+                    freeblock = nextblock;
+                }
+                block.m_NextBlockIdx = -1;
+                block.IsDirty = true;
+                dataheader.IsDirty = true;
             }
 
             int checksum = ComputeChecksum(_Data);

@@ -1,6 +1,7 @@
 public enum CCCLocalDataStorageBlocks
 {
 	FILE_VERSION = 0,
+	FILE_HEADER = FILE_VERSION,
 	INFO = 1,
 	PLAYER_INFO = 2,
 	LAST_GAME_NAME = 3,
