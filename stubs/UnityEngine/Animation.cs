@@ -15,6 +15,7 @@ namespace UnityEngine
 		public WrapMode wrapMode { get; set; }
 	}
 
+	[System.Serializable]
 	public class AnimationState
 	{
 		internal bool m_Playing;
@@ -69,6 +70,18 @@ namespace UnityEngine
 		public void Sample() { }
 	}
 
+	public class ParticleEmitter : Component
+	{
+		public bool emit { get; set; } = true;
+		public float minEmission { get; set; }
+		public float maxEmission { get; set; }
+	}
+
+	public class ParticleAnimator : Component
+	{
+		public bool autodestruct { get; set; }
+	}
+
 	public class ParticleSystem : Component
 	{
 		bool m_Playing, m_Paused;
@@ -86,6 +99,13 @@ namespace UnityEngine
 		public float startLifetime { get; set; } = 5;
 		public float playbackSpeed { get; set; } = 1;
 		public int particleCount { get { return 0; } }
+		public int maxParticles { get; set; } = 1000;
+		public EmissionModule emission { get { return new EmissionModule { m_System = this }; } }
+		public struct EmissionModule
+		{
+			internal ParticleSystem m_System;
+			public bool enabled { get { return m_System.enableEmission; } set { m_System.enableEmission = value; } }
+		}
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { m_Playing = true; m_Paused = false; foreach (ParticleSystem p in Children(withChildren)) p.Play(false); }
 		public void Stop() { Stop(true); }

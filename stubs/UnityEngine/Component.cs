@@ -12,6 +12,7 @@ namespace UnityEngine
 		public Transform transform { get { return m_GameObject == null ? null : m_GameObject.transform; } }
 		public override string name { get { return m_GameObject == null ? "" : m_GameObject.name; } set { m_GameObject.name = value; } }
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+		public bool active { get { return m_GameObject.active; } set { m_GameObject.active = value; } }
 		public bool CompareTag(string t) { return m_GameObject.tag == t; }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }

@@ -57,12 +57,14 @@ namespace UnityEngine
 				if (!b.m_Destroyed && b.gameObject.IsLive) MonoBehaviour.Call(b, method, arg);
 		}
 
-		// Runs one frame: Starts, Update, Invokes, coroutines, LateUpdate, triggers, end-of-frame coroutines, destroys, scene loads.
+		// Runs one frame: Starts, FixedUpdate, Update, Invokes, coroutines, LateUpdate, triggers, end-of-frame coroutines, destroys, scene loads.
 		public static void Step(float deltaTime)
 		{
 			Time.Advance(deltaTime);
 			s_Behaviours.RemoveAll(b => b.m_Destroyed);
 			RunStarts();
+			foreach (MonoBehaviour b in s_Behaviours.ToArray())
+				if (b.m_Started && Runs(b)) MonoBehaviour.Call(b, "FixedUpdate", null);
 			foreach (MonoBehaviour b in s_Behaviours.ToArray())
 				if (b.m_Started && Runs(b)) MonoBehaviour.Call(b, "Update", null);
 			RunInvokes();

@@ -35,6 +35,12 @@ namespace UnityEngine
 		public bool activeInHierarchy { get { return m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy); } }
 		internal bool IsLive { get { return !m_IsAsset && !m_Building && !m_Destroyed; } }
 
+		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		public void SetActiveRecursively(bool value)
+		{
+			foreach (Transform t in m_Transform.m_Children) t.gameObject.SetActiveRecursively(value);
+			SetActive(value);
+		}
 		public void SetActive(bool value)
 		{
 			if (value == m_ActiveSelf) return;

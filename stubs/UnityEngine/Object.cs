@@ -124,17 +124,15 @@ namespace UnityEngine
 		// Copies what Unity would serialize (plus engine-side state), remapping references into the cloned hierarchy.
 		static void CopyFields(object from, object to, Dictionary<Object, Object> map)
 		{
-			for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
 			{
+				if (t == typeof(MonoBehaviour)) continue;
 				bool engine = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(Fields))
 				{
-					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-					object v = f.GetValue(from);
-					if (engine) { f.SetValue(to, v); continue; }
-					bool ser = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 					object c;
-					if (CopyValue(v, ser, map, out c)) f.SetValue(to, c);
+					if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false)
+						&& CopyValue(f.GetValue(from), engine || f.IsPublic || f.IsDefined(typeof(SerializeField), false), map, out c)) f.SetValue(to, c);
 				}
 			}
 		}

@@ -135,6 +135,7 @@ namespace UnityEngine
 		public void MovePosition(Vector3 p) { transform.position = p; }
 		public void MoveRotation(Quaternion q) { transform.rotation = q; }
 		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) { }
+		public void AddExplosionForce(float force, Vector3 position, float radius) { }
 		public void Sleep() { }
 		public void WakeUp() { }
 	}

@@ -54,7 +54,7 @@ namespace UnityEngine
 				b.Append(t).Append('\t').Append(Escape(p.Key)).Append('\t').Append(Escape(Convert.ToString(p.Value, CultureInfo.InvariantCulture))).Append('\n');
 			}
 			Directory.CreateDirectory(Application.persistentDataPath);
-			File.WriteAllText(FilePath, b.ToString(), Encoding.UTF8);
+			File.WriteAllText(FilePath, b.ToString(), new UTF8Encoding(false));
 		}
 
 		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }

@@ -56,6 +56,9 @@ namespace UnityEngine
 		public bool HasProperty(string n) { return m_Props.ContainsKey(n); }
 		public Color GetColor(string n) { return Get(n, Color.white); }
 		public void SetColor(string n, Color c) { m_Props[n] = c; }
+		public Vector4 GetVector(string n) { return Get(n, Vector4.zero); }
+		public void SetVector(string n, Vector4 v) { m_Props[n] = v; }
+		public bool SetPass(int pass) { return true; }
 		public float GetFloat(string n) { return Get(n, 0f); }
 		public void SetFloat(string n, float f) { m_Props[n] = f; }
 		public Texture GetTexture(string n) { return Get<Texture>(n, null); }
@@ -84,6 +87,22 @@ namespace UnityEngine
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_Width && y < m_Height) m_Pixels[y * m_Width + x] = c; }
 		public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
 		public void SetPixels(Color[] c) { m_Pixels = (Color[])c.Clone(); }
+		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
+		// Takes the size from a PNG or JPEG header; the pixels stay blank.
+		public bool LoadImage(byte[] data)
+		{
+			if (data == null || data.Length < 24) return false;
+			if (data[0] == 0x89 && data[1] == 'P') { m_Width = Be(data, 16); m_Height = Be(data, 20); }
+			else if (data[0] == 0xFF && data[1] == 0xD8)
+			{
+				for (int i = 2; i + 9 < data.Length; i += 2 + (data[i + 2] << 8 | data[i + 3]))
+					if (data[i] == 0xFF && data[i + 1] >= 0xC0 && data[i + 1] <= 0xC2) { m_Height = data[i + 5] << 8 | data[i + 6]; m_Width = data[i + 7] << 8 | data[i + 8]; break; }
+			}
+			else return false;
+			m_Pixels = new Color[m_Width * m_Height];
+			return true;
+		}
+		static int Be(byte[] d, int i) { return d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]; }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 	}
@@ -92,6 +111,9 @@ namespace UnityEngine
 	{
 		public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; this.depth = depth; }
 		public int depth { get; set; }
+		public int antiAliasing { get; set; } = 1;
+		public void MarkRestoreExpected() { }
+		public void DiscardContents() { }
 		public static RenderTexture active { get; set; }
 		public bool Create() { return true; }
 		public void Release() { }
@@ -134,6 +156,16 @@ namespace UnityEngine
 		public void SetWidth(float start, float end) { }
 		public void SetColors(Color start, Color end) { }
 	}
+
+	public class TrailRenderer : Renderer
+	{
+		public bool autodestruct { get; set; }
+		public float time { get; set; } = 5;
+		public float startWidth { get; set; } = 1;
+		public float endWidth { get; set; } = 1;
+	}
+
+	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
 	public static class Gizmos
 	{

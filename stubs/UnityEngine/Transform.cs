@@ -97,6 +97,7 @@ namespace UnityEngine
 		}
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
 		public int childCount { get { return m_Children.Count; } }
+		public int GetChildCount() { return m_Children.Count; }
 		public Transform GetChild(int i) { return m_Children[i]; }
 		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
 		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
