@@ -1,17 +1,16 @@
-// Stand-in for Unity's legacy animation (Animation, AnimationState, AnimationClip) and particles (ParticleSystem):
-// they keep their state and play nothing; a state counts as playing for its clip's length (or while looping).
+// Stand-in for Unity's legacy animation (Animation, AnimationState, AnimationClip) and particles (ParticleSystem,
+// ParticleEmitter, ParticleAnimator): they keep their state and play nothing; a state counts as playing for its
+// clip's length, or for ever when it loops.
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
 	public class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60;
 		public WrapMode wrapMode { get; set; }
 	}
 
@@ -19,18 +18,19 @@ namespace UnityEngine
 	public class AnimationState
 	{
 		internal bool m_Playing;
-		internal float m_Start;
-		float m_StoppedTime;
-		public AnimationClip clip { get; internal set; }
+		internal float m_Start, m_Stopped;
+		internal AnimationClip m_Clip;
 		public string name { get; set; }
-		public bool enabled { get { return m_Playing; } set { if (value && !m_Playing) { m_Start = Time.time - m_StoppedTime; } m_Playing = value; } }
 		public float speed { get; set; } = 1;
-		public float weight { get; set; } = 1;
-		public WrapMode wrapMode { get; set; }
-		public float length { get { return clip.length; } }
-		public float time { get { return m_Playing ? (Time.time - m_Start) * speed : m_StoppedTime; } set { m_StoppedTime = value; m_Start = Time.time - value / (speed == 0 ? 1 : speed); } }
+		public float length { get { return m_Clip.length; } }
+		public bool enabled { get { return m_Playing; } set { if (value && !m_Playing) time = m_Stopped; m_Playing = value; } }
+		public float time
+		{
+			get { return m_Playing ? (Time.time - m_Start) * speed : m_Stopped; }
+			set { m_Stopped = value; m_Start = Time.time - value / (speed == 0 ? 1 : speed); }
+		}
 		public float normalizedTime { get { return length > 0 ? time / length : 1; } set { time = value * length; } }
-		internal bool Running { get { return m_Playing && ((wrapMode != WrapMode.Once && wrapMode != WrapMode.Default) || time < length); } }
+		internal bool Running { get { return m_Playing && (m_Clip.wrapMode == WrapMode.Loop || m_Clip.wrapMode == WrapMode.PingPong || m_Clip.wrapMode == WrapMode.ClampForever || time < length); } }
 	}
 
 	public class Animation : Behaviour, IEnumerable
@@ -38,42 +38,33 @@ namespace UnityEngine
 		List<AnimationState> m_States = new List<AnimationState>();
 		public AnimationClip clip { get; set; }
 		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
 		public bool isPlaying { get { return m_States.Exists(s => s.Running); } }
-		public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
-		public IEnumerator GetEnumerator() { return m_States.GetEnumerator(); }
-		public int GetClipCount() { return m_States.Count; }
-		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
-		public void AddClip(AnimationClip c, string name) { RemoveClip(name); m_States.Add(new AnimationState { clip = c, name = name, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode }); }
-		public void RemoveClip(string name) { m_States.RemoveAll(s => s.name == name); }
-		AnimationState State(string name)
+		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
+		public void AddClip(AnimationClip c, string name) { m_States.RemoveAll(s => s.name == name); m_States.Add(new AnimationState { m_Clip = c, name = name }); }
+
+		// The default clip plays under its own name; a name without a clip gets an empty one.
+		public bool Play()
 		{
-			if (name == null) { if (clip == null) clip = new AnimationClip { name = gameObject.name }; name = clip.name; if (this[name] == null) AddClip(clip, name); }
-			else if (this[name] == null) AddClip(new AnimationClip { name = name }, name);
-			return this[name];
+			if (clip == null) clip = new AnimationClip { name = gameObject.name };
+			return Play(clip.name);
 		}
-		public bool Play() { return Play(null); }
-		public bool Play(PlayMode mode) { return Play(null); }
-		public bool Play(string name, PlayMode mode = PlayMode.StopSameLayer)
+		bool Play(string name)
 		{
 			Stop();
-			AnimationState s = State(name);
-			s.m_Playing = true;
-			s.m_Start = Time.time;
+			AnimationState st = m_States.Find(s => s.name == name);
+			if (st == null) { AddClip(name == clip?.name ? clip : new AnimationClip { name = name }, name); st = m_States[m_States.Count - 1]; }
+			st.time = 0;
+			st.m_Playing = true;
 			return true;
 		}
 		public void CrossFade(string name, float fadeLength = 0.3f) { Play(name); }
-		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.Running; }
 		public void Stop() { foreach (AnimationState s in m_States) { s.m_Playing = false; s.time = 0; } }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.m_Playing = false; s.time = 0; } }
 		public void Rewind() { foreach (AnimationState s in m_States) s.time = 0; }
 		public void Sample() { }
 	}
 
 	public class ParticleEmitter : Component
 	{
-		public bool emit { get; set; } = true;
-		public float minEmission { get; set; }
 		public float maxEmission { get; set; }
 	}
 
@@ -84,21 +75,9 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		bool m_Playing, m_Paused;
-		public bool isPlaying { get { return m_Playing && !m_Paused; } }
-		public bool isPaused { get { return m_Paused; } }
-		public bool isStopped { get { return !m_Playing; } }
-		public bool loop { get; set; } = true;
+		bool m_Playing;
+		public bool isPlaying { get { return m_Playing; } }
 		public bool enableEmission { get; set; } = true;
-		public float emissionRate { get; set; } = 10;
-		public float duration { get; set; } = 5;
-		public float time { get; set; }
-		public Color startColor { get; set; } = Color.white;
-		public float startSize { get; set; } = 1;
-		public float startSpeed { get; set; } = 5;
-		public float startLifetime { get; set; } = 5;
-		public float playbackSpeed { get; set; } = 1;
-		public int particleCount { get { return 0; } }
 		public int maxParticles { get; set; } = 1000;
 		public EmissionModule emission { get { return new EmissionModule { m_System = this }; } }
 		public struct EmissionModule
@@ -106,20 +85,8 @@ namespace UnityEngine
 			internal ParticleSystem m_System;
 			public bool enabled { get { return m_System.enableEmission; } set { m_System.enableEmission = value; } }
 		}
-		public void Play() { Play(true); }
-		public void Play(bool withChildren) { m_Playing = true; m_Paused = false; foreach (ParticleSystem p in Children(withChildren)) p.Play(false); }
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { m_Playing = false; m_Paused = false; time = 0; foreach (ParticleSystem p in Children(withChildren)) p.Stop(false); }
-		public void Pause() { m_Paused = true; }
-		public void Clear() { }
-		public void Simulate(float t) { time += t; }
-		public void Emit(int count) { }
-		public bool IsAlive() { return m_Playing; }
-		List<ParticleSystem> Children(bool with)
-		{
-			List<ParticleSystem> r = new List<ParticleSystem>();
-			if (with) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) if (p != this) r.Add(p);
-			return r;
-		}
+		// Like Unity, these act on the child systems too.
+		public void Play() { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.m_Playing = true; }
+		public void Stop() { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.m_Playing = false; }
 	}
 }

@@ -4,9 +4,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; }
-		public int samples { get; set; }
-		public int channels { get; set; } = 1;
-		public int frequency { get; set; } = 44100;
 	}
 
 	public class AudioSource : Behaviour
@@ -18,18 +15,11 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
-		public int priority { get; set; } = 128;
 		public float time { get { return m_Playing ? Time.time - m_Start : 0; } set { m_Start = Time.time - value; } }
 		public bool isPlaying { get { return m_Playing && (loop || (clip != null && time < clip.length)); } }
 		public void Play() { m_Playing = true; m_Start = Time.time; }
-		public void Play(ulong delay) { Play(); }
 		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float volumeScale) { }
 		public void Stop() { m_Playing = false; }
-		public void Pause() { m_Playing = false; }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 p, float volume) { }
 	}
 
 	public class AudioListener : Behaviour

@@ -3,20 +3,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		float m_Aspect = -1;
 		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5;
-		public float fieldOfView { get; set; } = 60;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; }
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public Rect pixelRect
@@ -29,10 +23,7 @@ namespace UnityEngine
 			}
 			set { float w = Screen.width, h = Screen.height; rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h); }
 		}
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect { get { Rect p = pixelRect; return m_Aspect > 0 ? m_Aspect : p.height > 0 ? p.width / p.height : 1; } set { m_Aspect = value; } }
-		public void ResetAspect() { m_Aspect = -1; }
 		public void Render() { }
 
 		public static Camera current { get { return null; } }
@@ -56,7 +47,6 @@ namespace UnityEngine
 				return r.ToArray();
 			}
 		}
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		public Vector3 WorldToViewportPoint(Vector3 p)
 		{

@@ -15,34 +15,24 @@ namespace UnityEngine
 		public bool active { get { return m_GameObject.active; } set { m_GameObject.active = value; } }
 		public bool CompareTag(string t) { return m_GameObject.tag == t; }
 
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public Component GetComponent(Type t) { return m_GameObject.GetComponent(t); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
 		public Component[] GetComponents(Type t) { return m_GameObject.GetComponents(t); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public void GetComponents<T>(List<T> r) { m_GameObject.GetComponents(r); }
 		public Component GetComponentInChildren(Type t, bool includeInactive = false) { return m_GameObject.GetComponentInChildren(t, includeInactive); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 		public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(t, includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> r) { m_GameObject.GetComponentsInChildren(includeInactive, r); }
 		public Component GetComponentInParent(Type t) { return m_GameObject.GetComponentInParent(t); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
 
 		public void SendMessage(string method) { m_GameObject.SendMessage(method); }
 		public void SendMessage(string method, object value) { m_GameObject.SendMessage(method, value); }
 		public void SendMessage(string method, SendMessageOptions o) { m_GameObject.SendMessage(method, o); }
 		public void SendMessage(string method, object value, SendMessageOptions o) { m_GameObject.SendMessage(method, value, o); }
-		public void SendMessageUpwards(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { m_GameObject.SendMessageUpwards(method, value, o); }
 		public void BroadcastMessage(string method) { m_GameObject.BroadcastMessage(method); }
 		public void BroadcastMessage(string method, object value) { m_GameObject.BroadcastMessage(method, value); }
 		public void BroadcastMessage(string method, SendMessageOptions o) { m_GameObject.BroadcastMessage(method, o); }

@@ -26,7 +26,6 @@ namespace UnityEngine
 		}
 
 		public static bool IsEditor { get { return Application.s_IsEditor; } set { Application.s_IsEditor = value; } }
-		public static RuntimePlatform Platform { get { return Application.s_Platform; } set { Application.s_Platform = value; } }
 		public static void SetScreenSize(int width, int height) { Screen.s_Width = width; Screen.s_Height = height; }
 		public static void SetMousePosition(Vector3 p) { Input.s_MousePosition = p; }
 		public static void SetMouseButton(int button, bool down) { Input.SetButton(button, down); }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum PrimitiveType { Sphere, Cube }
 
 	public sealed class GameObject : Object
 	{
@@ -29,7 +29,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public bool isStatic { get; set; }
 		public bool CompareTag(string t) { return tag == t; }
 		public bool activeSelf { get { return m_ActiveSelf; } }
 		public bool activeInHierarchy { get { return m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.gameObject.activeInHierarchy); } }
@@ -90,9 +89,6 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type t)
 		{
-			foreach (RequireComponent r in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type rt in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (rt != null && GetComponent(rt) == null) AddComponent(rt);
 			Component c = (Component)New(t);
 			Attach(c);
 			MonoBehaviour b = c as MonoBehaviour;
@@ -128,14 +124,6 @@ namespace UnityEngine
 			m_Destroyed = true;
 		}
 
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-
 		public Component GetComponent(Type t)
 		{
 			foreach (Component c in m_Components) if (t.IsInstanceOfType(c) && !c.m_Destroyed) return c;
@@ -149,7 +137,6 @@ namespace UnityEngine
 		}
 		public Component[] GetComponents(Type t) { return m_Components.FindAll(c => t.IsInstanceOfType(c)).ToArray(); }
 		public T[] GetComponents<T>() { return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c); }
-		public void GetComponents<T>(List<T> r) { r.Clear(); r.AddRange(GetComponents<T>()); }
 
 		public Component[] GetComponentsInChildren(Type t, bool includeInactive = false)
 		{
@@ -164,7 +151,6 @@ namespace UnityEngine
 			foreach (Transform ch in m_Transform.m_Children) ch.gameObject.Collect(t, inactive, r);
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> r) { r.Clear(); r.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 		public Component GetComponentInChildren(Type t, bool includeInactive = false) { Component[] a = GetComponentsInChildren(t, includeInactive); return a.Length > 0 ? a[0] : null; }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
 		public Component GetComponentInParent(Type t)
@@ -174,13 +160,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<T> r = new List<T>();
-			for (Transform p = m_Transform; p != null; p = p.m_Parent)
-				if (includeInactive || p.gameObject.activeInHierarchy) r.AddRange(p.gameObject.GetComponents<T>());
-			return r.ToArray();
-		}
 
 		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
@@ -188,12 +167,6 @@ namespace UnityEngine
 		public void SendMessage(string method, object value, SendMessageOptions o)
 		{
 			if (!Send(method, value) && o == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
-		}
-		public void SendMessageUpwards(string method, object value = null, SendMessageOptions o = SendMessageOptions.RequireReceiver)
-		{
-			bool any = false;
-			for (Transform p = m_Transform; p != null; p = p.m_Parent) any |= p.gameObject.Send(method, value);
-			if (!any && o == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
 		public void BroadcastMessage(string method) { BroadcastMessage(method, null, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string method, object value) { BroadcastMessage(method, value, SendMessageOptions.RequireReceiver); }
@@ -233,15 +206,12 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject FindWithTag(string tag) { GameObject[] a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return EngineHost.s_Objects.FindAll(g => g.tag == tag && g.IsLive && g.activeInHierarchy).ToArray(); }
 		public static GameObject CreatePrimitive(PrimitiveType t)
 		{
-			GameObject go = new GameObject(t.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
+			GameObject go = new GameObject(t.ToString(), typeof(MeshFilter), typeof(MeshRenderer));
 			if (t == PrimitiveType.Sphere) go.AddComponent<SphereCollider>(); else go.AddComponent<BoxCollider>();
 			return go;
 		}
+		public static GameObject[] FindGameObjectsWithTag(string tag) { return EngineHost.s_Objects.FindAll(g => g.tag == tag && g.IsLive && g.activeInHierarchy).ToArray(); }
 	}
 }

@@ -35,13 +35,11 @@ namespace UnityEngine
 		public static bool GetButton(string name) { return s_Buttons[Button(name)]; }
 		public static bool GetButtonDown(string name) { return s_Down[Button(name)]; }
 		public static bool GetButtonUp(string name) { return s_Up[Button(name)]; }
-		public static float GetAxis(string name) { return 0; }
 		public static bool GetKey(KeyCode k) { return s_Keys.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return s_KeysDown.Contains(k); }
 		public static bool GetKeyUp(KeyCode k) { return s_KeysUp.Contains(k); }
 		public static bool anyKey { get { return s_Keys.Count > 0 || s_Buttons[0] || s_Buttons[1] || s_Buttons[2]; } }
 		public static bool anyKeyDown { get { return s_KeysDown.Count > 0 || s_Down[0] || s_Down[1] || s_Down[2]; } }
-		public static bool multiTouchEnabled { get; set; } = true;
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static Touch GetTouch(int i) { return touches[i]; }
@@ -76,15 +74,12 @@ namespace UnityEngine
 		public bool active { get; set; }
 		public bool done { get; private set; }
 		public bool wasCanceled { get; private set; }
-		public TouchScreenKeyboardType type { get; private set; }
 		public static bool isSupported { get { return true; } }
-		public static bool hideInput { get; set; }
 		public static bool visible { get { return s_Current != null && s_Current.active; } }
-		public static Rect area { get { return new Rect(); } }
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type = TouchScreenKeyboardType.Default, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
 		{
-			return s_Current = new TouchScreenKeyboard { text = text ?? "", type = type, active = true };
+			return s_Current = new TouchScreenKeyboard { text = text ?? "", active = true };
 		}
 
 		internal static void HostSetText(string text, bool done)

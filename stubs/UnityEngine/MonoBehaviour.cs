@@ -10,9 +10,6 @@ namespace UnityEngine
 	{
 		internal bool m_Awoken, m_Started, m_OnEnabled;
 
-		public bool useGUILayout { get; set; } = true;
-		public static void print(object message) { Debug.Log(message); }
-
 		internal void DoAwake() { if (m_Awoken || m_Destroyed) return; m_Awoken = true; EngineHost.s_Behaviours.Add(this); Call(this, "Awake", null); }
 		internal void DoEnable() { if (m_OnEnabled || !m_Awoken || m_Destroyed) return; m_OnEnabled = true; Call(this, "OnEnable", null); }
 		internal void DoDisable() { if (!m_OnEnabled) return; m_OnEnabled = false; Call(this, "OnDisable", null); }
@@ -28,11 +25,9 @@ namespace UnityEngine
 		public void InvokeRepeating(string method, float time, float repeatRate) { EngineHost.s_Invokes.Add(new EngineHost.Invocation { m_Owner = this, m_Method = method, m_Time = Time.time + time, m_Repeat = repeatRate }); }
 		public void CancelInvoke() { EngineHost.s_Invokes.RemoveAll(i => i.m_Owner == this); }
 		public void CancelInvoke(string method) { EngineHost.s_Invokes.RemoveAll(i => i.m_Owner == this && i.m_Method == method); }
-		public bool IsInvoking() { return EngineHost.s_Invokes.Exists(i => i.m_Owner == this); }
 		public bool IsInvoking(string method) { return EngineHost.s_Invokes.Exists(i => i.m_Owner == this && i.m_Method == method); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Start(routine, null); }
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return Start(routine, null); }
 		public Coroutine StartCoroutine(string method) { return StartCoroutine(method, null); }
 		public Coroutine StartCoroutine(string method, object value)
 		{
@@ -96,18 +91,10 @@ namespace UnityEngine
 
 	public class YieldInstruction { }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction
 	{
 		internal float m_Seconds;
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-	}
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -134,7 +121,7 @@ namespace UnityEngine
 				if (m_Done) return;
 				if (!more) { m_Stack.Pop(); continue; }
 				m_Wait = e.Current;
-				if (m_Wait is IEnumerator && !(m_Wait is CustomYieldInstruction)) { m_Stack.Push((IEnumerator)m_Wait); continue; }
+				if (m_Wait is IEnumerator) { m_Stack.Push((IEnumerator)m_Wait); continue; }
 				if (m_Wait is WaitForSeconds) m_WaitUntil = Time.time + ((WaitForSeconds)m_Wait).m_Seconds;
 				return;
 			}
@@ -149,7 +136,6 @@ namespace UnityEngine
 			if (m_Wait is Coroutine) return ((Coroutine)m_Wait).m_Done;
 			if (m_Wait is WWW) return ((WWW)m_Wait).isDone;
 			if (m_Wait is AsyncOperation) return ((AsyncOperation)m_Wait).isDone;
-			if (m_Wait is CustomYieldInstruction) return !((CustomYieldInstruction)m_Wait).keepWaiting;
 			return true;
 		}
 	}

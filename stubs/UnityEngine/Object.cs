@@ -6,21 +6,15 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
-		static int s_NextId;
 		internal bool m_Destroyed;
 		string m_Name = "";
-		int m_Id = ++s_NextId;
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return m_Id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o is Object && this == (Object)o); }
-		public override int GetHashCode() { return m_Id; }
+		public override bool Equals(object o) { return base.Equals(o); }
+		public override int GetHashCode() { return base.GetHashCode(); }
 
 		static bool Dead(Object o) { return (object)o == null || o.m_Destroyed; }
 		public static bool operator ==(Object a, Object b) { bool da = Dead(a), db = Dead(b); return da || db ? da && db : ReferenceEquals(a, b); }
@@ -30,8 +24,6 @@ namespace UnityEngine
 		public static void Destroy(Object o) { Destroy(o, 0); }
 		public static void Destroy(Object o, float t) { if (!Dead(o)) EngineHost.s_Destroys.Add(new KeyValuePair<Object, float>(o, Time.time + t)); }
 		public static void DestroyImmediate(Object o) { DestroyNow(o); }
-		public static void DestroyImmediate(Object o, bool allowAssets) { DestroyNow(o); }
-		public static void DestroyObject(Object o) { Destroy(o); }
 
 		internal static void DestroyNow(Object o)
 		{
@@ -56,28 +48,25 @@ namespace UnityEngine
 			List<Object> r = new List<Object>();
 			foreach (GameObject go in EngineHost.s_Objects.ToArray())
 			{
-				if (!go.activeInHierarchy) continue;
+				if (!go.IsLive || !go.activeInHierarchy) continue;
 				if (t.IsInstanceOfType(go)) r.Add(go);
 				foreach (Component c in go.m_Components) if (t.IsInstanceOfType(c)) r.Add(c);
 			}
 			return r.ToArray();
 		}
 
-		public static Object Instantiate(Object o) { return Clone(o, null, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object o, Vector3 pos, Quaternion rot) { return Clone(o, null, true, pos, rot); }
-		public static Object Instantiate(Object o, Transform parent) { return Clone(o, parent, false, Vector3.zero, Quaternion.identity); }
+		public static Object Instantiate(Object o) { return Clone(o, false, Vector3.zero, Quaternion.identity); }
+		public static Object Instantiate(Object o, Vector3 pos, Quaternion rot) { return Clone(o, true, pos, rot); }
 		public static T Instantiate<T>(T o) where T : Object { return (T)Instantiate((Object)o); }
 		public static T Instantiate<T>(T o, Vector3 pos, Quaternion rot) where T : Object { return (T)Instantiate((Object)o, pos, rot); }
-		public static T Instantiate<T>(T o, Transform parent) where T : Object { return (T)Instantiate((Object)o, parent); }
 
-		static Object Clone(Object o, Transform parent, bool place, Vector3 pos, Quaternion rot)
+		static Object Clone(Object o, bool place, Vector3 pos, Quaternion rot)
 		{
 			if (Dead(o)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = o is Component ? ((Component)o).gameObject : o as GameObject;
 			if (src == null)
 			{
 				Object copy = (Object)o.MemberwiseClone();
-				copy.m_Id = ++s_NextId;
 				copy.name = o.name + "(Clone)";
 				return copy;
 			}
@@ -86,7 +75,6 @@ namespace UnityEngine
 			root.name = src.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> p in map)
 				if (p.Key is Component && !(p.Key is Transform)) CopyFields(p.Key, p.Value, map);
-			if (parent != null) root.transform.SetParent(parent, false);
 			if (place) { root.transform.position = pos; root.transform.rotation = rot; }
 			root.Awaken();
 			return map[o];

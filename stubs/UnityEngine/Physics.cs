@@ -12,7 +12,6 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; internal set; }
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
 	public struct LayerMask
@@ -20,9 +19,6 @@ namespace UnityEngine
 		public int value { get; set; }
 		public static implicit operator int(LayerMask m) { return m.value; }
 		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-		public static int NameToLayer(string name) { return Array.IndexOf(s_Names, name); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Length ? s_Names[layer] : ""; }
-		static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 	}
 
 	public class Collider : Component
@@ -31,7 +27,6 @@ namespace UnityEngine
 		public bool isTrigger { get; set; }
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public Vector3 ClosestPointOnBounds(Vector3 p) { return bounds.ClosestPoint(p); }
 		public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
 		{
 			hit = new RaycastHit();
@@ -62,8 +57,7 @@ namespace UnityEngine
 		// The ray goes into the box's own space, where the box is axis-aligned; distances stay those of the world ray.
 		internal override bool Hit(Ray ray, out float d, out Vector3 normal)
 		{
-			Ray local = new Ray();
-			local.origin = transform.InverseTransformPoint(ray.origin);
+			Vector3 origin = transform.InverseTransformPoint(ray.origin);
 			Vector3 dir = transform.InverseTransformVector(ray.direction);
 			Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
@@ -72,7 +66,7 @@ namespace UnityEngine
 			normal = Vector3.zero;
 			for (int i = 0; i < 3; i++)
 			{
-				float o = local.origin[i];
+				float o = origin[i];
 				if (Math.Abs(dir[i]) < 1e-12f) { if (o < min[i] || o > max[i]) return false; continue; }
 				float t1 = (min[i] - o) / dir[i], t2 = (max[i] - o) / dir[i];
 				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
@@ -116,37 +110,27 @@ namespace UnityEngine
 		public Mesh sharedMesh { get; set; }
 	}
 
-	public enum RigidbodyConstraints { None = 0, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126 }
+	[Flags] public enum RigidbodyConstraints { None = 0, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64 }
 	public enum ForceMode { Force, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
 		public float mass { get; set; } = 1;
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
-		public bool freezeRotation { get; set; }
 		public RigidbodyConstraints constraints { get; set; }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion q) { transform.rotation = q; }
 		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) { }
 		public void AddExplosionForce(float force, Vector3 position, float radius) { }
-		public void Sleep() { }
-		public void WakeUp() { }
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~4, AllLayers = -1;
+		public const int DefaultRaycastLayers = ~4;
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
-		public static bool Raycast(Ray ray) { return RaycastAll(ray).Length > 0; }
-		public static bool Raycast(Ray ray, float maxDistance, int layerMask = DefaultRaycastLayers) { return RaycastAll(ray, maxDistance, layerMask).Length > 0; }
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask = DefaultRaycastLayers)
 		{
@@ -154,9 +138,6 @@ namespace UnityEngine
 			hit = a.Length > 0 ? a[0] : new RaycastHit();
 			return a.Length > 0;
 		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Raycast(new Ray(origin, direction), maxDistance, layerMask); }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return Raycast(new Ray(origin, direction), out hit, maxDistance, layerMask); }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return RaycastAll(new Ray(origin, direction), maxDistance, layerMask); }
 
 		// Every live collider on the ray's layers, nearest first.
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)

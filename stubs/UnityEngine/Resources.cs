@@ -10,8 +10,6 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		byte[] m_Bytes;
-		public TextAsset() { m_Bytes = new byte[0]; }
-		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(string name, byte[] bytes) { this.name = name; m_Bytes = bytes; }
 		public byte[] bytes { get { return m_Bytes; } }
 		public string text { get { return new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); } }
@@ -23,8 +21,6 @@ namespace UnityEngine
 		internal bool m_Done = true;
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1 : 0; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	public sealed class ResourceRequest : AsyncOperation
@@ -48,8 +44,6 @@ namespace UnityEngine
 			if (o) s_Cache[key] = o;
 			return o;
 		}
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 		public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { m_Asset = Load(path, type) }; }
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 		public static T[] LoadAll<T>(string path) where T : Object { return Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o); }
@@ -67,7 +61,6 @@ namespace UnityEngine
 			return r.ToArray();
 		}
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-		public static void UnloadAsset(Object o) { }
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
 			List<Object> r = new List<Object>();

@@ -11,9 +11,6 @@ namespace UnityEngine.SceneManagement
 	{
 		internal string m_Name;
 		public string name { get { return m_Name ?? ""; } }
-		public bool isLoaded { get { return true; } }
-		public bool IsValid() { return m_Name != null; }
-		public GameObject[] GetRootGameObjects() { return EngineHost.GetRootObjects(); }
 	}
 
 	public static class SceneManager
