@@ -1,4 +1,4 @@
-// Stand-in for Unity's runtime services: Time, Screen, Application, Random, Debug, SystemInfo, Profiler and their enums.
+// Stand-in for Unity's runtime services: Time, Screen, Application, Random, Debug (to stderr, keeping stdout for the host), SystemInfo, Handheld, Profiler.
 using System;
 
 namespace UnityEngine
@@ -65,8 +65,8 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log(object m) { Console.WriteLine(m); }
-		public static void LogWarning(object m) { Console.WriteLine("Warning: " + m); }
+		public static void Log(object m) { Console.Error.WriteLine(m); }
+		public static void LogWarning(object m) { Console.Error.WriteLine("Warning: " + m); }
 		public static void LogError(object m) { Console.Error.WriteLine("Error: " + m); }
 		public static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
 		public static void DrawLine(Vector3 a, Vector3 b, Color c, float duration) { }
