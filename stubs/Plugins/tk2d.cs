@@ -54,6 +54,7 @@ public class tk2dTextMesh : MonoBehaviour
 	public string text = "";
 	public Color color = Color.white;
 	public Vector3 scale = Vector3.one;
+	public TextAnchor anchor = TextAnchor.UpperLeft;
 	public float charWidth = 16, lineHeight = 32;
 
 	public void Commit() { }

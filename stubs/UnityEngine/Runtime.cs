@@ -9,16 +9,17 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		static float s_Time, s_Unscaled, s_Delta;
+		static float s_Time, s_Unscaled, s_Delta, s_UnscaledDelta;
 		static int s_Frame;
 		public static float timeScale { get; set; } = 1;
 		public static float deltaTime { get { return s_Delta; } }
+		public static float unscaledDeltaTime { get { return s_UnscaledDelta; } }
 		public static float time { get { return s_Time; } }
 		public static float unscaledTime { get { return s_Unscaled; } }
 		public static float realtimeSinceStartup { get { return s_Unscaled; } }
 		public static int frameCount { get { return s_Frame; } }
-		internal static void Advance(float dt) { s_Frame++; s_Unscaled += dt; s_Delta = dt * timeScale; s_Time += s_Delta; }
-		internal static void Reset() { s_Time = s_Unscaled = s_Delta = 0; s_Frame = 0; timeScale = 1; }
+		internal static void Advance(float dt) { s_Frame++; s_Unscaled += dt; s_UnscaledDelta = dt; s_Delta = dt * timeScale; s_Time += s_Delta; }
+		internal static void Reset() { s_Time = s_Unscaled = s_Delta = s_UnscaledDelta = 0; s_Frame = 0; timeScale = 1; }
 	}
 
 	public struct Resolution
