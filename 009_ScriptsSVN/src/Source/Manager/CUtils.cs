@@ -1,10 +1,54 @@
+global using EUVMode = CUtils.EUVMode;
+global using EVertMode = CUtils.EVertMode;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 
 public static class CUtils
 {
+	public enum EaseType
+	{
+		EaseIn,
+		EaseOut,
+	}
+
+	/// <summary>
+	/// How a progress bar's texture follows its value: stretched over the filled part, cut at the fill level, or repeated.
+	/// </summary>
+	public enum EUVMode
+	{
+		STRETCH,
+		CROP,
+		REPEAT,
+
+		Stretch = STRETCH,
+		MODE_STRETCH = STRETCH,
+		Clamp = CROP,
+		FILL_TRUNCATE = CROP,
+		Bottom = CROP,
+		Repeat = REPEAT,
+	}
+
+	/// <summary>
+	/// How a progress bar's filled part grows: from its start edge, or from its centre both ways.
+	/// </summary>
+	public enum EVertMode
+	{
+		NORMAL,
+		CENTER,
+
+		Normal = NORMAL,
+		Bottom = NORMAL,
+		MODE_STRETCH = NORMAL,
+		FILL_TRUNCATE = NORMAL,
+		Repeat = NORMAL,
+		MID_TO_BOT = NORMAL,
+		Center = CENTER,
+	}
+
 	private static System.Random s_Random = new System.Random();
 
 	public static float DeltaTime
@@ -211,5 +255,44 @@ public static class CUtils
 			result.Append(b.ToString("x2"));
 		}
 		return result.ToString();
+	}
+
+	public static float Clamp(float _Value, float _Min, float _Max)
+	{
+		return _Value < _Min ? _Min : (_Value > _Max ? _Max : _Value);
+	}
+
+	public static float GetEaseFactor(EaseType _Type, float _Value, float _Start, float _End)
+	{
+		return GetEaseFactor(_Type, _Value, _Start, _End, 0.01f);
+	}
+
+	/// <summary>
+	/// Speed factor (_Min to 1) of a movement easing in or out over the range _Start to _End of _Value:
+	/// easing in it is _Min at _End and 1 at _Start, easing out it is _Min at _Start and 1 at _End.
+	/// </summary>
+	public static float GetEaseFactor(EaseType _Type, float _Value, float _Start, float _End, float _Min)
+	{
+		float t = _End != _Start ? Clamp((_Value - _Start) / (_End - _Start), 0.0f, 1.0f) : 0.0f;
+		float factor = _Type == EaseType.EaseIn ? 1.0f - t * t : t * (2.0f - t);
+		return factor < _Min ? _Min : factor;
+	}
+
+	public static bool IsValidEmail(string _Email)
+	{
+		return _Email != null && Regex.IsMatch(_Email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+	}
+
+	/// <summary>
+	/// Reads the number of a formatted price ("4,99 €", "$1,299.00"): the last '.' or ',' followed by one or two digits
+	/// is the decimal separator, other separators group thousands.
+	/// </summary>
+	public static double DoubleFromString(string _Text)
+	{
+		string number = Regex.Replace(_Text ?? string.Empty, @"[^0-9.,]", string.Empty);
+		Match decimals = Regex.Match(number, @"[.,](\d{1,2})$");
+		string whole = decimals.Success ? number.Substring(0, decimals.Index) : number;
+		whole = Regex.Replace(whole, @"[.,]", string.Empty);
+		return double.Parse(whole + (decimals.Success ? "." + decimals.Groups[1].Value : string.Empty), CultureInfo.InvariantCulture);
 	}
 }
