@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Plays sounds by name: each sound is an AudioSource on its own GameObject under the manager's root,
-/// its clip loaded from Resources/Sounds/. Music ("msc_" sounds) and the other sounds can be muted separately.
+/// its clip loaded from Resources/Sounds/. Music ("msc_" sounds) and the other sounds can be muted separately;
+/// the mute settings go into the save (CCCMemoryDB's sound block).
 /// </summary>
 public class CAudioManager : CDralaviaManagerBase
 {
@@ -190,6 +191,7 @@ public class CAudioManager : CDralaviaManagerBase
 	{
 		m_CategoryMute[(int)_Category] = !m_CategoryMute[(int)_Category];
 		ApplyMute();
+		CCCMemoryDB.Dirty |= DirtyFlags.SOUND_MANAGER;
 	}
 
 	public void ActivateGlobalAudioListener()

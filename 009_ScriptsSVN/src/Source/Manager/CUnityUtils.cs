@@ -50,7 +50,7 @@ public static class CUnityUtils
 		return null;
 	}
 
-	public static T FindScript<T>(GameObject _Root, string _Name) where T : Component
+	public static T FindScript<T>(this GameObject _Root, string _Name) where T : Component
 	{
 		GameObject found = FindGameObject(_Root, _Name);
 		return found != null ? found.GetComponent<T>() : null;

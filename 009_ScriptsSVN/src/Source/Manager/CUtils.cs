@@ -25,6 +25,7 @@ public static class CUtils
 		REPEAT,
 
 		Stretch = STRETCH,
+		E_UV_MODE_FILL_X_SCALED = STRETCH,
 		MODE_STRETCH = STRETCH,
 		Clamp = CROP,
 		FILL_TRUNCATE = CROP,
@@ -33,20 +34,22 @@ public static class CUtils
 	}
 
 	/// <summary>
-	/// How a progress bar's filled part grows: from its start edge, or from its centre both ways.
+	/// Where a progress bar's sprite sits vertically in its element.
 	/// </summary>
 	public enum EVertMode
 	{
-		NORMAL,
+		BOTTOM,
 		CENTER,
+		TOP,
 
-		Normal = NORMAL,
-		Bottom = NORMAL,
-		MODE_STRETCH = NORMAL,
-		FILL_TRUNCATE = NORMAL,
-		Repeat = NORMAL,
-		MID_TO_BOT = NORMAL,
+		Bottom = BOTTOM,
+		MID_TO_BOT = BOTTOM,
 		Center = CENTER,
+		E_VERT_MODE_CENTERED_Y = CENTER,
+		Normal = CENTER,
+		MODE_STRETCH = CENTER,
+		FILL_TRUNCATE = CENTER,
+		Repeat = CENTER,
 	}
 
 	private static System.Random s_Random = new System.Random();
