@@ -28,6 +28,7 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
 		public static bool GetMouseButton(int b) { return s_Buttons[b]; }
+		public static float GetAxis(string name) { return 0f; }
 		public static bool GetMouseButtonDown(int b) { return s_Down[b]; }
 		public static bool GetMouseButtonUp(int b) { return s_Up[b]; }
 		// The default input axes: "Fire1" is the left mouse button (or left ctrl), "Fire2" the right, "Fire3" the middle.

@@ -34,6 +34,7 @@ namespace UnityEngine
 		public static int width { get { return s_Width; } }
 		public static int height { get { return s_Height; } }
 		public static int sleepTimeout { get; set; }
+		public static float dpi { get { return 160f; } }
 		public static Resolution currentResolution { get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; } }
 		public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
 		public static void SetResolution(int w, int h, bool full, int refreshRate) { s_Width = w; s_Height = h; }
@@ -62,6 +63,7 @@ namespace UnityEngine
 		public static float value { get { return (float)s_Rng.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (float)s_Rng.NextDouble() * (max - min); }
 		public static int Range(int min, int max) { return max <= min ? min : s_Rng.Next(min, max); }
+		public static Vector2 insideUnitCircle { get { float a = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); } }
 	}
 
 	public static class Debug
