@@ -1,0 +1,6 @@
+/// <summary>
+/// What a logic hands to its parent when it is removed (OnRemove -> parent's OnChildLogicRemoved).
+/// </summary>
+public class CLogicResult
+{
+}
