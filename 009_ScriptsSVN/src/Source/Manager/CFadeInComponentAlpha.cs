@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Fades the renderers of its object and below in and out: FadeTo moves their alpha towards the target
+/// Fades the sprites and texts of its object and below in and out: FadeTo moves their alpha towards the target
 /// at m_fSpeed per second, or at once.
 /// </summary>
 public class CFadeInComponentAlpha : MonoBehaviour
@@ -31,11 +31,14 @@ public class CFadeInComponentAlpha : MonoBehaviour
 
     private void Apply()
     {
-        foreach (Renderer renderer in GetComponentsInChildren<Renderer>(true))
+        foreach (tk2dBaseSprite sprite in GetComponentsInChildren<tk2dBaseSprite>(true))
         {
-            Color color = renderer.material.color;
-            color.a = m_fValue;
-            renderer.material.color = color;
+            sprite.color.a = m_fValue;
+        }
+        foreach (tk2dTextMesh text in GetComponentsInChildren<tk2dTextMesh>(true))
+        {
+            text.color.a = m_fValue;
+            text.Commit();
         }
     }
 }

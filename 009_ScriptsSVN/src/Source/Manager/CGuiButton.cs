@@ -140,11 +140,18 @@ public class CGuiButton : CGuiElement
     }
 
     /// <summary>
-    /// Usable: shown, enabled and not INACTIVE.
+    /// Usable: shown, enabled (the elements above it too) and not INACTIVE.
     /// </summary>
     internal bool IsActive()
     {
-        return Enabled && m_eState != CStateObjects.EState.INACTIVE && IsVisible();
+        for (CGuiElement element = this; element != null; element = element.Parent)
+        {
+            if (!element.Enabled)
+            {
+                return false;
+            }
+        }
+        return m_eState != CStateObjects.EState.INACTIVE && IsVisible();
     }
 
     /// <summary>

@@ -5,15 +5,15 @@ using UnityEngine;
 /// </summary>
 public class CGuiImageSliced : CGuiImage
 {
-    public tk2dBaseSprite m_SlicedSprite;
+    public tk2dSlicedSprite m_SlicedSprite;
 
-    public tk2dBaseSprite SlicedSprite
+    public tk2dSlicedSprite SlicedSprite
     {
         get
         {
             if (m_SlicedSprite == null)
             {
-                m_SlicedSprite = GetComponent<tk2dBaseSprite>();
+                m_SlicedSprite = GetComponent<tk2dSlicedSprite>();
             }
             return m_SlicedSprite;
         }
@@ -25,7 +25,7 @@ public class CGuiImageSliced : CGuiImage
     public void InstantiateMesh()
     {
         Renderer renderer = GetComponent<Renderer>();
-        if (renderer != null)
+        if (renderer != null && renderer.sharedMaterial != null)
         {
             renderer.material = new Material(renderer.sharedMaterial);
         }

@@ -64,7 +64,6 @@ public class CGuiScreen : MonoBehaviour
             m_GuiCamera = gameObject.AddComponent<Camera>();
             m_GuiCamera.orthographic = true;
             m_GuiCamera.orthographicSize = CGuiManager.VirtualResolution.y * 0.5f;
-            m_GuiCamera.clearFlags = CameraClearFlags.Depth;
             m_GuiCamera.cullingMask = 1 << gameObject.layer;
         }
     }

@@ -63,9 +63,9 @@ public class CLogic
 
     internal virtual void OnScenesLoaded()
     {
-        foreach (GameObject go in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
+        foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
         {
-            if (go.name == m_Scene && !CLogicManager.Instance.IsClaimed(go))
+            if (go.transform.parent == null && go.name == m_Scene && !CLogicManager.Instance.IsClaimed(go))
             {
                 m_SceneObjects.Add(go);
             }

@@ -9,6 +9,7 @@ public class CLogicGui : CLogic, IGuiCallbackReceiver
     private string m_GuiScene;
     private List<CGuiScreen> m_GuiScreens = new List<CGuiScreen>();
     private Dictionary<string, int> m_CameraTargetDepths = new Dictionary<string, int>();
+    internal float m_fLayerDepth;
 
     public string GuiScene
     {
@@ -79,6 +80,10 @@ public class CLogicGui : CLogic, IGuiCallbackReceiver
     {
         foreach (CGuiScreen screen in m_GuiScreens)
         {
+            if (screen == null)
+            {
+                continue;
+            }
             foreach (Camera camera in screen.GetComponentsInChildren<Camera>(true))
             {
                 int depth;
@@ -115,32 +120,37 @@ public class CLogicGui : CLogic, IGuiCallbackReceiver
     internal override void OnScenesLoaded()
     {
         base.OnScenesLoaded();
-        if (string.IsNullOrEmpty(m_GuiScene))
-        {
-            return;
-        }
         foreach (CGuiScreen screen in CGuiScreen.s_Screens)
         {
-            if (screen.SceneName == m_GuiScene && screen.m_Logic == null)
+            if (screen.m_Logic == null && !string.IsNullOrEmpty(screen.SceneName) && (screen.SceneName == m_GuiScene || screen.SceneName == Scene))
             {
                 m_GuiScreens.Add(screen);
             }
         }
-        if (m_GuiScreens.Count == 0)
+        if (m_GuiScreens.Count == 0 && !string.IsNullOrEmpty(m_GuiScene))
         {
             // a scene that isn't there: a blank screen of that name
             CDralaviaDebug.LogWarning("GUI scene not found: " + m_GuiScene);
-            GameObject go = new GameObject(m_GuiScene);
-            m_GuiScreens.Add(go.AddComponent<CGuiScreen>());
+            m_GuiScreens.Add(new GameObject(m_GuiScene).AddComponent<CGuiScreen>());
         }
-        int depth = CLogicManager.Instance.GetLayerDepth(this);
         foreach (CGuiScreen screen in m_GuiScreens)
         {
             screen.m_Logic = this;
             screen.GuiCallbackReceiver = this;
-            if (screen.GuiCamera != null)
+        }
+    }
+
+    /// <summary>
+    /// Puts the logic's screens at the given camera depth (cameras given a depth of their own keep it).
+    /// </summary>
+    internal void SetLayerDepth(float _Depth)
+    {
+        m_fLayerDepth = _Depth;
+        foreach (CGuiScreen screen in m_GuiScreens)
+        {
+            if (screen != null && screen.GuiCamera != null)
             {
-                screen.GuiCamera.depth = depth;
+                screen.GuiCamera.depth = _Depth;
             }
         }
         ApplyCameraDepths();

@@ -20,6 +20,7 @@ public class CLogicManager : CDralaviaManagerBase
     private List<CLogic> m_Logics = new List<CLogic>();
     private List<ILogicManagerListener> m_Listeners = new List<ILogicManagerListener>();
     private List<CLogic> m_PersistentUpdates = new List<CLogic>();
+    private List<CLogic> m_RemovedInCreation = new List<CLogic>();
     private bool m_bBlocked;
 
     public static CLogicManager Instance
@@ -134,6 +135,10 @@ public class CLogicManager : CDralaviaManagerBase
         CLogicResult result = _Logic.OnRemove();
         _Logic.OnEnd();
         _Logic.DestroyScenes();
+        if (!_Logic.m_bStarted)
+        {
+            m_RemovedInCreation.Add(_Logic);
+        }
         m_Logics.Remove(_Logic);
         m_PersistentUpdates.Remove(_Logic);
         foreach (CLogic logic in m_Logics)
@@ -268,9 +273,19 @@ public class CLogicManager : CDralaviaManagerBase
         return m_Logics.Exists(l => l.m_SceneObjects.Contains(_Object));
     }
 
-    internal int GetLayerDepth(CLogic _Logic)
+    // The screens of a new logic go in front of those of the logics there are.
+    private void SetLayerDepth(CLogicGui _Logic)
     {
-        return 10 + m_Logics.IndexOf(_Logic);
+        float depth = 9;
+        foreach (CLogic logic in m_Logics)
+        {
+            CLogicGui logicGui = logic as CLogicGui;
+            if (logicGui != null && logicGui != _Logic && logicGui.m_bStarted)
+            {
+                depth = Mathf.Max(depth, logicGui.m_fLayerDepth);
+            }
+        }
+        _Logic.SetLayerDepth(depth + 1);
     }
 
     /// <summary>
@@ -293,11 +308,25 @@ public class CLogicManager : CDralaviaManagerBase
 
     protected override void OnUpdateManager(float aTimeElapsed)
     {
+        // scenes of logics removed while they loaded go when they are there
+        foreach (CLogic logic in m_RemovedInCreation.ToArray())
+        {
+            if (logic.m_Loads.TrueForAll(op => op.isDone))
+            {
+                m_RemovedInCreation.Remove(logic);
+                logic.OnScenesLoaded();
+                logic.DestroyScenes();
+            }
+        }
         foreach (CLogic logic in m_Logics.ToArray())
         {
             if (!logic.m_bStarted && !logic.m_bRemoved && logic.m_Loads.TrueForAll(op => op.isDone))
             {
                 logic.OnScenesLoaded();
+                if (logic is CLogicGui)
+                {
+                    SetLayerDepth((CLogicGui)logic);
+                }
                 logic.m_bStarted = true;
                 logic.OnStart();
                 foreach (ILogicManagerListener listener in m_Listeners.ToArray())
