@@ -7,8 +7,6 @@ public class CProgressBar
 {
     protected tk2dBaseSprite m_Sprite;
     protected bool m_bVertical;
-    protected EUVMode m_eUVMode;
-    protected EVertMode m_eVertMode;
     protected Vector3 m_vFullScale;
     private float m_fMin;
     private float m_fMax = 1;
@@ -17,8 +15,6 @@ public class CProgressBar
     {
         m_Sprite = _Sprite;
         m_bVertical = _bVertical;
-        m_eUVMode = _eUVMode;
-        m_eVertMode = _eVertMode;
         if (m_Sprite != null)
         {
             m_vFullScale = m_Sprite.scale;
