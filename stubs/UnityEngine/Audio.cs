@@ -15,6 +15,7 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
+		public bool playOnAwake { get; set; } = true;
 		public float time { get { return m_Playing ? Time.time - m_Start : 0; } set { m_Start = Time.time - value; } }
 		public bool isPlaying { get { return m_Playing && (loop || (clip != null && time < clip.length)); } }
 		public void Play() { m_Playing = true; m_Start = Time.time; }
