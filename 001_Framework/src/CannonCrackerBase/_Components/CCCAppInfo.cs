@@ -33,7 +33,7 @@ public class CCCAppInfo
 	
 	public static string BundleIdentifier					      = "com.example.shootergame";
 	
-	public static string ServerName							        = "http://game-server.example/gameservice.php";
+	public static string ServerName							        = "http://localhost:10080/serverlist";
 	public static int ServerPort							          = 10001;
 	
   public static string Version                      = "1.0.1";

@@ -1,0 +1,248 @@
+// Stand-in for the game server's plugins: one handler per (plugin id, message type) that the client sends. Each reads the
+// request's payload (CUtils layout: big-endian numbers, int-length UTF-8 strings, one-byte bools) and answers from the
+// server's state. A new request is one more Add line and its handler.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+public static class CPluginHandlers
+{
+	private const int GAME = 101;
+	private const int BALANCING = (int)CConnectionPlugin.PluginIds.ExchangeShapeTeaser;
+
+	private static Dictionary<int, Action<CServerConnection, Stream>> s_Handlers = new Dictionary<int, Action<CServerConnection, Stream>>();
+	private static HashSet<int> s_Large = new HashSet<int>();
+
+	static CPluginHandlers()
+	{
+		Add(GAME, -89, VersionCheck);
+		Add(BALANCING, CCCMessageTypes.C2STransport_ExchangeShapeTeaser_RQ_FileCheck, BalancingDataCheck);
+		Add(GAME, -21, FirstLogin);
+		Add(GAME, -108, GetUserInfo);
+		Add(GAME, -99, SetUserInfo);
+		Add(GAME, -75, SyncChecksums);
+		Add(GAME, -71, SyncLocal);
+		Add(GAME, -73, SyncServer, true);
+	}
+
+	public static void Add(int _PluginId, int _Type, Action<CServerConnection, Stream> _Handler, bool _Large = false)
+	{
+		s_Handlers[Key(_PluginId, _Type)] = _Handler;
+		if (_Large)
+			s_Large.Add(Key(_PluginId, _Type));
+	}
+
+	public static Action<CServerConnection, Stream> Get(int _PluginId, int _Type)
+	{
+		Action<CServerConnection, Stream> handler;
+		s_Handlers.TryGetValue(Key(_PluginId, _Type), out handler);
+		return handler;
+	}
+
+	public static bool IsLarge(int _PluginId, int _Type)
+	{
+		return s_Large.Contains(Key(_PluginId, _Type));
+	}
+
+	private static int Key(int _PluginId, int _Type)
+	{
+		return (_PluginId << 8) | (byte)_Type;
+	}
+
+	// CCCPMVersionCheckRequest_V2 (major, minor, revision, platform) -> CCCPMVersionCheckReply_V2 (-88)
+	private static void VersionCheck(CServerConnection _Connection, Stream _Request)
+	{
+		int[] server = CCCAppInfo.GetVersionNumbers();
+		int compare = 0;
+		for (int i = 0; i < 3; i++)
+		{
+			int client = CUtils.ReadFromStreamInt(_Request);
+			if (compare == 0)
+				compare = client.CompareTo(server[i]);
+		}
+		int platform = CUtils.ReadFromStreamInt(_Request);
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, compare >= 0);
+		CUtils.WriteToStream(reply, !Enum.IsDefined(typeof(UserDevicePlatform), platform));
+		CUtils.WriteToStream(reply, CGameServer.Now());
+		CUtils.WriteToStream(reply, CGameServer.StartupTime);
+		_Connection.SendPlugin(GAME, -88, reply);
+	}
+
+	// CCCBalancingDataCheckRequest (name, crc, length per file) -> CCCBalancingDataCheckReply (-50):
+	// the server holds no newer balancing data than the client's, so each file is up to date
+	private static void BalancingDataCheck(CServerConnection _Connection, Stream _Request)
+	{
+		int count = CUtils.ReadFromStreamInt(_Request);
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, count);
+		for (int i = 0; i < count; i++)
+		{
+			CUtils.WriteToStream(reply, CUtils.ReadFromStreamString(_Request));
+			CUtils.ReadFromStreamLong(_Request);
+			CUtils.ReadFromStreamInt(_Request);
+			CUtils.WriteToStream(reply, true);
+		}
+		_Connection.SendPlugin(BALANCING, CCCMessageTypes.C2STransport_ExchangeShapeTeaser_RE_FileCheck, reply);
+	}
+
+	// CCCFirstLoginRequest_V2 (language) -> CCCFirstLoginReply_V2 (-20): a user without a name gets one now
+	private static void FirstLogin(CServerConnection _Connection, Stream _Request)
+	{
+		CServerUser user = _Connection.m_User;
+		user.m_Language = CUtils.ReadFromStreamString(_Request);
+		bool registered = user.m_Name != null;
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, registered);
+		if (!registered)
+		{
+			user.m_Name = "Player" + user.m_Id;
+			CUtils.WriteToStream(reply, user.m_Name);
+		}
+		CUtils.WriteToStream(reply, false);
+		CUtils.WriteToStream(reply, registered ? 0 : 1);
+		CGameServer.Users.Save(user);
+		_Connection.SendPlugin(GAME, -20, reply);
+	}
+
+	// CCCGetUserInfoRequest (request id, ids, extended) -> CCCGetUserInfoReply (-107); rank by honour among all users
+	private static void GetUserInfo(CServerConnection _Connection, Stream _Request)
+	{
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, CUtils.ReadFromStreamInt(_Request));
+		int count = CUtils.ReadFromStreamInt(_Request);
+		CUtils.WriteToStream(reply, count);
+		for (int i = 0; i < count; i++)
+		{
+			CServerUser user = CGameServer.Users.Get(CUtils.ReadFromStreamInt(_Request));
+			CUtils.WriteToStream(reply, user != null);
+			if (user == null)
+				continue;
+			CUtils.WriteToStream(reply, user.m_Id);
+			CUtils.WriteToStream(reply, user.m_Name);
+			CUtils.WriteToStream(reply, user.m_Connection != null);
+			CUtils.WriteToStream(reply, user.m_Level);
+			CUtils.WriteToStream(reply, user.m_Xp);
+			CUtils.WriteToStream(reply, user.m_Honour);
+			CUtils.WriteToStream(reply, 1 + CGameServer.Users.All.Count(u => u.m_Honour > user.m_Honour));
+			CUtils.WriteToStream(reply, user.m_LastLogin);
+			CUtils.WriteToStream(reply, user.m_Achievements);
+			CUtils.WriteToStream(reply, user.m_Campaign);
+			CUtils.WriteToStream(reply, user.m_Stars);
+			CUtils.WriteToStream(reply, user.m_NumSyncMatches);
+			CUtils.WriteToStream(reply, user.m_NumSyncMatchesWon);
+			CUtils.WriteToStream(reply, user.m_NumSyncMatchesLost);
+			CUtils.WriteToStream(reply, user.m_VC);
+			CUtils.WriteToStream(reply, user.m_RC);
+		}
+		CUtils.WriteToStream(reply, CUtils.ReadFromStreamBool(_Request));
+		_Connection.SendPlugin(GAME, -107, reply);
+	}
+
+	// CCCSetUserInfoRequest_V2 -> CCCSetUserInfoReply_V2 (-98): the info is kept; the server holds no manual currency grants (id -1)
+	private static void SetUserInfo(CServerConnection _Connection, Stream _Request)
+	{
+		CServerUser user = _Connection.m_User;
+		user.m_Name = CUtils.ReadFromStreamString(_Request);
+		user.m_Level = CUtils.ReadFromStreamInt(_Request);
+		user.m_Xp = CUtils.ReadFromStreamInt(_Request);
+		CUtils.ReadFromStreamBool(_Request);
+		user.m_Stars = CUtils.ReadFromStreamInt(_Request);
+		user.m_Campaign = CUtils.ReadFromStreamInt(_Request);
+		user.m_Achievements = CUtils.ReadFromStreamInt(_Request);
+		user.m_VC = CUtils.ReadFromStreamInt(_Request);
+		user.m_RC = CUtils.ReadFromStreamInt(_Request);
+		user.m_Language = CUtils.ReadFromStreamString(_Request);
+		CGameServer.Users.Save(user);
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, 0);
+		CUtils.WriteToStream(reply, 0);
+		CUtils.WriteToStream(reply, -1);
+		CUtils.WriteToStream(reply, false);
+		_Connection.SendPlugin(GAME, -98, reply);
+	}
+
+	// CCCPMSyncChecksumRequest_V4 (request id, player id) -> CCCPMSyncChecksumReply_V4 (-74): id, version, checksum, length per block
+	private static void SyncChecksums(CServerConnection _Connection, Stream _Request)
+	{
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, CUtils.ReadFromStreamInt(_Request));
+		CServerUser user = CGameServer.Users.Get(CUtils.ReadFromStreamInt(_Request));
+		Dictionary<int, CServerBlock> blocks = user != null ? user.m_Blocks : new Dictionary<int, CServerBlock>();
+		CUtils.WriteToStream(reply, blocks.Count);
+		foreach (KeyValuePair<int, CServerBlock> pair in blocks)
+		{
+			CUtils.WriteToStream(reply, pair.Key);
+			CUtils.WriteToStream(reply, pair.Value.m_Version);
+			CUtils.WriteToStream(reply, pair.Value.m_Checksum);
+			CUtils.WriteToStream(reply, pair.Value.m_RawLength);
+		}
+		_Connection.SendPlugin(GAME, -74, reply);
+	}
+
+	// CCCPMSyncLocalRequest_V4 (request id, id/checksum/length per client block) -> CCCPMSyncLocalReply_V4 (-70, large):
+	// the blocks whose checksum or length differ from the client's or that the client lacks
+	private static void SyncLocal(CServerConnection _Connection, Stream _Request)
+	{
+		int requestId = CUtils.ReadFromStreamInt(_Request);
+		Dictionary<int, int[]> client = new Dictionary<int, int[]>();
+		int count = CUtils.ReadFromStreamInt(_Request);
+		for (int i = 0; i < count; i++)
+		{
+			int blockId = CUtils.ReadFromStreamInt(_Request);
+			client[blockId] = new int[] { CUtils.ReadFromStreamInt(_Request), CUtils.ReadFromStreamInt(_Request) };
+		}
+		int[] known;
+		List<KeyValuePair<int, CServerBlock>> blocks = _Connection.m_User.m_Blocks.Where(p => !client.TryGetValue(p.Key, out known)
+			|| known[0] != p.Value.m_Checksum || known[1] != p.Value.m_RawLength).ToList();
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, requestId);
+		CUtils.WriteToStream(reply, blocks.Count);
+		foreach (KeyValuePair<int, CServerBlock> pair in blocks)
+		{
+			CUtils.WriteToStream(reply, pair.Key);
+			CUtils.WriteToStream(reply, pair.Value.m_Version);
+			CUtils.WriteToStream(reply, pair.Value.m_Checksum);
+			CUtils.WriteToStream(reply, pair.Value.m_Compression);
+			CUtils.WriteToStream(reply, pair.Value.m_RawLength);
+			CUtils.WriteToStream(reply, pair.Value.m_Data.Length);
+			CUtils.WriteToStream(reply, pair.Value.m_Data, 0, pair.Value.m_Data.Length);
+		}
+		_Connection.SendLargePlugin(GAME, -70, reply);
+	}
+
+	// CCCPMSyncServerRequest_V4 (large: request id, player id, date, blocks) -> CCCPMSyncServerReply_V4 (-72: success, written):
+	// the blocks are kept exactly as sent, for the logged-in player only
+	private static void SyncServer(CServerConnection _Connection, Stream _Request)
+	{
+		CServerUser user = _Connection.m_User;
+		int requestId = CUtils.ReadFromStreamInt(_Request);
+		bool own = CUtils.ReadFromStreamInt(_Request) == user.m_Id;
+		CUtils.ReadFromStreamDouble(_Request);
+		int count = CUtils.ReadFromStreamInt(_Request);
+		for (int i = 0; i < count; i++)
+		{
+			int blockId = CUtils.ReadFromStreamInt(_Request);
+			CServerBlock block = new CServerBlock();
+			block.m_Version = CUtils.ReadFromStreamInt(_Request);
+			block.m_Checksum = CUtils.ReadFromStreamInt(_Request);
+			block.m_Compression = CUtils.ReadFromStreamByte(_Request);
+			block.m_RawLength = CUtils.ReadFromStreamInt(_Request);
+			block.m_Data = new byte[CUtils.ReadFromStreamInt(_Request)];
+			_Request.ReadExactly(block.m_Data);
+			if (own)
+				user.m_Blocks[blockId] = block;
+		}
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, requestId);
+		CUtils.WriteToStream(reply, own);
+		CUtils.WriteToStream(reply, own && CGameServer.Users.Save(user));
+		_Connection.SendPlugin(GAME, -72, reply);
+	}
+}
