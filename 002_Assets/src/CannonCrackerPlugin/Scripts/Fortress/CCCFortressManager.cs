@@ -445,7 +445,7 @@ public class CCCFortressManager : CDralaviaManagerBase
 			   		GameObject wKing = null; 
 			   		if(addedComp.ComponentFull.Faction == Faction.Knights )
 			   		{
-			   			if(CCCMatchManager.Instance == null || CGameManager.MatchModus != GameModus.LocalOfflineMultiSdGame || _type != FortressType.EnemyPlayer)
+			   			if(CCCMatchManager.Instance == null || CGameManager.MatchModus != MatchType.LocalMultiplayerport || _type != FortressType.EnemyPlayer)
 			   			{
 			    			CGameManager.GetGameObjectInstance("WookaKing", addedComp.ComponentFull.Faction, out wKing);
 							addedComp.WookaKingObject = wKing;

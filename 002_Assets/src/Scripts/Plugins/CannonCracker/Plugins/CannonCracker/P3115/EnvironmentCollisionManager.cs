@@ -3,6 +3,7 @@ namespace PRGP3115
 	public enum EnvironmentCollisionType
 	{
 		EnvironmentWithHP,
-		EnvironmentInteractive
+		EnvironmentInteractive,
+		EnvironmentDestructible = EnvironmentWithHP,
 	}
 }

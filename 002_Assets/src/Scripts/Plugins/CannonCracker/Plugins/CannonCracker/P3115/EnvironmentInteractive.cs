@@ -6,6 +6,7 @@ namespace PRGP3115
 		ObjectFallsDown,
 		ObjectFliesAway,
 		BonusAppears,
-		ExplosionIsTriggered
+		ExplosionIsTriggered,
+		Default = None,
 	}
 }

@@ -3,6 +3,7 @@ namespace PRGP3115
 	public enum MovableObjectType
 	{
 		CCIntern,
-		UnityPhysics
+		UnityPhysics,
+		Parabel = CCIntern,
 	}
 }

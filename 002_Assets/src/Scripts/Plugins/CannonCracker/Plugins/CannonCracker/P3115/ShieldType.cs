@@ -3,6 +3,9 @@ namespace PRGP3115
 	public enum ShieldType
 	{
 		GlobalDefense,
-		GlobalOffense
+		GlobalOffense,
+		Global = GlobalDefense,
+		Normal = GlobalDefense,
+		SingleProtection = GlobalDefense,
 	}
 }

@@ -6,6 +6,7 @@ namespace PRGP3115
 		Wookas,
 		WookasWithWalls,
 		FortressDeactivatedAI,
-		FortressAddBuff
+		FortressAddBuff,
+		NONE = None,
 	}
 }
