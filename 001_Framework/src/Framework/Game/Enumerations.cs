@@ -34,6 +34,13 @@ public enum CCCAIParam : int
 	/// < AI buff probability.
 	BuffProbability,
 	STEERING_FORCE = 11,
+	Action_Timer = ActionTimer,
+	Intelligence_Factor = IntelligenceStartValue,
+	Weapon_Precision_Factor = WeaponPrecisionStartValue,
+	Global_Precision_Factor = GlobalPrecisionStartValue,
+	Intelligence_Improvement = IntelligenceFactor,
+	Weapon_Precision_Improvement = WeaponPrecisionFactor,
+	Global_Precision_Improvement = GlobalPrecisionFactor,
 } ;
 
 /// AI parameter curve types.

@@ -20,6 +20,13 @@ public enum AnchorpointOrientation : int
 	/// The anchorpoint will be placed horizontal.
 	Horizontal=2,
 	ORIENTATION_UNDEFINED = None,
+	Free = None,
+	UpDown = Vertical,
+	CCC_HEIGHT_ALIGNED = Vertical,
+	CCC_WIDTH_ALIGNED = Horizontal,
+	Top = 100,
+	Bottom = 101,
+	Right = 102,
 }
 
 /// Define the anchorpoints types.
@@ -73,4 +80,12 @@ public enum AnchorpointType : int
 	/// Anchor point for the vanity item (shield).
 	VanityShieldMode,
 	TYPE_SYSTEM = General,
+	Default = General,
+	Undefined = 100,
+	Level2VanityTopLeft = 101,
+	Level3VanityNote = 102,
+	BranchChild = 103,
+	CCC_ATTACHMENT_POINT_ENV = 104,
+	CCC_ATTACHMENT_POINT_RUDDER = 105,
+	CCC_ATTACHMENT_POINT_MAST = 106,
 } ;

@@ -6,4 +6,15 @@ public enum ComponentStatus : int
 	
 	/// Is destroyed.
 	Destroyed=(int )( 1 ),
+	Active = Ready,
+	eActive = Ready,
+	active = Ready,
+	Intact = Ready,
+	Ok = Ready,
+	ReadyToShoot = Ready,
+	eDestroyed = Destroyed,
+	DESTROYED = Destroyed,
+	destroyed = Destroyed,
+	BRK = Destroyed,
+	Removed = 100,
 } ;

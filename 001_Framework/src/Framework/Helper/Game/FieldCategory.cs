@@ -10,4 +10,8 @@ public enum FieldCategory : int
 	/// Field for single and multiplayer.
 	Both=2,
 	Enemy = 3,
+	Campaign = Singleplayer,
+	Online = Multiplayer,
+	Wooka = 100,
+	Challenge = 101,
 } ;

@@ -15,4 +15,7 @@ public enum FightCategory
 
 	/// random to check for all categories to check against bots etc
 	AllCategories=100,
+	CAMPAIGN = Field,
+	PVE = Ranking,
+	PVP = Friendly,
 } ;

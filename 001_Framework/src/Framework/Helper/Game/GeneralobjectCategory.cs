@@ -12,4 +12,13 @@ public enum GeneralobjectCategory : int
 	
 	/// Object is a vanity item.
 	VanityItem=3,
+	COMPONENT = Component,
+	Part = Component,
+	CCCEditableComponent = Component,
+	CCC_GENERALOBJECT_COMPONENT = Component,
+	CastleParts = Component,
+	Fortress = Component,
+	BUFF = Buff,
+	CCC_GENERALOBJECT_BUFF = Buff,
+	CCC_GENERALOBJECT_VANITY = VanityItem,
 } ;

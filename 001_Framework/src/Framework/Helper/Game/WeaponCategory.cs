@@ -6,4 +6,12 @@ public enum WeaponCategory : int
 	
 	/// Remote weapons like the mages spell caster etc.
 	Remote,
+	Cannon = Active,
+	Weapon = Active,
+	Glider = Remote,
+	WC_Glider = Remote,
+	Artillery = 100,
+	Single = 101,
+	eImmobile = 102,
+	Ammunition = 103,
 } ;

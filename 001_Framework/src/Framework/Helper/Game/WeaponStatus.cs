@@ -6,4 +6,13 @@ public enum WeaponStatus : int
 	
 	/// Needs to reload.
 	Reload,
+	eReady = Ready,
+	Loaded = Ready,
+	Idle = Ready,
+	eReloading = Reload,
+	Reloading = Reload,
+	CDW = Reload,
+	Unlocked = 100,
+	unarmed = Unlocked,
+	Attacking = 101,
 }

@@ -10,4 +10,7 @@ public enum WindDirection : int
 	/// Both directions possible.
 	Both,
 	Balanced = Both,
+	RIGHT = Right,
+	LEFT = Left,
+	WD_EAST_WEST = Both,
 } ;

@@ -19,5 +19,6 @@ public enum CCCLocalDataStorageBlocks
 	ATTACK_REPORTS = 16,
 	PAYMENT_MANAGER = 17,
 	PAYMENT_DATA = 18,
-	EOL,	
+	EOL,
+	FILE_HEADER = FILE_VERSION,	
 }

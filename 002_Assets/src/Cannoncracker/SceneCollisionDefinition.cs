@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SceneCollisionDefinition
+{
+	public GameObject GeneralObjects;
+	public GameObject DestructibleObjects;
+}

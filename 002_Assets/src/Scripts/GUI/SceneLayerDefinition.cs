@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class SceneLayerDefinition
+{
+	public GameObject LayerObject;
+	public float ParallaxRelation;
+}
