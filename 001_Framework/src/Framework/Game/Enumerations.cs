@@ -134,6 +134,11 @@ public enum CCCMedals :int
 	
 	/// < First hit
 	FirstHit=0x20,
+	HIT_FIRST = FirstHit,
+	DESTROYED_FIRST = FirstDestruction,
+	MORE_OR_SAME_HITS = MostHits,
+	PERFECT_STRIKE = NoMissed,
+	HARAKIRI = 0x40,
 } ;
 
 /// Quest type.

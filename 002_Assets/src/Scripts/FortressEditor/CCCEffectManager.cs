@@ -61,7 +61,7 @@ public class CCCEffectManager : CDralaviaManagerBase
         base.OnRemoveManager();
     }
 
-    public void AddEffect(string _name, float _initTime, Vector3 _position, string _soundname)
+    public void AddEffect(string _name, float _initTime, Vector3 _position, string _soundname = null)
     {
         CCCEffectEvent effEvent = new CCCEffectEvent();
         effEvent.EffectName = _name;

@@ -1,5 +1,7 @@
 public enum BuffStatus
 {
 	Unused,
-	Used
+	Used,
+	eIdle = Unused,
+	eActive = Used,
 };

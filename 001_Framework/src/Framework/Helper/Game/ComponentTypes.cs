@@ -51,6 +51,7 @@ public enum ComponentCategory : int
 	Mage = Defense,
 	Fortress = Defense,
 	CCC_PLAYER_COMPONENT_SHIELD = Defense,
+	ePassiveDefense = Defense,
 	Vanityitem = VanityItem,
 	Vanity = VanityItem,
 	CCC_PLAYER_COMPONENT_STONE = VanityItem,
@@ -85,6 +86,7 @@ public enum ComponentCategory : int
 	CCC_PLAYER_COMPONENT_LANTERN = 116,
 	CCC_PLAYER_COMPONENT_AI = 117,
 	transport = 118,
+	Bumper = 119,
 } ;
 
 /// Define the component flags.

@@ -21,4 +21,5 @@ public enum VanityItemCategory : int
 	
 	/// Vanity item on the shield.
 	Shield,
+	None = General,
 } ;

@@ -321,7 +321,7 @@ public class CGameManager : CDralaviaManagerBase
         }
     }
 
-    public bool ChangeCoinsAndSendKPI(CoinsChangeType _type, int _addPremiumCoins, int _addInGameCoins, string _info)
+    public bool ChangeCoinsAndSendKPI(CoinsChangeType _type, int _addPremiumCoins, int _addInGameCoins, string _info = "")
     {
         if (_addPremiumCoins != 0)
         {
@@ -1803,7 +1803,7 @@ public class CGameManager : CDralaviaManagerBase
     }
 
     public static void SetAreaDamage(PlayerType _playerType, int _damage, float _range, Vector2 _explosionPosition,
-                                                AmmoCategory _explosionCategory, Vector2 _direction, Vector2 _ammoPosition, int _ammoMovaIdx)
+                                                AmmoCategory _explosionCategory, Vector2 _direction, Vector2 _ammoPosition, int _ammoMovaIdx = -1)
     {
     }
 

@@ -1115,7 +1115,7 @@ public class CCCFortressManager : CDralaviaManagerBase
     }
     
     // use this for gui orientation
-    public Vector3 GetComponentCenterPosition(GameObject _componentObj, float _GuiOrthoSize, bool _flipped)
+    public Vector3 GetComponentCenterPosition(GameObject _componentObj, float _GuiOrthoSize, bool _flipped = false)
     {
     	if(_componentObj == null )
 		{

@@ -90,6 +90,8 @@ public abstract class CCCBaseConfiguration
 	public float EnvironmentBonusStepExponent;
 	public int EnvironmentBonusMinVC;
 	public int EnvironmentBonusMaxVC;
+	public int EnvironmentBonusMinRC { get { return EnvironmentBonusMinVC; } }
+	public int EnvironmentBonusMaxRC { get { return EnvironmentBonusMaxVC; } }
 
 	public string LinkHelp;
 	public string LinkContact;

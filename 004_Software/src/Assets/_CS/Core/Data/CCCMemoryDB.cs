@@ -46,6 +46,8 @@ public static class CCCMemoryDB
     public static List<CCCKpiObject> KPIObjects = new List<CCCKpiObject>();
     public static string KPIInstalledVersion = String.Empty;
     public static CCCKPIPlayer KPIPlayer;
+    public static string Language;
+    public static int ResX, ResY, Refresh;
     
     public static CCCBasePlayer LastPlayer = new CCCBasePlayer();
     

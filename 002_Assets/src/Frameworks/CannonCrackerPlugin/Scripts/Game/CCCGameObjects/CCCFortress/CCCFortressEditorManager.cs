@@ -1385,7 +1385,7 @@ public class CCCFortressEditorManager : CDralaviaManagerBase
 
         if (bExistingChanges)
         {
-            CCCMemoryDB.Dirty |= CCCMemoryDB.DirtyFlags.PlayerComponents;
+            CCCMemoryDB.Dirty |= DirtyFlags.PlayerComponents;
             _bChanges = true;
         }
 
@@ -1432,7 +1432,7 @@ public class CCCFortressEditorManager : CDralaviaManagerBase
                     if (comp.Id == 0)
                     {
                         comp.Id = CCCMemoryDB.NextId(CCCMemoryDB.PlayerComponents.GetType());
-                        CCCMemoryDB.Dirty |= CCCMemoryDB.DirtyFlags.PlayerComponents;
+                        CCCMemoryDB.Dirty |= DirtyFlags.PlayerComponents;
                         bChanges = true;
                     }
                 }
@@ -2011,9 +2011,9 @@ public class CCCFortressEditorManager : CDralaviaManagerBase
     public void SaveInventoryChanges(bool checkRewards)
     {
         SaveConfiguration(checkRewards);		
-        CCCMemoryDB.Dirty |= CCCMemoryDB.DirtyFlags.InventoryDormant;
-        CCCMemoryDB.Dirty |= CCCMemoryDB.DirtyFlags.PlayerComponents;
-        CCCMemoryDB.Dirty |= CCCMemoryDB.DirtyFlags.PlayerState;
+        CCCMemoryDB.Dirty |= DirtyFlags.InventoryDormant;
+        CCCMemoryDB.Dirty |= DirtyFlags.PlayerComponents;
+        CCCMemoryDB.Dirty |= DirtyFlags.PlayerState;
         m_bSaveUpgrade = false;
     }
 
@@ -3021,9 +3021,9 @@ public class CCCFortressEditorManager : CDralaviaManagerBase
 
 		if (bInsertSucceeded)
         {
-			bool bWasDisabled = CCCMemoryDB.DisableSync || CCCMemoryDB.Dirty == CCCMemoryDB.DirtyFlags.None;
+			bool bWasDisabled = CCCMemoryDB.DisableSync || CCCMemoryDB.Dirty == DirtyFlags.None;
             SaveConfiguration();
-            CCCMemoryDB.Dirty |= CCCMemoryDB.DirtyFlags.UpgradeFortress;
+            CCCMemoryDB.Dirty |= DirtyFlags.UpgradeFortress;
 			CCCMemoryDB.DisableSync = bWasDisabled;
         }
 

@@ -50,5 +50,10 @@ public enum DirtyFlags
 	FORTRESS_RATING = 1 << 18,
 	SYSTEM = 1 << 19,
 	TALENTS = 1 << 20,
-	LoginData = 1 << 21, 
+	LoginData = 1 << 21,
+	PlayerComponents = PLAYER_COMPONENTS,
+	InventoryDormant = PLAYER_COMPONENTS,
+	PlayerState = LAST_PLAYER,
+	None = NONE,
+	UpgradeFortress = FORTRESS_CONFIGURATIONS, 
 }

@@ -112,6 +112,7 @@ public class CCCGlobals
     public const float fMatchOrthoSizeManualMax = 300.0f;
     public const float fMatchOrthoSizeMin = 100.0f;
     public const float fMatchOrthoSizeStandard = 140.0f;
+    public const float OrthoCamSize = 100.0f;
     public const float fMatchOrthoSizeMinZoomIn = 60.0f;
     public const float fMatchOldFortressDistance = 260.0f;
 
