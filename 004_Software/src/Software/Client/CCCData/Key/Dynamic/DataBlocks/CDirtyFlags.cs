@@ -55,5 +55,7 @@ public enum DirtyFlags
 	InventoryDormant = PLAYER_COMPONENTS,
 	PlayerState = LAST_PLAYER,
 	None = NONE,
-	UpgradeFortress = FORTRESS_CONFIGURATIONS, 
+	UpgradeFortress = FORTRESS_CONFIGURATIONS,
+	FORCONFLOADED = FORTRESS_CONFIGURATIONS,
+	FIGHTSLOADED = FIGHTS, 
 }
