@@ -1940,7 +1940,7 @@ public class CCCMatchManagerBase : CDralaviaManagerBase
                         if (ammo != null)
                             effectName = ammo.EffectData.GameObjectName;
 
-                        for(int j=0; j < controller.Components.Count; ++j)
+                        for(int j=0; j < controller.Components.Length; ++j)
                         {
                             if(controller.Components[j].CompIndex == _componentIdx[i])
                             {

@@ -55,6 +55,7 @@ public enum CCCAIParamType : int
 	/// < Logarithmic curve
 	Logarithmic=2,
 	TYPE_INDEPENDENT = 3,
+	Logarithmical = Logarithmic,
 } ;
 
 /// Stats or categories.

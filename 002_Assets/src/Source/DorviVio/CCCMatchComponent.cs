@@ -687,7 +687,7 @@ public class CCCMatchComponent : CCCComponent
 		}
 		else if (m_ComponentFull.Category == ComponentCategory.Core)
 		{
-			if (m_Controller.Player != CGameManager.MatchManager.LocalPlayerType && CGameManager.MatchModus != EMatchModus.SINGLEPLAYER)
+			if (m_Controller.Player != CGameManager.MatchManager.LocalPlayerType && CGameManager.MatchModus != MatchType.Campaign)
 			{
 				// achievements
 				// target achievement
@@ -698,7 +698,7 @@ public class CCCMatchComponent : CCCComponent
 		{
 			if (m_ComponentFull.WeaponCategory == WeaponCategory.WC_Glider)
 			{
-				if (m_Controller.Player != CGameManager.MatchManager.LocalPlayerType && CGameManager.MatchModus != EMatchModus.SINGLEPLAYER)
+				if (m_Controller.Player != CGameManager.MatchManager.LocalPlayerType && CGameManager.MatchModus != MatchType.Campaign)
 				{
 					// achievements
 					// target achievement

@@ -17,4 +17,6 @@ public enum ComponentStatus : int
 	destroyed = Destroyed,
 	BRK = Destroyed,
 	Removed = 100,
+	Normal = Ready,
+	Off = Destroyed,
 } ;

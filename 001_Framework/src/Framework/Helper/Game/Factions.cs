@@ -27,4 +27,5 @@ public enum Faction : int
 	Sandbox = 100,
 	AlphaCrackers = 101,
 	Freakadelic = 102,
+	FactionPirates = Pirates,
 } ;

@@ -15,4 +15,5 @@ public enum WeaponStatus : int
 	Unlocked = 100,
 	unarmed = Unlocked,
 	Attacking = 101,
+	Active = Ready,
 }

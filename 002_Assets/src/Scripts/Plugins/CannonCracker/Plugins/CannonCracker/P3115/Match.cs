@@ -1,4 +1,5 @@
 global using PRGP3115;
+global using MatchType = PRGP3115.MatchType;
 namespace PRGP3115
 {
 	public enum MatchType
