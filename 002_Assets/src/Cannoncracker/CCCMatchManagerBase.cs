@@ -711,7 +711,7 @@ public class CCCMatchManagerBase : CDralaviaManagerBase
 		m_bIsInUpdate = true;
 		foreach(KeyValuePair<int, CCCMovableObject> item in m_listMovableObjects)
 		{
-			if(item.Value != null && item.Value.Type == GameFieldObjectType.Ammo && item.Value.Activated && !item.Value.Deleted && !item.Value.MarkForDelete)
+			if(item.Value != null && item.Value is CCCAmmo && item.Value.Activated && !item.Value.Deleted && !item.Value.MarkForDelete)
 			{
 				// weapon clicked detection instead of simulating planet clicking...
 				if(!ActiveTargetElement &&
