@@ -20,6 +20,5 @@ public enum CCCLocalDataStorageBlocks
 	ATTACK_REPORTS = 16,
 	PAYMENT_MANAGER = 17,
 	PAYMENT_DATA = 18,
-	EOL,
-	FILE_HEADER = FILE_VERSION,	
+	EOL,	
 }
