@@ -1,9 +1,0 @@
-using System;
-using UnityEngine;
-
-[Serializable]
-public class SceneLayerDefinition
-{
-	public GameObject LayerObject;
-	public float ParallaxRelation;
-}
