@@ -34,6 +34,13 @@ public enum CCCAIParam : int
 	/// < AI buff probability.
 	BuffProbability,
 	STEERING_FORCE = 11,
+	Action_Timer = ActionTimer,
+	Intelligence_Factor = IntelligenceStartValue,
+	Weapon_Precision_Factor = WeaponPrecisionStartValue,
+	Global_Precision_Factor = GlobalPrecisionStartValue,
+	Intelligence_Improvement = IntelligenceFactor,
+	Weapon_Precision_Improvement = WeaponPrecisionFactor,
+	Global_Precision_Improvement = GlobalPrecisionFactor,
 } ;
 
 /// AI parameter curve types.
@@ -48,6 +55,7 @@ public enum CCCAIParamType : int
 	/// < Logarithmic curve
 	Logarithmic=2,
 	TYPE_INDEPENDENT = 3,
+	Logarithmical = Logarithmic,
 } ;
 
 /// Stats or categories.
@@ -127,6 +135,11 @@ public enum CCCMedals :int
 	
 	/// < First hit
 	FirstHit=0x20,
+	HIT_FIRST = FirstHit,
+	DESTROYED_FIRST = FirstDestruction,
+	MORE_OR_SAME_HITS = MostHits,
+	PERFECT_STRIKE = NoMissed,
+	HARAKIRI = 0x40,
 } ;
 
 /// Quest type.
