@@ -3,6 +3,7 @@ public class CCCChangeLoginCredentialsReply : CPluginMessage
     public enum ErrorCode
     {
         OK = 0,
+        NONE = OK,
         USERNAME_ALREADY_USED = 1
     }
 

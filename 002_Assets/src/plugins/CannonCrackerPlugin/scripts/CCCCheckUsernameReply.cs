@@ -3,6 +3,7 @@ public class CCCCheckUsernameReply : CPluginMessage
     public enum ResultCode
     {
         OK = 0,
+        NONE = OK,
         ALREADY_USED = 1,
         INVALID_WORDS = 2
     }

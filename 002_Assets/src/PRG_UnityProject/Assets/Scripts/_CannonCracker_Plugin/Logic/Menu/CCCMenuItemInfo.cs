@@ -1,14 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-internal enum CCCMenuItemInfoCategory {
-	Defense,
-	Anchorpoints,
-	Buildslots,
-	Attackpoints,
-	Reloadtime
-}
-
 internal class CCCMenuItemInfoParams : CLogicParams
 {
 	public CCCInventoryCollection m_Item;

@@ -1,3 +1,4 @@
+global using CCC;
 namespace CCC
 {
 	public interface ILeaderBoardCallback

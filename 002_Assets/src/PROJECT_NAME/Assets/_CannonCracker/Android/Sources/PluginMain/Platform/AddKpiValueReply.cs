@@ -12,6 +12,10 @@ public class CCCAddKpiValueReply : CPluginMessage
     #endregion
 
 
+    protected override void SerializeData()
+    {
+    }
+
     #region create by binary stream
 
     protected override void DeSerializeData()

@@ -12,6 +12,10 @@ public class CCCAddKpiValueRequest : CPluginMessage
     #endregion
 
 
+    protected override void DeSerializeData()
+    {
+    }
+
     #region create by binary stream
 
     protected override void SerializeData()

@@ -18,4 +18,8 @@ public class CCCGetUserOnlineRequest : CPluginMessage
 			Write(userId);
 		}
 	}
+
+	protected override void DeSerializeData()
+	{
+	}
 }

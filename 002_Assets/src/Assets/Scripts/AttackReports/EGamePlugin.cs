@@ -1,0 +1,7 @@
+namespace letn
+{
+    public enum EGamePlugin
+    {
+        EPlugin_CannonCracker = 101
+    }
+}

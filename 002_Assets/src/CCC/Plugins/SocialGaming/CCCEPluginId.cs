@@ -1,0 +1,4 @@
+public enum CCCEPluginId
+{
+	SocialGaming = 101
+}

@@ -1,0 +1,4 @@
+public enum ECannonCrackerMessageType
+{
+	GetUserOnlineRequest = -31
+}

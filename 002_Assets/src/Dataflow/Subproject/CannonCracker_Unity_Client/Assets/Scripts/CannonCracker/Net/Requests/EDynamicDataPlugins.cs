@@ -1,0 +1,4 @@
+public enum EDynamicDataPlugins
+{
+	DDM_18_Social = 101
+}

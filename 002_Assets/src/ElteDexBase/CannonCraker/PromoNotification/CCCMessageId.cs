@@ -1,0 +1,4 @@
+public enum CCCMessageId
+{
+	PM_S_BridafenVcmBalanceReply = -119
+}

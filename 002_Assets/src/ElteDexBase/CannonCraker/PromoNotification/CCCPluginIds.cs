@@ -1,0 +1,4 @@
+public enum CCCPluginIds
+{
+	CLIENT = 103
+}

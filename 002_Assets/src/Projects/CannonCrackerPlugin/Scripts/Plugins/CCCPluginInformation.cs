@@ -1,0 +1,4 @@
+public static class CCCPluginInformation
+{
+	public const byte ms_PluginID = 101;
+}

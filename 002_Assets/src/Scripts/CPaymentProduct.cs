@@ -1,0 +1,5 @@
+public class CPaymentProduct
+{
+	public string Identifier;
+	public string FormattedPrice;
+}

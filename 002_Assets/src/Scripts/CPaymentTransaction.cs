@@ -1,0 +1,5 @@
+public class CPaymentTransaction
+{
+	public string Identifier;
+	public string ProductIdentifier;
+}

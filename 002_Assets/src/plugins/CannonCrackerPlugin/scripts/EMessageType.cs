@@ -1,0 +1,11 @@
+public enum EMessageType
+{
+    CCC_CHECK_USERNAME_REPLY = -22,
+    CCC_CHECK_USERNAME_REQUEST = -23,
+    CCC_CHANGE_LOGIN_CREDENTIALS_REPLY = -26,
+    CCC_CHANGE_LOGIN_CREDENTIALS_REQUEST = -27,
+    CCCompleteAttackReport = -96,
+    CCCompleteAttackReportReply = -97,
+    CCC_SET_USER_INFO_REPLY_V2 = -98,
+    CCC_SET_USER_INFO_REQUEST_V2 = -99
+}
