@@ -773,7 +773,7 @@ public class CCCGetLeaderboardReply : CPluginMessage
   {
     this.m_Type = -32;
     this.m_eTargetPlugin = ETargetPlugin.CC;
-    this.m_PluginId = (sbyte) 101;
+    this.m_PluginId = (byte) 101;
   }
 
   protected override void DeSerializeData()
@@ -822,7 +822,7 @@ public class CCCGetLeaderboardRequest : CPluginMessage
   {
     this.m_Type = -33;
     this.m_eTargetPlugin = ETargetPlugin.CC;
-    this.m_PluginId = (sbyte) 101;
+    this.m_PluginId = (byte) 101;
   }
 
   protected override void DeSerializeData()
@@ -935,7 +935,7 @@ public class CCCGetUserOnlineReply : CPluginMessage
   {
     this.m_Type = -30;
     this.m_eTargetPlugin = ETargetPlugin.CC;
-    this.m_PluginId = (sbyte) 101;
+    this.m_PluginId = (byte) 101;
   }
 
   protected override void DeSerializeData()

@@ -11,6 +11,11 @@ namespace MinoMex.Server
         public const int Fail_Full = 2;
         public const int Fail_Invalid = 3;
 
+        public enum ResultCode
+        {
+            NO_ERROR = Success
+        }
+
         public int m_newRoomId;
         public byte m_type;
         public byte m_result;

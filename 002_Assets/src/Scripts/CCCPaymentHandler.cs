@@ -260,7 +260,7 @@ public class CCCPaymentHandler : CPaymentHandler
 							CCCPMPurchaseValidationAndroidRequest request = new CCCPMPurchaseValidationAndroidRequest();
 							request.m_IsRetry = _IsRetry;
 							request.m_Signature = androidTransaction.Signature;
-							request.m_CRC = CChecksumCalculator.Instance.ComputeChecksum(androidTransaction.Token);
+							request.m_CRC = (int)CChecksumCalculator.Instance.ComputeChecksum(androidTransaction.Token);
 							request.m_Json = androidTransaction.OriginalJson;
 
 							m_TmpSavedTransactionForValidation.Add(trans);
@@ -392,7 +392,7 @@ public class CCCPaymentHandler : CPaymentHandler
 
 		if (tmpTransaction != null)
 		{
-			if (_reply.m_PurchaseStatus == CCCPMPurchaseValidationReply.EPurchaseStatus.VALID &&
+			if (_reply.m_PurchaseStatus == PurchaseValidationStatus.Purchased &&
 			    _reply.m_TransactionId == tmpTransaction.Identifier)
 			{
 				bool bCRCCheck = false, bCRCCorrect = false;

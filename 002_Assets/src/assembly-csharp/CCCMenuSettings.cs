@@ -292,7 +292,7 @@ class CCCMenuSettings : CEnableableMenu
         if (_Result is CCCPopupRequesterResult)
         {
             CCCPopupRequesterResult popupResult = (CCCPopupRequesterResult) _Result;
-            if (popupResult.m_ePopupResult == CCCPopupRequesterResult.EPopupResult.EPopupResult_Ok)
+            if (popupResult.m_ePopupResult == CCCPopupRequesterResult.EResult.OK)
             {
                 if (popupResult.m_Identifier == "LogoutWarning")
                 {
@@ -328,7 +328,7 @@ class CCCMenuSettings : CEnableableMenu
             m_BtnMusic.Selected = !CAudioManager.Instance.GetCategoryMute(AudioCategory.MENU_MUSIC);
             m_BtnSfx.Selected = !CAudioManager.Instance.GetCategoryMute(AudioCategory.GAME_SFX);
         }
-        if (CCCBaseConfiguration.Instance != null && CCCBaseConfiguration.Instance.CouponSystem == CCCBaseConfiguration.ECouponSystem.BRIDAFEN)
+        if (CCCBaseConfiguration.Instance != null && (CCCBaseConfiguration.ECouponSystem)CCCBaseConfiguration.Instance.CouponSystem == CCCBaseConfiguration.ECouponSystem.BRIDAFEN)
         {
             m_BtnCoupon.RenderActive = true;
             m_BtnCoupon.Enabled = true;

@@ -504,6 +504,12 @@ namespace MinoMex.Server {
 		public const int Failure_GameFull = 2;
 		public const int Failure_NoServersOnline = 3;
 		public const int Failure_BlockedByStage = 4;
+
+		public enum ResultCode
+		{
+			NO_FAILURE = Success,
+			ALREADY_JOINED_ANOTHER_GAME = 5
+		}
 		
 		public NetCmdGameJoinReply() { }
 

@@ -153,6 +153,9 @@ public enum CCELoginMethod : int
 {
 	/// < Temp account
 	TEMP_ACCOUNT=0,
+	NONE=TEMP_ACCOUNT,
+	LM_TEMPORARY=TEMP_ACCOUNT,
+	DEVICE=TEMP_ACCOUNT,
 	
 	/// < Email
 	EMAIL=1,
@@ -169,4 +172,12 @@ public enum EVersionType
 	GF, /* 2 */
 	BridaFen_JP, /* 3 */
 	BridaFen_US,
+	VT_YOUWIN,
+	VT_KINGDOMRUSH,
+	VT_KINGDOMRUSH_STEAM,
+	ClassicVersion,
+	KindleVersion,
+	GOOGLE_PLAY,
+	AMAZONSTORE,
+	PRODUCTION = DRALAVIA,
 } ;

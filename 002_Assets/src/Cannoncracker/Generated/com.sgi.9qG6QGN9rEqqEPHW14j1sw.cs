@@ -1,6 +1,8 @@
 public enum CCELoginState
 {
     NOT_RECOGNIZED = 0,
+    NONE = NOT_RECOGNIZED,
+    NO_LOGIN = NOT_RECOGNIZED,
     LOGGED_OUT,
     PRE_LOGIN,
     TRYING_LOGIN,

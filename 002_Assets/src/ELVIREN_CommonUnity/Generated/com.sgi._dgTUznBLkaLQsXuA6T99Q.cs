@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using EClientVersion = EVersionType;
 
 public class CShareManager : CDralaviaManagerBase
 {

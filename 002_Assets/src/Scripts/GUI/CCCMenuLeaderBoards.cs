@@ -95,7 +95,7 @@ public class CCCMenuLeaderBoards : CCCLogicGuiTutorial, ILeaderBoardCallback
     public override void OnChildLogicRemoved(CLogicResult _Result)
     {
         CCCPopupRequesterResult PopupRequesterResult = _Result as CCCPopupRequesterResult;
-        if (PopupRequesterResult != null && PopupRequesterResult.m_ePopupResult == CCCPopupRequesterResult.CCCPopupResult.Ok)
+        if (PopupRequesterResult != null && PopupRequesterResult.m_ePopupResult == CCCPopupRequesterResult.EResult.OK)
         {
             if (PopupRequesterResult.m_Identifier == "BuyPremiumAmmoRequest")
             {

@@ -46,7 +46,7 @@ class CCCLoadingScreenManager : CDralaviaManagerBase
         m_Instance = null;
     }
 
-    public static void ShowScreen(float _Time, float _Delay)
+    public static void ShowScreen(float _Time = 0f, float _Delay = 0f)
     {
         if (m_Instance != null)
         {
@@ -57,7 +57,7 @@ class CCCLoadingScreenManager : CDralaviaManagerBase
         CCCWatchDog.ArmWatchdog(62);
     }
 
-    public static void HideScreen(float _Time)
+    public static void HideScreen(float _Time = 0f)
     {
         if (m_Instance != null)
         {

@@ -131,7 +131,7 @@ public class CCCMenuAttackReport : CCCLogicGuiTutorial
 		CCCPopupRequesterResult PopupRequesterResult = _Result as CCCPopupRequesterResult;
 		if(PopupRequesterResult != null)
 		{
-			if(PopupRequesterResult.m_ePopupResult == CCCPopupRequesterResult.CCCPopupResult.Ok)
+			if(PopupRequesterResult.m_ePopupResult == CCCPopupRequesterResult.EResult.OK)
             {
 				if (PopupRequesterResult.m_Identifier == "BuyPremiumAmmoRequest")
                 {

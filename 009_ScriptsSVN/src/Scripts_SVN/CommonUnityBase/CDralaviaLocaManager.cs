@@ -12,7 +12,8 @@ public class CDralaviaLocaManager
 	public enum IOType
 	{
 		BINARY,
-		XML
+		XML,
+		XML_FILE = XML
 	}
 	
 	#region Fields (5)
@@ -164,7 +165,7 @@ public class CDralaviaLocaManager
     /// <param name="id"></param>
     /// <param name="args"></param>
     /// <returns></returns>
-    public string Get(int id, object[] args)
+    public string Get(int id, params object[] args)
     {
     	return _IOManager.Get (id, args);
     }

@@ -38,6 +38,17 @@ public static class CUtils
 		return result.ToString();
 	}
 
+	public static void Shuffle<T>(this System.Collections.Generic.IList<T> _List)
+	{
+		for (int i = _List.Count - 1; i > 0; i--)
+		{
+			int j = s_Random.Next(i + 1);
+			T tmp = _List[i];
+			_List[i] = _List[j];
+			_List[j] = tmp;
+		}
+	}
+
 	public static byte[] ToBigEndianArray(int _Value)
 	{
 		return ToBigEndian(BitConverter.GetBytes(_Value));

@@ -9,4 +9,5 @@ public enum SignupType : int
 	
 	/// The client sends an request to a other client and requests a fight with this client.
 	Sync,
+	Client = Single,
 } ;

@@ -6,5 +6,13 @@ public enum UserDevicePlatform
 	WindowsPhone=3,
 	Webbrowser=4,
 	Amazon=5,
-	Testing=255
+	Testing=255,
+	DefaultPlatformUnknown=None,
+	AndroidPlatform=Android,
+	iOSPlatform=IOS,
+	IPhone=IOS,
+	WindowsPlatform=WindowsPhone,
+	WPhone=WindowsPhone,
+	IWindow=WindowsPhone,
+	AmazonPlatform=Amazon
 };

@@ -56,7 +56,7 @@ public class CCCPopupBridafenVcm : CCCLogicGuiTutorial
 			// we received a reply
 			CCCBridafenVcmBalanceReply reply = msg as CCCBridafenVcmBalanceReply;
 
-			if( reply.m_Code == CCCErrorCodes.OK )
+			if( reply.m_Code == CCCBridafenVcmBalanceReply.Code.OK )
 			{
 				m_freeTB.Text = string.Empty + reply.m_FreeAmount;
 				m_paidTB.Text = string.Empty + reply.m_PaidAmount;

@@ -4,6 +4,7 @@ public class CCCCheckUsernameReply : CPluginMessage
     {
         OK = 0,
         NONE = OK,
+        SUCCEEDED = OK,
         ALREADY_USED = 1,
         INVALID_WORDS = 2
     }

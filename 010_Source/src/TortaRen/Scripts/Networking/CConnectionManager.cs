@@ -162,6 +162,13 @@ public class CConnectionManager : CDralaviaManagerBase
         return m_ConnectFunction(_LoginCB, _StartupId, _CertValidateCallkback, _bResetPassword);
     }
 
+    public bool Connect(CNetObject.LoginHandler _LoginCB, RemoteCertificateValidationCallback _CertValidateCallkback, bool _bResetPassword)
+    {
+        return Connect(_LoginCB, s_StartupId, _CertValidateCallkback, _bResetPassword);
+    }
+
+    private static readonly string s_StartupId = Guid.NewGuid().ToString("N");
+
     public bool ConnectRemote(CNetObject.LoginHandler _LoginCB, string _StartupId, RemoteCertificateValidationCallback _CertValidateCallkback, bool _bResetPassword)
     {
 		return (ConnectRemote_(false, _LoginCB, _StartupId, _CertValidateCallkback, _bResetPassword) ||

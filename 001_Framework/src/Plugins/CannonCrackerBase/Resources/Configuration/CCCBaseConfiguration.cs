@@ -108,6 +108,12 @@ public abstract class CCCBaseConfiguration
 
 	public int CouponSystem;
 
+	public enum ECouponSystem
+	{
+		DEFAULT = 0,
+		BRIDAFEN = 1
+	}
+
 	public int SyncMatchMakingQueries;
 	public float SyncMatchMakingFactor;
 	public int SyncMatchMakingFlags;

@@ -254,7 +254,7 @@ public class CCCPopupRequester : CCCLogicGuiTutorial
 		return ShowInfo(identifier, headline, message, null);
 	}
 
-	public static CCCPopupRequester ShowError(string identifier, string headline, string message, System.Action<bool> _RequesterCallback)
+	public static CCCPopupRequester ShowError(string identifier, string headline, string message, System.Action<bool> _RequesterCallback = null)
 	{
 		return ShowInfo(identifier, headline, message, _RequesterCallback, true);
 	}

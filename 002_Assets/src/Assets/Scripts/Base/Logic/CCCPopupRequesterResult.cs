@@ -6,7 +6,9 @@ public class CCCPopupRequesterResult : CLogicResult
 	{
 		OK,
 		CANCEL,
-		EOL
+		EOL,
+		OK_LEFT = OK,
+		RESULT_OK = OK
 	};
 
 	public EResult m_ePopupResult = EResult.OK;

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Dralavia;
+using EResult = CCCPopupRequesterResult.EResult;
 
 class CCCMenuMainOld : CEnableableMenu, IDralaviaEventListener
 {

@@ -315,7 +315,7 @@ public class CCCKPIManager : CDralaviaManagerBase
 	}
 
 	
-	internal int AddUserBalance(string purpose, CCCBasePlayer player, int premiumCoins, int ingameCoins, string balanceIdent, string balanceIdentAdditional)
+	internal int AddUserBalance(string purpose, CCCBasePlayer player, int premiumCoins, int ingameCoins, string balanceIdent = null, string balanceIdentAdditional = null)
 	{
 		string version = CCCAppInfo.BundleIdentifier + "," + CCCAppInfo.BuildNumber + "," + CCCAppInfo.Version;
 		

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CCAppStores = EVersionType;
 
 internal class CCCMenuPlayerInfoLogic : CCCLogicGuiTutorial
 {

@@ -1,0 +1,5 @@
+public static class CCCTutorialMessageDefinitions {
+    public enum ETutorialMessageTag {
+        ConnectWithMultiplayer = 1
+    }
+}

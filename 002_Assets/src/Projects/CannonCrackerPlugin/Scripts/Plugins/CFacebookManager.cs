@@ -1,0 +1,4 @@
+public abstract class CFacebookManager : CDralaviaManagerBase
+{
+	public abstract void Init();
+}
