@@ -26,7 +26,6 @@ namespace UnityEngine
 		}
 
 		public static bool IsEditor { get { return Application.s_IsEditor; } set { Application.s_IsEditor = value; } }
-		public static RuntimePlatform Platform { get { return Application.s_Platform; } set { Application.s_Platform = value; } }
 		public static void SetScreenSize(int width, int height) { Screen.s_Width = width; Screen.s_Height = height; }
 		public static void SetMousePosition(Vector3 p) { Input.s_MousePosition = p; }
 		public static void SetMouseButton(int button, bool down) { Input.SetButton(button, down); }
@@ -57,12 +56,14 @@ namespace UnityEngine
 				if (!b.m_Destroyed && b.gameObject.IsLive) MonoBehaviour.Call(b, method, arg);
 		}
 
-		// Runs one frame: Starts, Update, Invokes, coroutines, LateUpdate, triggers, end-of-frame coroutines, destroys, scene loads.
+		// Runs one frame: Starts, FixedUpdate, Update, Invokes, coroutines, LateUpdate, triggers, end-of-frame coroutines, destroys, scene loads.
 		public static void Step(float deltaTime)
 		{
 			Time.Advance(deltaTime);
 			s_Behaviours.RemoveAll(b => b.m_Destroyed);
 			RunStarts();
+			foreach (MonoBehaviour b in s_Behaviours.ToArray())
+				if (b.m_Started && Runs(b)) MonoBehaviour.Call(b, "FixedUpdate", null);
 			foreach (MonoBehaviour b in s_Behaviours.ToArray())
 				if (b.m_Started && Runs(b)) MonoBehaviour.Call(b, "Update", null);
 			RunInvokes();
