@@ -15,20 +15,16 @@ public class CPaymentManager : CDralaviaManagerBase
 	public enum EPurchaseResult
 	{
 		ER_Succeeded,
-		ER_Failed,
-		ER_Cancelled
+		ER_Failed
 	}
 
 	public const string ManagerName = "StorePaymentManager";
-
-	private const int RESPONSE_USER_CANCELED = 1;
 
 	private CPaymentHandler m_Handler;
 	private string[] m_ProductIds;
 	private EState m_State = EState.ES_None;
 	private List<CPaymentProduct> m_Products = new List<CPaymentProduct>();
 	private List<GooglePurchase> m_OwnedPurchases = new List<GooglePurchase>();
-	private string m_CurrencyCode = string.Empty;
 	private Action<bool> m_CheckConsumablesCallback;
 	private string m_PurchasingProductId;
 	private string m_LastFailedProductId;
@@ -58,8 +54,8 @@ public class CPaymentManager : CDralaviaManagerBase
 
 	public bool GetCurrencyCode(out string _CurrencyCode)
 	{
-		_CurrencyCode = m_CurrencyCode;
-		return m_CurrencyCode != string.Empty;
+		_CurrencyCode = string.Empty;
+		return false;
 	}
 
 	public void ChangeActiveRequestPurchaseFallbackTimer(float _Seconds)
@@ -128,9 +124,7 @@ public class CPaymentManager : CDralaviaManagerBase
 	protected override void OnAddManager()
 	{
 		GoogleIABManager.billingSupportedEvent += OnBillingSupported;
-		GoogleIABManager.billingNotSupportedEvent += OnBillingNotSupported;
 		GoogleIABManager.queryInventorySucceededEvent += OnQueryInventorySucceeded;
-		GoogleIABManager.queryInventoryFailedEvent += OnQueryInventoryFailed;
 		GoogleIABManager.purchaseSucceededEvent += OnPurchaseSucceeded;
 		GoogleIABManager.purchaseFailedEvent += OnPurchaseFailed;
 	}
@@ -138,9 +132,7 @@ public class CPaymentManager : CDralaviaManagerBase
 	protected override void OnRemoveManager()
 	{
 		GoogleIABManager.billingSupportedEvent -= OnBillingSupported;
-		GoogleIABManager.billingNotSupportedEvent -= OnBillingNotSupported;
 		GoogleIABManager.queryInventorySucceededEvent -= OnQueryInventorySucceeded;
-		GoogleIABManager.queryInventoryFailedEvent -= OnQueryInventoryFailed;
 		GoogleIABManager.purchaseSucceededEvent -= OnPurchaseSucceeded;
 		GoogleIABManager.purchaseFailedEvent -= OnPurchaseFailed;
 		m_State = EState.ES_None;
@@ -164,12 +156,6 @@ public class CPaymentManager : CDralaviaManagerBase
 		GoogleIAB.queryInventory(m_ProductIds);
 	}
 
-	private void OnBillingNotSupported(string _Error)
-	{
-		CDralaviaDebug.LogWarning("Billing not supported: " + _Error);
-		m_State = EState.ES_None;
-	}
-
 	private void OnQueryInventorySucceeded(List<GooglePurchase> _Purchases, List<GoogleSkuInfo> _Skus)
 	{
 		m_OwnedPurchases = new List<GooglePurchase>(_Purchases);
@@ -178,9 +164,8 @@ public class CPaymentManager : CDralaviaManagerBase
 		{
 			CPaymentProduct product = new CPaymentProduct();
 			product.Identifier = sku.productId;
-			product.FormattedPrice = sku.price;
+			product.FormattedPrice = string.Empty;
 			m_Products.Add(product);
-			m_CurrencyCode = sku.priceCurrencyCode;
 		}
 
 		if (m_State == EState.ES_Initializing)
@@ -189,16 +174,6 @@ public class CPaymentManager : CDralaviaManagerBase
 			m_Handler.OnPurchaseReady(m_Products);
 		}
 		FinishCheckConsumables();
-	}
-
-	private void OnQueryInventoryFailed(string _Error)
-	{
-		CDralaviaDebug.LogWarning("Query inventory failed: " + _Error);
-		if (m_State == EState.ES_Initializing)
-		{
-			m_State = EState.ES_None;
-		}
-		m_CheckConsumablesCallback = null;
 	}
 
 	private void OnPurchaseSucceeded(GooglePurchase _Purchase)
@@ -210,12 +185,11 @@ public class CPaymentManager : CDralaviaManagerBase
 		m_Handler.PurchaseFinished(EPurchaseResult.ER_Succeeded, new CPaymentAndroidTransaction(_Purchase), null, isRetry);
 	}
 
-	private void OnPurchaseFailed(string _Error, int _Response)
+	private void OnPurchaseFailed(string _Error)
 	{
 		m_LastFailedProductId = m_PurchasingProductId;
 		EndPurchase();
-		EPurchaseResult result = (_Response == RESPONSE_USER_CANCELED) ? EPurchaseResult.ER_Cancelled : EPurchaseResult.ER_Failed;
-		m_Handler.PurchaseFinished(result, null, _Error, false);
+		m_Handler.PurchaseFinished(EPurchaseResult.ER_Failed, null, _Error, false);
 	}
 
 	private void EndPurchase()

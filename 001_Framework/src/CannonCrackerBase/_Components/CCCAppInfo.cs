@@ -20,6 +20,18 @@ public class CCCAppInfo
         {
             return d.m_Type;
         }
+
+		public static implicit operator ClientVersion(CCCAppInfo.VersionType d)
+		{
+			return (ClientVersion)d.m_Type;
+		}
+	}
+
+	public enum ClientVersion
+	{
+		DEV = 100,
+		QA = 101,
+		PRE = 102
 	}
 
 	public static bool GeneratedByBuildScript  				= true;

@@ -2,7 +2,7 @@ using System;
 
 public class CFacebookPrime31Manager : CFacebookManager
 {
-	private static readonly string[] s_ReadPermissions = new string[] { "email", "user_friends" };
+	private bool m_bLoginPending = false;
 
 	public bool IsSessionValid()
 	{
@@ -11,7 +11,8 @@ public class CFacebookPrime31Manager : CFacebookManager
 
 	public void Login()
 	{
-		FacebookAndroid.loginWithReadPermissions(s_ReadPermissions);
+		m_bLoginPending = true;
+		FacebookAndroid.login();
 	}
 
 	public void Logout()
@@ -75,24 +76,27 @@ public class CFacebookPrime31Manager : CFacebookManager
 
 	public override void Init()
 	{
-		FacebookManager.sessionOpenedEvent += OnSessionOpened;
 		FacebookManager.loginFailedEvent += OnLoginFailed;
 		FacebookAndroid.init();
 	}
 
 	protected override void OnRemoveManager()
 	{
-		FacebookManager.sessionOpenedEvent -= OnSessionOpened;
 		FacebookManager.loginFailedEvent -= OnLoginFailed;
 	}
 
-	private void OnSessionOpened()
+	protected override void OnUpdateManager(float aTimeElapsed)
 	{
-		OnLoginFinished(true, null);
+		if (m_bLoginPending && FacebookAndroid.isSessionValid())
+		{
+			m_bLoginPending = false;
+			OnLoginFinished(true, null);
+		}
 	}
 
 	private void OnLoginFailed(string _Error)
 	{
+		m_bLoginPending = false;
 		OnLoginFinished(false, _Error);
 	}
 }

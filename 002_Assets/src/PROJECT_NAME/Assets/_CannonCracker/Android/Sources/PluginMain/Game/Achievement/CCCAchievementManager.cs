@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Dralavia.Xml;
+using MatchType = PRGP3115.MatchType;
 
 public class CCCAchievementManager : CDralaviaManagerBase
 {
