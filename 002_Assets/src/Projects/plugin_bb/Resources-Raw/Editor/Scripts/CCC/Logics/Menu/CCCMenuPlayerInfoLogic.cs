@@ -346,7 +346,7 @@ internal class CCCMenuPlayerInfoLogic : CCCLogicGuiTutorial
         var position = _Element.transform.position;
         position.y -= 10;
 
-        CCCMatchManagerBase.ShowHitText(text.ToString(), position, color, 2.0f, false, _Element.gameObject.layer, false, TextAnchor.MiddleLeft, false);
+        CCCMatchManagerBase.ShowHitText(text.ToString(), position, color, 2.0f, false, _Element.gameObject.layer, false, TextAnchor.MiddleLeft, false, false);
     }
 	
 	public void refreshUI()
