@@ -9,7 +9,6 @@ public class CCCSubAchievement
 		ReadyToClaim = 1,
 		Claimed = 2,
 		EOL = 3,
-		Active = Open,
 	}
 
 	public string m_Condition;

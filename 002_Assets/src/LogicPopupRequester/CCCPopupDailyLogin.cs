@@ -246,12 +246,12 @@ internal class CCCPopupDailyLogin : CCCLogicGuiTutorial
             // add reward
             if(bonusData.Rc > 0) 
             {
-                CGameManager.Instance.ChangeCoinsAndSendKPI(CGameManager.CoinsChangeType.DailyLogin, bonusData.Rc, 0, string.Empty);
+                CGameManager.Instance.ChangeCoinsAndSendKPI(CGameManager.CoinsChangeType.DailyLogin, bonusData.Rc, 0);
                 CGoogleAnalyticsManager.LogEvent("Rewards", "DailyLogin", "RC", bonusData.Rc);
             } 
             else if(bonusData.Vc > 0) 
             {
-                CGameManager.Instance.ChangeCoinsAndSendKPI(CGameManager.CoinsChangeType.DailyLogin, 0, bonusData.Vc, string.Empty);
+                CGameManager.Instance.ChangeCoinsAndSendKPI(CGameManager.CoinsChangeType.DailyLogin, 0, bonusData.Vc);
                 CGoogleAnalyticsManager.LogEvent("Rewards", "DailyLogin", "VC", bonusData.Vc);
             } 
             else 

@@ -6,13 +6,5 @@ public enum UserDevicePlatform
 	WindowsPhone=3,
 	Webbrowser=4,
 	Amazon=5,
-	Testing=255,
-	DefaultPlatformUnknown=None,
-	AndroidPlatform=Android,
-	iOSPlatform=IOS,
-	IPhone=IOS,
-	WindowsPlatform=WindowsPhone,
-	WPhone=WindowsPhone,
-	IWindow=WindowsPhone,
-	AmazonPlatform=Amazon
+	Testing=255
 };

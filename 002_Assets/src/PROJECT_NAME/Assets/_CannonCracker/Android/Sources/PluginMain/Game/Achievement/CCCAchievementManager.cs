@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Dralavia.Xml;
-using MatchType = PRGP3115.MatchType;
 
 public class CCCAchievementManager : CDralaviaManagerBase
 {
