@@ -1,0 +1,5 @@
+public enum PopupHeadlines : short
+{
+    SURE_BACK = 3100,
+    MPGIVEUP = 3101
+}
