@@ -3,6 +3,8 @@ public class CCCCheckUsernameReply : CPluginMessage
     public enum ResultCode
     {
         OK = 0,
+        NONE = OK,
+        SUCCEEDED = OK,
         ALREADY_USED = 1,
         INVALID_WORDS = 2
     }
