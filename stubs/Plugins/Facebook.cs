@@ -49,3 +49,12 @@ public static class FacebookAndroid
 	public static void login() { FacebookManager.OnLoginFailed("not signed in"); }
 	public static void logout() { }
 }
+
+public class Facebook
+{
+	public static Facebook instance = new Facebook();
+
+	public void getMe(Action<string, FacebookMeResult> completionHandler) { completionHandler("not signed in", null); }
+	public void getFriends(Action<string, FacebookFriendsResult> completionHandler) { completionHandler("not signed in", null); }
+	public void postMessageWithLinkAndLinkToImage(string message, string link, string name, string picture, string caption, Action<string, object> completionHandler) { completionHandler("not signed in", null); }
+}

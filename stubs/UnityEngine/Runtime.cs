@@ -79,6 +79,7 @@ namespace UnityEngine
 	{
 		public static string deviceModel { get { return "PC"; } }
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+		public static int maxTextureSize { get { return 4096; } }
 		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20); } }
 		public static string deviceUniqueIdentifier { get { return Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant(); } }
 	}

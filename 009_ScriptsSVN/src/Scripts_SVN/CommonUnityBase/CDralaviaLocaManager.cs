@@ -153,9 +153,9 @@ public class CDralaviaLocaManager
 	  	}
 	}
 	
-	public string Get(int id)
+	public string Get(int _tableID)
 	{
-		return _IOManager.Get(id);
+		return _IOManager.Get(_tableID);
 	}
 	
 	/// <summary>

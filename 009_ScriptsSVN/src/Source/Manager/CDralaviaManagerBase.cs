@@ -6,7 +6,7 @@ using UnityEngine;
 /// of the manager pattern.  Managers need to be added in DralaviaGlobalManager.  
 /// All managers need to be derived from this class.
 /// </summary>
-public class CDralaviaManagerBase 
+public class CDralaviaManagerBase : UnityEngine.Object
 {
     private string m_Name;
 

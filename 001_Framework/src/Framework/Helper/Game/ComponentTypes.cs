@@ -87,6 +87,9 @@ public enum ComponentCategory : int
 	CCC_PLAYER_COMPONENT_AI = 117,
 	transport = 118,
 	Bumper = 119,
+	WEAPON = Weapon,
+	FORTRESS = Core,
+	BASE = 12,
 } ;
 
 /// Define the component flags.

@@ -46,7 +46,7 @@ namespace CCMonoBehaviour
 			base.Start();
 			if (this.ParentScrollArea == null)
 			{
-				CDralaviaDebug.LogError("CCCShopItemBase: ParentScrollArea null", 4);
+				CDralaviaDebug.LogError("CCCShopItemBase: ParentScrollArea null", (CDralaviaLogType)4);
 			}
 		}
 
