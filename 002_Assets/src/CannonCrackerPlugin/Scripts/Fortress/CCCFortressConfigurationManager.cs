@@ -16,39 +16,48 @@ public class CCCFortressConfigurationManager
         get { return m_Instance; }
     }
 
-    // Tree format (big endian): static id, player component id, number of attached children,
-    // then per child: anchor point id on this component, anchor point id on the child, the child's tree.
-    private void WriteComponent(MemoryStream _ms, CCCFullComponent _component)
+    // Tree format, as CCCInventoryManager reads it (little endian): static id, player component id,
+    // then per attached child: anchor point id on this component, anchor point id on the child, the child's tree; 0, 0 ends.
+    private void WriteComponent(BinaryWriter _writer, CCCFullComponent _component)
     {
-        CUtils.WriteToStream(_ms, _component.Id);
-        CUtils.WriteToStream(_ms, _component.PlayerComponent != null ? _component.PlayerComponent.Id : -1);
-        List<CCCFullAnchorpoint> attached = _component.Anchorpoints.FindAll(ap => ap.AttachedComponent != null && ap.AttachedAnchorpoint != null);
-        CUtils.WriteToStream(_ms, attached.Count);
-        foreach (CCCFullAnchorpoint ap in attached)
+        _writer.Write(_component.Id);
+        _writer.Write(_component.PlayerComponent != null ? _component.PlayerComponent.Id : -1);
+        foreach (CCCFullAnchorpoint ap in _component.Anchorpoints)
         {
-            CUtils.WriteToStream(_ms, ap.Anchorpoint.Id);
-            CUtils.WriteToStream(_ms, ap.AttachedAnchorpoint.Id);
-            WriteComponent(_ms, ap.AttachedComponent);
+            if (ap.AttachedComponent != null && ap.AttachedAnchorpoint != null)
+            {
+                _writer.Write(ap.Anchorpoint.Id);
+                _writer.Write(ap.AttachedAnchorpoint.Id);
+                WriteComponent(_writer, ap.AttachedComponent);
+            }
         }
+        _writer.Write(0);
+        _writer.Write(0);
     }
 
-    private CCCFullComponent ReadComponent(MemoryStream _ms, Func<int, CCCBasePlayerComponent> _FindPlayerComponent)
+    private CCCFullComponent ReadComponent(BinaryReader _reader, Func<int, CCCBasePlayerComponent> _FindPlayerComponent)
     {
-        int staticId = CUtils.ReadFromStreamInt(_ms);
-        CCCBasePlayerComponent playerComponent = _FindPlayerComponent(CUtils.ReadFromStreamInt(_ms));
+        int staticId = _reader.ReadInt32();
+        CCCBasePlayerComponent playerComponent = _FindPlayerComponent(_reader.ReadInt32());
         CCCFullComponent component = CreateFullComponent(staticId, playerComponent);
-        int count = CUtils.ReadFromStreamInt(_ms);
-        for (int i = 0; i < count; ++i)
+        while (true)
         {
-            int apId = CUtils.ReadFromStreamInt(_ms);
+            int apId = _reader.ReadInt32();
+            int childApId = _reader.ReadInt32();
+            if (apId == 0)
+            {
+                return component;
+            }
+            if (childApId == 0)
+            {
+                continue;
+            }
             CCCFullAnchorpoint ap = component.Anchorpoints.Find(a => a.Anchorpoint.Id == apId);
-            int childApId = CUtils.ReadFromStreamInt(_ms);
-            CCCFullComponent child = ReadComponent(_ms, _FindPlayerComponent);
+            CCCFullComponent child = ReadComponent(_reader, _FindPlayerComponent);
             child.BaseAnchorpoint = child.Anchorpoints.Find(a => a.Anchorpoint.Id == childApId);
             ap.AttachedComponent = child;
             ap.AttachedAnchorpoint = child.BaseAnchorpoint.Anchorpoint;
         }
-        return component;
     }
 
     public CCCFullComponent CreateFullComponent(int _StaticId, CCCBasePlayerComponent _PlayerComponent)
@@ -72,7 +81,7 @@ public class CCCFortressConfigurationManager
     private byte[] ToBytes(CCCFullComponent _configurationTree)
     {
         MemoryStream ms = new MemoryStream();
-        WriteComponent(ms, _configurationTree);
+        WriteComponent(new BinaryWriter(ms), _configurationTree);
         return ms.ToArray();
     }
 
@@ -87,7 +96,7 @@ public class CCCFortressConfigurationManager
         {
             return null;
         }
-        return ReadComponent(new MemoryStream(_components), id => _playerComponents == null ? null : Array.Find(_playerComponents, c => c != null && c.Id == id));
+        return ReadComponent(new BinaryReader(new MemoryStream(_components)), id => _playerComponents == null ? null : Array.Find(_playerComponents, c => c != null && c.Id == id));
     }
 
     public CCCFullComponent FromBytesLocalPlayerComponents(byte[] _components)
