@@ -24,6 +24,9 @@ public static class CPluginHandlers
 		Add(GAME, -75, SyncChecksums);
 		Add(GAME, -71, SyncLocal);
 		Add(GAME, -73, SyncServer, true);
+		Add(GAME, -41, PaymentInfo);
+		Add(GAME, (int)EType.CCCQueryNewsRequest, QueryNews);
+		Add(GAME, -2, AddKpiValue);
 	}
 
 	public static void Add(int _PluginId, int _Type, Action<CServerConnection, Stream> _Handler, bool _Large = false)
@@ -244,5 +247,37 @@ public static class CPluginHandlers
 		CUtils.WriteToStream(reply, own);
 		CUtils.WriteToStream(reply, own && CGameServer.Users.Save(user));
 		_Connection.SendPlugin(GAME, -72, reply);
+	}
+
+	// CCCPaymentInfoRequest (request id, currency, platform) -> CCCPaymentInfoReply (-40): the server holds no offers and no events
+	private static void PaymentInfo(CServerConnection _Connection, Stream _Request)
+	{
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, CUtils.ReadFromStreamInt(_Request));
+		CUtils.WriteToStream(reply, CUtils.ReadFromStreamString(_Request));
+		CUtils.WriteToStream(reply, CUtils.ReadFromStreamString(_Request));
+		CUtils.WriteToStream(reply, 0);
+		CUtils.WriteToStream(reply, 0);
+		_Connection.SendPlugin(GAME, -40, reply);
+	}
+
+	// CCCQueryNewsRequest (country code) -> CCCQueryNewsReply (-28): the address of the news page, empty while there are no news
+	private static void QueryNews(CServerConnection _Connection, Stream _Request)
+	{
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, CGameServer.News().Trim().Length > 0 ? CGameServer.NewsUrl : string.Empty);
+		_Connection.SendPlugin(GAME, (int)EType.CCCQueryNewsReply, reply);
+	}
+
+	// CCCAddKpiValueRequest (uuid, json) -> CCCAddKpiValueReply (-1): the value is kept in kpi.txt, one line per value
+	private static void AddKpiValue(CServerConnection _Connection, Stream _Request)
+	{
+		int uuid = CUtils.ReadFromStreamInt(_Request);
+		string json = CUtils.ReadFromStreamString(_Request);
+		File.AppendAllText(Path.Combine(CGameServer.Users.Folder, "kpi.txt"), _Connection.m_User.m_Id + "\t" + uuid + "\t" + json + "\n");
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, uuid);
+		_Connection.SendPlugin(GAME, -1, reply);
 	}
 }

@@ -115,6 +115,11 @@ public class CServerConnection
 		return reply.m_result == NetCmdLoginReply.Success;
 	}
 
+	public void Close()
+	{
+		m_Client.Close();
+	}
+
 	private void Handle(DataPacket _Packet)
 	{
 		if (_Packet is NetCmdPlugin plugin)

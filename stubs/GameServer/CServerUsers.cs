@@ -22,6 +22,11 @@ public class CServerUsers
 		}
 	}
 
+	public string Folder
+	{
+		get { return m_Folder; }
+	}
+
 	public IEnumerable<CServerUser> All
 	{
 		get { return m_Users.Values; }

@@ -128,7 +128,7 @@ namespace UnityEngine
 		static bool CopyValue(object v, bool ser, Dictionary<Object, Object> map, out object r)
 		{
 			r = v;
-			if (v == null || v is string || v.GetType().IsValueType) return true;
+			if (v == null || v is string || v.GetType().IsValueType) return ser;
 			Object uo = v as Object;
 			if ((object)uo != null) { Object m; if (map.TryGetValue(uo, out m)) r = m; return true; }
 			if (v is Array)

@@ -63,6 +63,8 @@ public class CCamera : MonoBehaviour
 		_Camera.orthographic = true;
 		_Camera.nearClipPlane = 0.3f;
 		_Camera.farClipPlane = 2000.0f;
+		// the game world is on the default layer; the GUI screens are on layers of their own
+		_Camera.cullingMask = 1;
 	}
 
 	public void ActivateCamera()

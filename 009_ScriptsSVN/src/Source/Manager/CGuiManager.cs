@@ -135,7 +135,7 @@ public class CGuiManager : CDralaviaManagerBase
 
         foreach (CGuiScreen screen in CGuiScreen.s_Screens.ToArray())
         {
-            if (screen.IsEnabled)
+            if (screen.IsEnabled && screen.m_Logic != null)
             {
                 foreach (CGuiElement element in CGuiElement.GetChildElements(screen.transform))
                 {
