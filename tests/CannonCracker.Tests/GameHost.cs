@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 
 namespace CannonCracker.Tests
@@ -34,6 +35,17 @@ namespace CannonCracker.Tests
             {
                 EngineHost.Step(Step);
             }
+        }
+
+        // Runs frames until _Done holds (the server's replies come over the network), at most _MaxFrames.
+        public static bool RunUntil(Func<bool> _Done, int _MaxFrames = 3000)
+        {
+            for (int i = 0; i < _MaxFrames && !_Done(); i++)
+            {
+                Run(1);
+                Thread.Sleep(2);
+            }
+            return _Done();
         }
 
         public static void Click(string _Name)
