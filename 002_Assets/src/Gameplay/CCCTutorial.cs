@@ -593,7 +593,7 @@ public class CCCTutorial
 
 		public override int GetHashCode()
 		{
-			return m_TriggerName.GetHashCode() + (int)m_eCheckType;
+			return (int)CChecksumCalculator.Instance.ComputeChecksum(m_TriggerName) + (int)m_eCheckType;
 		}
 		
 		internal bool Check(string _Trigger, ETriggerType _TriggerType)
@@ -622,7 +622,7 @@ public class CCCTutorial
 		
 		internal void Serialize(MemoryStream _MS)
 		{
-			CUtils.WriteToStream(_MS, m_TriggerName.GetHashCode ());
+			CUtils.WriteToStream(_MS, (int)CChecksumCalculator.Instance.ComputeChecksum(m_TriggerName));
 			CUtils.WriteToStream(_MS, m_bTriggered);
 		}
 		

@@ -172,6 +172,7 @@ public class CCCAchievement
 		int num = CUtils.ReadFromStreamInt(_ms);
 		for (int i = 0; i < num; i++)
 		{
+			CUtils.ReadFromStreamInt(_ms);
 			CCCSubAchievement.Skip_V3(_ms);
 		}
 	}

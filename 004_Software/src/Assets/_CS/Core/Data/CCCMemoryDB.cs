@@ -355,6 +355,7 @@ public static class CCCMemoryDB
         }
         else
         {
+            m_VersionOfFile = -1;
             CCCLocalDataStorage.Instance.OverwriteCompleteData(new byte[0]);
             CCCLocalDataStorage.Instance.Reload();
         }
@@ -403,6 +404,8 @@ public static class CCCMemoryDB
     {
         MemoryStream playerInfoStream = GetMemoryStreamForBlock(CCCLocalDataStorageBlocks.PLAYER_INFO);
         MemoryStream accountInfoStream = GetMemoryStreamForBlock(CCCLocalDataStorageBlocks.ACCOUNT_INFO);
+        // a stored player-info block that failed the version check
+        PlayerInfoBlockOutdated = playerInfoStream == null && CCCLocalDataStorage.Instance.GetDataBlock((byte)CCCLocalDataStorageBlocks.PLAYER_INFO, false) != null;
         
         if(playerInfoStream == null)
         {

@@ -73,6 +73,8 @@ public class CCCLocalDataStorage : CSingleton<CCCLocalDataStorage>
 		{
 			m_Storage.Load(new MemoryStream());
 		}
+		// older blocks are brought to their current version before anything reads them
+		BlockConverter.Instance.Load();
 	}
 
 	public void Reload()
