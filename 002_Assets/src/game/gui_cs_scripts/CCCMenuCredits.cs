@@ -20,6 +20,8 @@ public class CCCMenuCredits : CCCLogicGuiTutorial {
     float m_EndScrollPositionY = 500f;
 
     private CMenuCreditsParams m_params = new CMenuCreditsParams();
+    protected string m_XMLPath = "Xml/credits.xml";
+    protected string m_GoogleAnalyticsScreen = "Credits";
 
     public CCCMenuCredits() {
         GuiScene = "Scn_Credits";
@@ -41,7 +43,7 @@ public class CCCMenuCredits : CCCLogicGuiTutorial {
     public override void OnStart() 
     { 
         base.OnStart();
-        CGoogleAnalyticsManager.LogScreen("Credits");
+        CGoogleAnalyticsManager.LogScreen(m_GoogleAnalyticsScreen);
         if (m_params.gameEndMode)
         {
             CAudioManager.Instance.TryPlay("msc_main_music_title", PlayType.FORCE_RESTART);
@@ -67,7 +69,7 @@ public class CCCMenuCredits : CCCLogicGuiTutorial {
         m_CreditsTextGameObject = CUnityUtils.FindGameObject(m_GuiScreen.gameObject, "Credits_Text");
         m_ImageGameObject = CUnityUtils.FindGameObject(m_GuiScreen.gameObject, "Credits_Image");
 
-        XmlNode rootElement = GetRootNodeFromXmlDocument("Xml/credits.xml");
+        XmlNode rootElement = GetRootNodeFromXmlDocument(m_XMLPath);
         CreateCredits(rootElement);
 
         Object.Destroy(m_CreditsTitleGameObject);

@@ -262,6 +262,16 @@ class CCCMenuMainOld : CEnableableMenu, IDralaviaEventListener
     private static bool s_bNeedUpdate = false;
     private static bool s_bWrongPlatform = false;
 
+    public WWW TextureWWW { get; set; }
+
+    public void UpdateTexture()
+    {
+        if (TextureWWW != null && TextureWWW.isDone && TextureWWW.error == null)
+        {
+            FindElement("Image_Background_keyvisual").GetComponent<Renderer>().material.mainTexture = TextureWWW.texture;
+        }
+    }
+
     public static void OnQuitPressed(bool _Ok)
     {
         if (_Ok && CGameManager.Instance != null)
