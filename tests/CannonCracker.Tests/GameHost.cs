@@ -17,14 +17,17 @@ namespace CannonCracker.Tests
             return folder;
         }
 
-        public static void Start(string _SaveFolder, params string[] _Start)
+        // _Start: the start component (CGameInit by default); _Editor: played as in Unity's editor.
+        public static void Start(string _SaveFolder, Type _Start = null, bool _Editor = false)
         {
             EngineHost.Quit();
             EngineHost.Reset();
             typeof(CDralaviaMasterManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             EngineHost.Init(Path.Combine(AppContext.BaseDirectory, "Assets"), _SaveFolder);
+            EngineHost.IsEditor = _Editor;
             PlayerPrefs.SetInt("AlwaysUseBuiltInData", 1);
-            new GameObject("CGameInit").AddComponent<CGameInit>();
+            _Start = _Start ?? typeof(CGameInit);
+            new GameObject(_Start.Name).AddComponent(_Start);
             Run(30);
         }
 
