@@ -3,6 +3,7 @@
 // server's state. A new request is one more Add line and its handler.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -10,6 +11,7 @@ public static class CPluginHandlers
 {
 	private const int GAME = 101;
 	private const int BALANCING = (int)CConnectionPlugin.PluginIds.ExchangeShapeTeaser;
+	private const int VCM = 103;
 
 	private static Dictionary<int, Action<CServerConnection, Stream>> s_Handlers = new Dictionary<int, Action<CServerConnection, Stream>>();
 	private static HashSet<int> s_Large = new HashSet<int>();
@@ -27,6 +29,12 @@ public static class CPluginHandlers
 		Add(GAME, -41, PaymentInfo);
 		Add(GAME, (int)EType.CCCQueryNewsRequest, QueryNews);
 		Add(GAME, -2, AddKpiValue);
+		Add(GAME, (int)EMessageType.CCC_CHECK_USERNAME_REQUEST, CheckUsername);
+		Add(GAME, (int)EMessageType.CCC_CHANGE_LOGIN_CREDENTIALS_REQUEST, ChangeLoginCredentials);
+		Add(GAME, (int)EType.CCCResetCompleteProgressRequest, ResetCompleteProgress);
+		Add(GAME, -13, CouponGift);
+		Add(GAME, -11, PurchaseValidationAndroid);
+		Add(VCM, -120, VcmBalance);
 	}
 
 	public static void Add(int _PluginId, int _Type, Action<CServerConnection, Stream> _Handler, bool _Large = false)
@@ -249,16 +257,47 @@ public static class CPluginHandlers
 		_Connection.SendPlugin(GAME, -72, reply);
 	}
 
-	// CCCPaymentInfoRequest (request id, currency, platform) -> CCCPaymentInfoReply (-40): the server holds no offers and no events
+	// CCCPaymentInfoRequest (request id, currency, platform) -> CCCPaymentInfoReply (-40): an offer per active package of
+	// payment_packages.xml (its store product id is the package's name_gameobject); an event per line of sales.txt beside
+	// the server: "event-id name first-day last-day hours offer-id package-id diamonds price product-id"
 	private static void PaymentInfo(CServerConnection _Connection, Stream _Request)
 	{
 		MemoryStream reply = new MemoryStream();
 		CUtils.WriteToStream(reply, CUtils.ReadFromStreamInt(_Request));
+		string currency = CUtils.ReadFromStreamString(_Request);
+		CUtils.WriteToStream(reply, currency);
 		CUtils.WriteToStream(reply, CUtils.ReadFromStreamString(_Request));
-		CUtils.WriteToStream(reply, CUtils.ReadFromStreamString(_Request));
-		CUtils.WriteToStream(reply, 0);
-		CUtils.WriteToStream(reply, 0);
+
+		XmlPaymentPackageManager packages = new XmlPaymentPackageManager();
+		packages.XmlFile = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", "Xml", "payment_packages.xml");
+		List<CCCEditablePaymentPackage> active = packages.GetAll().Where(p => p.Status == PaymentStatus.Active).ToList();
+		CUtils.WriteToStream(reply, active.Count);
+		foreach (CCCEditablePaymentPackage package in active)
+			Offer(package.Id, 0, package.PremiumCoins, package.CashValue, package.GameObjectName, currency).Serialize(reply);
+
+		string file = Path.Combine(AppContext.BaseDirectory, "sales.txt");
+		List<string[]> sales = (File.Exists(file) ? File.ReadAllLines(file) : new string[0])
+			.Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToList();
+		CUtils.WriteToStream(reply, sales.Count);
+		foreach (string[] sale in sales)
+		{
+			CUtils.WriteToStream(reply, int.Parse(sale[0]));
+			CUtils.WriteToStream(reply, sale[1]);
+			CUtils.WriteToStream(reply, (DateTime.Parse(sale[2], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal) - DateTime.UnixEpoch).TotalMilliseconds);
+			CUtils.WriteToStream(reply, (DateTime.Parse(sale[3], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal).AddDays(1) - DateTime.UnixEpoch).TotalMilliseconds);
+			CUtils.WriteToStream(reply, double.Parse(sale[4], CultureInfo.InvariantCulture) * 3600);
+			CUtils.WriteToStream(reply, false);
+			CUtils.WriteToStream(reply, true);
+			CUtils.WriteToStream(reply, 1);
+			Offer(int.Parse(sale[5]), int.Parse(sale[6]), int.Parse(sale[7]), float.Parse(sale[8], CultureInfo.InvariantCulture), sale[9], currency).Serialize(reply);
+			CUtils.WriteToStream(reply, 0);
+		}
 		_Connection.SendPlugin(GAME, -40, reply);
+	}
+
+	private static CCCIxtaNoOffer Offer(int _Id, int _DefaultId, int _Diamonds, float _Price, string _ProductId, string _Currency)
+	{
+		return new CCCIxtaNoOffer { m_Id = _Id, m_DefaultId = _DefaultId, m_PremiumValue = _Diamonds, m_Price = _Price, m_ProductIdentifier = _ProductId, m_Currency = _Currency };
 	}
 
 	// CCCQueryNewsRequest (country code) -> CCCQueryNewsReply (-28): the address of the news page, empty while there are no news
@@ -279,5 +318,96 @@ public static class CPluginHandlers
 		MemoryStream reply = new MemoryStream();
 		CUtils.WriteToStream(reply, uuid);
 		_Connection.SendPlugin(GAME, -1, reply);
+	}
+
+	// CCCCheckUsernameRequest (name) -> CCCCheckUsernameReply (-22): a name another player has is refused, a free one becomes the user's
+	private static void CheckUsername(CServerConnection _Connection, Stream _Request)
+	{
+		string name = CUtils.ReadFromStreamString(_Request);
+		bool taken = CGameServer.Users.All.Any(u => u != _Connection.m_User && string.Equals(u.m_Name, name, StringComparison.OrdinalIgnoreCase));
+		if (!taken)
+		{
+			_Connection.m_User.m_Name = name;
+			CGameServer.Users.Save(_Connection.m_User);
+		}
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, (byte)(taken ? CCCCheckUsernameReply.ResultCode.ALREADY_USED : CCCCheckUsernameReply.ResultCode.OK));
+		_Connection.SendPlugin(GAME, (int)EMessageType.CCC_CHECK_USERNAME_REPLY, reply);
+	}
+
+	// CCCChangeLoginCredentialsRequest (login, password) -> CCCChangeLoginCredentialsReply (-26): the user logs in with them from now
+	// on, unless another user has that login
+	private static void ChangeLoginCredentials(CServerConnection _Connection, Stream _Request)
+	{
+		string login = CUtils.ReadFromStreamString(_Request);
+		string password = CUtils.ReadFromStreamString(_Request);
+		CServerUser other = CGameServer.Users.FindByLogin(login);
+		bool used = other != null && other != _Connection.m_User;
+		if (!used)
+		{
+			_Connection.m_User.m_Login = login;
+			_Connection.m_User.m_Password = password;
+			CGameServer.Users.Save(_Connection.m_User);
+		}
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, (byte)(used ? CCCChangeLoginCredentialsReply.ErrorCode.USERNAME_ALREADY_USED : CCCChangeLoginCredentialsReply.ErrorCode.OK));
+		_Connection.SendPlugin(GAME, (int)EMessageType.CCC_CHANGE_LOGIN_CREDENTIALS_REPLY, reply);
+	}
+
+	// CCCResetCompleteProgressRequest -> CCCResetCompleteProgressReply (-24): the user keeps login and id, the rest starts anew
+	private static void ResetCompleteProgress(CServerConnection _Connection, Stream _Request)
+	{
+		CServerUser user = _Connection.m_User;
+		CServerUser fresh = new CServerUser();
+		foreach (System.Reflection.FieldInfo field in typeof(CServerUser).GetFields())
+			if (field.Name != "m_Id" && field.Name != "m_Login" && field.Name != "m_Password" && field.Name != "m_Connection")
+				field.SetValue(user, field.GetValue(fresh));
+		CGameServer.Users.Save(user);
+		_Connection.SendPlugin(GAME, (int)EType.CCCResetCompleteProgressReply, new MemoryStream());
+	}
+
+	// CCCPMCouponGiftRequest (code) -> CCCPMCouponGiftReply (-12: valid, gift): coupons.txt beside the server holds a code and
+	// its gift per line ("CODE GIFT", the gift as the client reads it: CATEGORY_VALUE parts joined by ';'); each user gets a gift once
+	private static void CouponGift(CServerConnection _Connection, Stream _Request)
+	{
+		string code = CUtils.ReadFromStreamString(_Request);
+		string file = Path.Combine(AppContext.BaseDirectory, "coupons.txt");
+		string[] coupon = (File.Exists(file) ? File.ReadAllLines(file) : new string[0])
+			.Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).FirstOrDefault(c => c.Length == 2 && c[0] == code);
+		bool valid = coupon != null && !_Connection.m_User.m_Coupons.Contains(code);
+		if (valid)
+		{
+			_Connection.m_User.m_Coupons.Add(code);
+			CGameServer.Users.Save(_Connection.m_User);
+		}
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, valid);
+		CUtils.WriteToStream(reply, valid ? coupon[1] : string.Empty);
+		_Connection.SendPlugin(GAME, -12, reply);
+	}
+
+	// CCCPMPurchaseValidationAndroidRequest (transaction, crc, json, signature, retry) -> CCCPMPurchaseValidationReply (-10):
+	// there is no store to confirm a payment with, so no purchase is valid
+	private static void PurchaseValidationAndroid(CServerConnection _Connection, Stream _Request)
+	{
+		string transaction = CUtils.ReadFromStreamString(_Request);
+		int crc = CUtils.ReadFromStreamInt(_Request);
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, (int)PRGP3115.PurchaseValidationStatus.Canceled);
+		CUtils.WriteToStream(reply, crc);
+		CUtils.WriteToStream(reply, transaction);
+		_Connection.SendPlugin(GAME, -10, reply);
+	}
+
+	// CCCBridafenVcmBalanceRequest -> CCCBridafenVcmBalanceReply (plugin 103, -119): the user's diamonds as last reported,
+	// all of them free (no purchase is ever valid)
+	private static void VcmBalance(CServerConnection _Connection, Stream _Request)
+	{
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, (byte)CCCBridafenVcmBalanceReply.Code.OK);
+		CUtils.WriteToStream(reply, CGameServer.Now());
+		CUtils.WriteToStream(reply, (long)_Connection.m_User.m_RC);
+		CUtils.WriteToStream(reply, 0L);
+		_Connection.SendPlugin(VCM, -119, reply);
 	}
 }

@@ -22,6 +22,8 @@ public class CServerUser
 	public int m_NumSyncMatchesWon;
 	public int m_NumSyncMatchesLost;
 	public Dictionary<int, CServerBlock> m_Blocks = new Dictionary<int, CServerBlock>();
+	// the coupon codes whose gift the user has had
+	public List<string> m_Coupons = new List<string>();
 
 	// the connection the user is logged in on, null when offline
 	[JsonIgnore]
