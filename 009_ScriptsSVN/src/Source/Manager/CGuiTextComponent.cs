@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The text of a text element, shown through the text mesh on the same object: either a plain text or the
-/// localized text of LocaId (0 = empty); SetTextParameters fills the text's {n} placeholders.
+/// localized text of LocaId (0 = empty); SetTextParameters fills the text's {n} placeholders (until the text changes).
 /// </summary>
 public class CGuiTextComponent : MonoBehaviour
 {
@@ -27,6 +27,10 @@ public class CGuiTextComponent : MonoBehaviour
         get { return m_LocaId; }
         set
         {
+            if (m_LocaId != value)
+            {
+                m_Parameters = null;
+            }
             m_LocaId = value;
             Refresh();
         }
