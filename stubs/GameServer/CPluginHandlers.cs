@@ -354,13 +354,15 @@ public static class CPluginHandlers
 		_Connection.SendPlugin(GAME, (int)EMessageType.CCC_CHANGE_LOGIN_CREDENTIALS_REPLY, reply);
 	}
 
-	// CCCResetCompleteProgressRequest -> CCCResetCompleteProgressReply (-24): the user keeps login and id, the rest starts anew
+	// CCCResetCompleteProgressRequest -> CCCResetCompleteProgressReply (-24): the user keeps id, login and the coupons had,
+	// the rest starts anew
 	private static void ResetCompleteProgress(CServerConnection _Connection, Stream _Request)
 	{
 		CServerUser user = _Connection.m_User;
 		CServerUser fresh = new CServerUser();
+		string[] kept = { "m_Id", "m_Login", "m_Password", "m_Coupons", "m_Connection" };
 		foreach (System.Reflection.FieldInfo field in typeof(CServerUser).GetFields())
-			if (field.Name != "m_Id" && field.Name != "m_Login" && field.Name != "m_Password" && field.Name != "m_Connection")
+			if (!kept.Contains(field.Name))
 				field.SetValue(user, field.GetValue(fresh));
 		CGameServer.Users.Save(user);
 		_Connection.SendPlugin(GAME, (int)EType.CCCResetCompleteProgressReply, new MemoryStream());
