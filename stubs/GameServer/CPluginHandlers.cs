@@ -10,6 +10,7 @@ public static class CPluginHandlers
 {
 	private const int GAME = 101;
 	private const int BALANCING = (int)CConnectionPlugin.PluginIds.ExchangeShapeTeaser;
+	private const int DYNAMIC = (int)CConnectionPlugin.PluginIds.DynamicData;
 
 	private static Dictionary<int, Action<CServerConnection, Stream>> s_Handlers = new Dictionary<int, Action<CServerConnection, Stream>>();
 	private static HashSet<int> s_Large = new HashSet<int>();
@@ -20,6 +21,10 @@ public static class CPluginHandlers
 		Add(BALANCING, CCCMessageTypes.C2STransport_ExchangeShapeTeaser_RQ_FileCheck, BalancingDataCheck);
 		Add(GAME, -21, FirstLogin);
 		Add(GAME, -108, GetUserInfo);
+		Add(GAME, -33, GetLeaderboard);
+		Add(DYNAMIC, CCCMessageTypes.C2CDynamicData_RQ_AddFight, AddFight);
+		Add(DYNAMIC, CCCMessageTypes.C2CDynamicData_RQ_AddFortressConfiguration, AddFortressConfiguration);
+		Add(DYNAMIC, -126, LatestFortressConfiguration);
 		Add(GAME, -99, SetUserInfo);
 		Add(GAME, -75, SyncChecksums);
 		Add(GAME, -71, SyncLocal);
@@ -143,6 +148,131 @@ public static class CPluginHandlers
 		}
 		CUtils.WriteToStream(reply, CUtils.ReadFromStreamBool(_Request));
 		_Connection.SendPlugin(GAME, -107, reply);
+	}
+
+	// CCCGetLeaderboardRequest (mode, user id) -> CCCGetLeaderboardReply (-32): the named players by honour (weekly: honour won
+	// this week), rank 1 for the most; the top 100 and the asking player
+	private static void GetLeaderboard(CServerConnection _Connection, Stream _Request)
+	{
+		CCCGetLeaderboardRequest.Mode mode = (CCCGetLeaderboardRequest.Mode)CUtils.ReadFromStreamInt(_Request);
+		int userId = CUtils.ReadFromStreamInt(_Request);
+		bool weekly = mode == CCCGetLeaderboardRequest.Mode.Weekly;
+		int week = Week();
+		Func<CServerUser, int> honour = u => !weekly ? u.m_Honour : u.m_Week == week ? u.m_WeekHonour : 0;
+		List<CServerUser> users = CGameServer.Users.All.Where(u => u.m_Name != null).OrderByDescending(honour).ThenBy(u => u.m_Id).ToList();
+		List<CServerUser> shown = users.Where((u, i) => i < 100 || u.m_Id == userId).ToList();
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, (int)mode);
+		CUtils.WriteToStream(reply, userId);
+		CUtils.WriteToStream(reply, weekly ? ((week + 1) * 7 - 3) * 86400000.0 : CGameServer.Now() + 60000);
+		CUtils.WriteToStream(reply, shown.Count);
+		foreach (CServerUser user in shown)
+		{
+			CUtils.WriteToStream(reply, user.m_Id);
+			CUtils.WriteToStream(reply, 1 + users.Count(u => honour(u) > honour(user)));
+			CUtils.WriteToStream(reply, user.m_Level);
+			CUtils.WriteToStream(reply, user.m_Name);
+			CUtils.WriteToStream(reply, user.m_Connection != null);
+			CUtils.WriteToStream(reply, honour(user));
+		}
+		_Connection.SendPlugin(GAME, -32, reply);
+	}
+
+	// weeks since 1970, Monday to Sunday
+	private static int Week()
+	{
+		return (int)((CGameServer.Now() / 86400000.0 + 3) / 7);
+	}
+
+	// CCCAddFightRequest (request id, fight) -> CCCAddFightReply (-117: request id, fight id): winner and loser get the honour
+	// the fight gives them
+	private static void AddFight(CServerConnection _Connection, Stream _Request)
+	{
+		int requestId = CUtils.ReadFromStreamInt(_Request);
+		CUtils.ReadFromStreamInt(_Request);
+		CUtils.ReadFromStreamDouble(_Request);
+		CUtils.ReadFromStreamDouble(_Request);
+		int[] ids = { CUtils.ReadFromStreamInt(_Request), CUtils.ReadFromStreamInt(_Request) };
+		CUtils.ReadFromStreamInt(_Request);
+		CUtils.ReadFromStreamInt(_Request);
+		int[] honours = { CUtils.ReadFromStreamInt(_Request), CUtils.ReadFromStreamInt(_Request) };
+		for (int i = 0; i < 2; i++)
+		{
+			CServerUser user = CGameServer.Users.Get(ids[i]);
+			if (user == null || (i == 1 && ids[1] == ids[0]))
+				continue;
+			user.m_Honour += honours[i];
+			user.m_WeekHonour = (user.m_Week == Week() ? user.m_WeekHonour : 0) + honours[i];
+			user.m_Week = Week();
+			CGameServer.Users.Save(user);
+		}
+		CServerUser own = _Connection.m_User;
+		own.m_Fights++;
+		CGameServer.Users.Save(own);
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, requestId);
+		CUtils.WriteToStream(reply, own.m_Id * 100000 + own.m_Fights);
+		_Connection.SendPlugin(DYNAMIC, CCCMessageTypes.C2CDynamicData_RE_AddFight, reply);
+	}
+
+	// CCCAddFortressConfigurationRequest -> CCCAddFortressConfiguration (-123: request id, fortress id): kept as the player's
+	// configuration for its slot
+	private static void AddFortressConfiguration(CServerConnection _Connection, Stream _Request)
+	{
+		int requestId = CUtils.ReadFromStreamInt(_Request);
+		CServerFortress fortress = new CServerFortress();
+		fortress.m_Time = CUtils.ReadFromStreamDouble(_Request);
+		fortress.m_Slot = CUtils.ReadFromStreamInt(_Request);
+		fortress.m_Name = CUtils.ReadFromStreamString(_Request);
+		fortress.m_Components = new byte[CUtils.ReadFromStreamInt(_Request)];
+		_Request.ReadExactly(fortress.m_Components);
+		fortress.m_TotalAp = CUtils.ReadFromStreamInt(_Request);
+		fortress.m_TotalHp = CUtils.ReadFromStreamInt(_Request);
+		fortress.m_VanityItems = new int[CUtils.ReadFromStreamInt(_Request)];
+		for (int i = 0; i < fortress.m_VanityItems.Length; i++)
+			fortress.m_VanityItems[i] = CUtils.ReadFromStreamInt(_Request);
+		fortress.m_Id = 1 + CGameServer.Users.All.SelectMany(u => u.m_Fortresses).Select(f => f.m_Id).DefaultIfEmpty().Max();
+		_Connection.m_User.m_Fortresses.RemoveAll(f => f.m_Slot == fortress.m_Slot);
+		_Connection.m_User.m_Fortresses.Add(fortress);
+		CGameServer.Users.Save(_Connection.m_User);
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, requestId);
+		CUtils.WriteToStream(reply, fortress.m_Id);
+		_Connection.SendPlugin(DYNAMIC, CCCMessageTypes.C2CDynamicData_RE_AddFortressConfiguration, reply);
+	}
+
+	// CCCLatestFortressConfigurationRequest (request id, player id, slot) -> CCCLatestFortressConfiguration (-125): the last
+	// configuration that player sent for the slot (failure 1 when there is none)
+	private static void LatestFortressConfiguration(CServerConnection _Connection, Stream _Request)
+	{
+		int requestId = CUtils.ReadFromStreamInt(_Request);
+		CServerUser user = CGameServer.Users.Get(CUtils.ReadFromStreamInt(_Request));
+		int slot = CUtils.ReadFromStreamInt(_Request);
+		CServerFortress fortress = user == null ? null : user.m_Fortresses.LastOrDefault(f => f.m_Slot == slot);
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, requestId);
+		CUtils.WriteToStream(reply, (byte)(fortress == null ? 1 : 0));
+		if (fortress != null)
+		{
+			CUtils.WriteToStream(reply, fortress.m_Id);
+			CUtils.WriteToStream(reply, fortress.m_Time);
+			CUtils.WriteToStream(reply, user.m_Id);
+			CUtils.WriteToStream(reply, fortress.m_Slot);
+			CUtils.WriteToStream(reply, fortress.m_Name);
+			CUtils.WriteToStream(reply, fortress.m_Components.Length);
+			CUtils.WriteToStream(reply, fortress.m_Components, 0, fortress.m_Components.Length);
+			CUtils.WriteToStream(reply, fortress.m_TotalAp);
+			CUtils.WriteToStream(reply, fortress.m_TotalHp);
+			CUtils.WriteToStream(reply, 0f);
+			CUtils.WriteToStream(reply, fortress.m_VanityItems.Length);
+			foreach (int item in fortress.m_VanityItems)
+				CUtils.WriteToStream(reply, item);
+		}
+		_Connection.SendPlugin(DYNAMIC, -125, reply);
 	}
 
 	// CCCSetUserInfoRequest_V2 -> CCCSetUserInfoReply_V2 (-98): the info is kept; the server holds no manual currency grants (id -1)

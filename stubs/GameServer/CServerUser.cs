@@ -1,4 +1,4 @@
-// Stand-in for the game server's record of one player: login, the info the client reports and its save blocks.
+// Stand-in for the game server's record of one player: login, the info the client reports, its save blocks and fortresses.
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 
@@ -26,4 +26,10 @@ public class CServerUser
 	// the connection the user is logged in on, null when offline
 	[JsonIgnore]
 	public CServerConnection m_Connection;
+
+	// honour won this week (m_Week: weeks since 1970)
+	public int m_WeekHonour;
+	public int m_Week;
+	public int m_Fights;
+	public List<CServerFortress> m_Fortresses = new List<CServerFortress>();
 }
