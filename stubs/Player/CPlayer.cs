@@ -138,10 +138,11 @@ public static class CPlayer
 		return true;
 	}
 
+	// Drawn: active, its renderer (if any) enabled and seen by an enabled camera.
 	static bool Visible(GameObject _Go)
 	{
 		Renderer r = _Go.GetComponent<Renderer>();
-		return _Go.activeInHierarchy && (r == null || r.enabled);
+		return _Go.activeInHierarchy && (r == null || (r.enabled && Array.Exists(Camera.allCameras, c => (c.cullingMask & (1 << _Go.layer)) != 0)));
 	}
 
 	// The visible objects below _T as a tree; a hidden object's visible children stand at its depth.
