@@ -1,0 +1,157 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+namespace CannonCracker.Tests
+{
+    // Achievements, leaderboard, daily login reward and tutorial on the editor hub, with the server stand-in in-process.
+    public class ProgressTests
+    {
+        static void StartServer()
+        {
+            int port = FreePort(), http = FreePort();
+            CGameServer.Start(port, http, GameHost.NewSaveFolder());
+            CCCAppInfo.ServerName = "http://localhost:" + http + "/serverlist";
+            CCCAppInfo.ServerPort = port;
+        }
+
+        static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        // Starts the game on _Save and logs in to the hub (the tutorial's first match skipped).
+        static void LogInToHub(string _Save)
+        {
+            GameHost.Start(_Save);
+            CCCLoginManager.Instance.SkipBaseTutorial = true;
+            GameHost.Click("GuiButton_Start");
+            Assert.True(GameHost.RunUntil(() => CLogicManager.Instance.GetLogic<CCCGuiEditor>() != null));
+        }
+
+        static void Click(CGuiElement _Element)
+        {
+            EngineHost.SetMousePosition(_Element.GetCamera().WorldToScreenPoint(_Element.transform.position));
+            EngineHost.SetMouseButton(0, true);
+            GameHost.Run(1);
+            EngineHost.SetMouseButton(0, false);
+            GameHost.Run(1);
+        }
+
+        static T Logic<T>() where T : CLogic
+        {
+            return CLogicManager.Instance.GetLogic<T>();
+        }
+
+        [Fact]
+        public void AchievementReachedByItsEventPaysItsReward()
+        {
+            StartServer();
+            LogInToHub(GameHost.NewSaveFolder());
+            int rc = CGameManager.Instance.PremiumCoins;
+
+            CCCAchievementManager.Instance.OnNewFight(new CCCBaseFight { WinnerId = CGameManager.Instance.LocalPlayer.Id }, false, false);
+            GameHost.Click("GuiButton_Achievements");
+            Assert.True(GameHost.RunUntil(() => Logic<CCCMenuAchievements>() != null && Logic<CCCMenuAchievements>().IsReady));
+            CCCScrollAreaItemAchievement win = UnityEngine.Object.FindObjectsOfType<CCCScrollAreaItemAchievement>().Single(i => i.GetGameReward().Id == 5);
+            GameHost.Run(30);
+            Click(CUnityUtils.FindScript<CGuiButton>(win.gameObject, "GUIButton_Claim"));
+
+            Assert.Equal(rc + 10, CGameManager.Instance.PremiumCoins);
+            Assert.True(win.GetGameReward().IsFinished());
+        }
+
+        [Fact]
+        public void LeaderboardShowsThePlayersRankedByHonourAndAFightMovesThem()
+        {
+            StartServer();
+            foreach (var (name, honour) in new[] { ("Bob", 40), ("Alice", 120) })
+            {
+                CServerUser user = CGameServer.Users.Create(name, "pw");
+                user.m_Name = name;
+                user.m_Honour = honour;
+            }
+            LogInToHub(GameHost.NewSaveFolder());
+            Func<string> board = () => string.Join(" ", UnityEngine.Object.FindObjectsOfType<CCCScrollAreaItemLeaderBoardEntry>()
+                .Select(e => e.LeaderBoardUserData).OrderBy(u => u.Rank).Select(u => u.Rank + "." + u.Name + ":" + u.Honour));
+
+            CLogicManager.Instance.AddLogicExclusive<CCCMenuLeaderBoards>();
+            string me = CGameManager.Instance.LocalPlayer.Name;
+            Assert.True(GameHost.RunUntil(() => board() == "1.Alice:120 2.Bob:40 3." + me + ":0"));
+
+            CServerUser alice = CGameServer.Users.FindByLogin("Alice");
+            CCCFightDataManager.Instance.SaveFightToServer(new CCCBaseFight { WinnerId = CGameManager.Instance.LocalPlayer.Id, LoserId = alice.m_Id, WinnerHonour = 150, LoserHonour = -30 }, id => { });
+            Assert.True(GameHost.RunUntil(() => alice.m_Honour == 90));
+            CLogicManager.Instance.RemoveLogic(Logic<CCCMenuLeaderBoards>());
+            CCCLeaderBoardManager.Instance.ResetBoardTimers();
+            CLogicManager.Instance.AddLogicExclusive<CCCMenuLeaderBoards>();
+            Assert.True(GameHost.RunUntil(() => board() == "1." + me + ":150 2.Alice:90 3.Bob:40"));
+        }
+
+        [Fact]
+        public void DailyRewardIsPaidOnceADayAndTheStreakStartsAgainAfterAMissedDay()
+        {
+            StartServer();
+            string save = GameHost.NewSaveFolder();
+            DateTime day = new DateTime(2030, 5, 10, 12, 0, 0, DateTimeKind.Utc);
+            // logs in on the server's _Day, the last daily login _LastLogin days before
+            Action<DateTime, int> logIn = (_Day, _LastLogin) =>
+            {
+                LogInToHub(save);
+                CTimeManager.Instance.Init((long)(_Day - DateTime.UnixEpoch).TotalSeconds, null, null);
+                if (_LastLogin > 0)
+                    CCCMemoryDB.DailyLoginDate = _Day.Date.AddDays(-_LastLogin);
+            };
+
+            logIn(day, 1);
+            CCCMemoryDB.DailyLoginCount = 2;
+            Assert.True(GameHost.RunUntil(() => Logic<CCCPopupDailyLogin>() != null));
+            int rc = CGameManager.Instance.PremiumCoins;
+            GameHost.Run(5);
+            GameHost.Click("GuiButton_ClaimBonus");
+            Assert.Equal(rc + 5, CGameManager.Instance.PremiumCoins);
+            Assert.True(GameHost.RunUntil(() => Logic<CCCPopupDailyLogin>() == null));
+
+            logIn(day.AddHours(6), 0);
+            GameHost.Run(100);
+            Assert.Null(Logic<CCCPopupDailyLogin>());
+            Assert.Equal(3, CCCMemoryDB.DailyLoginCount);
+
+            logIn(day.AddDays(2), 0);
+            Assert.True(GameHost.RunUntil(() => Logic<CCCPopupDailyLogin>() != null));
+            Assert.Equal(1, CCCMemoryDB.DailyLoginCount);
+        }
+
+        [Fact]
+        public void TutorialStepBlocksTheOtherButtonsAndGoesOnWithItsTrigger()
+        {
+            StartServer();
+            string save = GameHost.NewSaveFolder();
+            LogInToHub(save);
+            Func<string> header = () => (Logic<CCCPopupTutorial>().FindElement("TutorialHeader") as CGuiTextBox).Text;
+
+            CCCTutorialManager.ActivateTrigger("#FIRST_MATCH#");
+            Assert.True(GameHost.RunUntil(() => Logic<CCCPopupTutorial>() != null && header() == "Your fortress"));
+            GameHost.Run(30);
+            GameHost.Click("GuiButton_Options");
+            GameHost.Run(5);
+            Assert.Null(Logic<CCCMenuSettings>());
+
+            GameHost.Click("BtnDone");
+            Assert.True(GameHost.RunUntil(() => header() == "Achievements"));
+            GameHost.Click("GuiButton_Achievements");
+            Assert.True(GameHost.RunUntil(() => Logic<CCCMenuAchievements>() != null));
+            GameHost.Run(30);
+
+            LogInToHub(save);
+            Assert.False(CCCTutorialManager.Instance.IsTutorialActive());
+        }
+    }
+}
