@@ -22,7 +22,6 @@ public static class CPluginHandlers
 		Add(GAME, -21, FirstLogin);
 		Add(GAME, -108, GetUserInfo);
 		Add(GAME, -33, GetLeaderboard);
-		Add(DYNAMIC, CCCMessageTypes.C2CDynamicData_RQ_AddFight, AddFight);
 		Add(DYNAMIC, CCCMessageTypes.C2CDynamicData_RQ_AddFortressConfiguration, AddFortressConfiguration);
 		Add(DYNAMIC, -126, LatestFortressConfiguration);
 		Add(GAME, -99, SetUserInfo);
@@ -32,6 +31,7 @@ public static class CPluginHandlers
 		Add(GAME, -41, PaymentInfo);
 		Add(GAME, (int)EType.CCCQueryNewsRequest, QueryNews);
 		Add(GAME, -2, AddKpiValue);
+		Add((int)CConnectionPlugin.PluginIds.DynamicData, CCCMessageTypes.C2CDynamicData_RQ_AddFight, AddFight);
 	}
 
 	public static void Add(int _PluginId, int _Type, Action<CServerConnection, Stream> _Handler, bool _Large = false)
@@ -183,38 +183,6 @@ public static class CPluginHandlers
 	private static int Week()
 	{
 		return (int)((CGameServer.Now() / 86400000.0 + 3) / 7);
-	}
-
-	// CCCAddFightRequest (request id, fight) -> CCCAddFightReply (-117: request id, fight id): winner and loser get the honour
-	// the fight gives them
-	private static void AddFight(CServerConnection _Connection, Stream _Request)
-	{
-		int requestId = CUtils.ReadFromStreamInt(_Request);
-		CUtils.ReadFromStreamInt(_Request);
-		CUtils.ReadFromStreamDouble(_Request);
-		CUtils.ReadFromStreamDouble(_Request);
-		int[] ids = { CUtils.ReadFromStreamInt(_Request), CUtils.ReadFromStreamInt(_Request) };
-		CUtils.ReadFromStreamInt(_Request);
-		CUtils.ReadFromStreamInt(_Request);
-		int[] honours = { CUtils.ReadFromStreamInt(_Request), CUtils.ReadFromStreamInt(_Request) };
-		for (int i = 0; i < 2; i++)
-		{
-			CServerUser user = CGameServer.Users.Get(ids[i]);
-			if (user == null || (i == 1 && ids[1] == ids[0]))
-				continue;
-			user.m_Honour += honours[i];
-			user.m_WeekHonour = (user.m_Week == Week() ? user.m_WeekHonour : 0) + honours[i];
-			user.m_Week = Week();
-			CGameServer.Users.Save(user);
-		}
-		CServerUser own = _Connection.m_User;
-		own.m_Fights++;
-		CGameServer.Users.Save(own);
-
-		MemoryStream reply = new MemoryStream();
-		CUtils.WriteToStream(reply, requestId);
-		CUtils.WriteToStream(reply, own.m_Id * 100000 + own.m_Fights);
-		_Connection.SendPlugin(DYNAMIC, CCCMessageTypes.C2CDynamicData_RE_AddFight, reply);
 	}
 
 	// CCCAddFortressConfigurationRequest -> CCCAddFortressConfiguration (-123: request id, fortress id): kept as the player's
@@ -409,5 +377,35 @@ public static class CPluginHandlers
 		MemoryStream reply = new MemoryStream();
 		CUtils.WriteToStream(reply, uuid);
 		_Connection.SendPlugin(GAME, -1, reply);
+	}
+
+	// CCCAddFightRequest (request id, category, start, end, then 16 ints) -> CCCAddFightReply (-117, request id, new id):
+	// the fight is kept in fights.txt, one line per fight; its id is its line number
+	private static void AddFight(CServerConnection _Connection, Stream _Request)
+	{
+		int requestId = CUtils.ReadFromStreamInt(_Request);
+		List<string> fields = new List<string> { CUtils.ReadFromStreamInt(_Request).ToString() };
+		fields.Add(CUtils.ReadFromStreamDouble(_Request).ToString());
+		fields.Add(CUtils.ReadFromStreamDouble(_Request).ToString());
+		for (int i = 0; i < 16; i++)
+			fields.Add(CUtils.ReadFromStreamInt(_Request).ToString());
+		string file = Path.Combine(CGameServer.Users.Folder, "fights.txt");
+		File.AppendAllText(file, string.Join("\t", fields) + "\n");
+		// winner and loser (fields 3, 4) get the honour the fight gives them (fields 7, 8)
+		for (int i = 0; i < 2; i++)
+		{
+			CServerUser user = CGameServer.Users.Get(int.Parse(fields[3 + i]));
+			if (user == null || (i == 1 && fields[4] == fields[3]))
+				continue;
+			user.m_Honour += int.Parse(fields[7 + i]);
+			user.m_WeekHonour = (user.m_Week == Week() ? user.m_WeekHonour : 0) + int.Parse(fields[7 + i]);
+			user.m_Week = Week();
+			CGameServer.Users.Save(user);
+		}
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, requestId);
+		CUtils.WriteToStream(reply, File.ReadAllLines(file).Length);
+		_Connection.SendPlugin((int)CConnectionPlugin.PluginIds.DynamicData, CCCMessageTypes.C2CDynamicData_RE_AddFight, reply);
 	}
 }

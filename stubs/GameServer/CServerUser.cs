@@ -30,6 +30,5 @@ public class CServerUser
 	// honour won this week (m_Week: weeks since 1970)
 	public int m_WeekHonour;
 	public int m_Week;
-	public int m_Fights;
 	public List<CServerFortress> m_Fortresses = new List<CServerFortress>();
 }
