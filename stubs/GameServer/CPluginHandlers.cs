@@ -151,7 +151,7 @@ public static class CPluginHandlers
 	}
 
 	// CCCGetLeaderboardRequest (mode, user id) -> CCCGetLeaderboardReply (-32): the named players by honour (weekly: honour won
-	// this week), rank 1 for the most; the top 100 and the asking player
+	// this week), ranked in that order (equal honour: the older account first); the top 100 and the asking player
 	private static void GetLeaderboard(CServerConnection _Connection, Stream _Request)
 	{
 		CCCGetLeaderboardRequest.Mode mode = (CCCGetLeaderboardRequest.Mode)CUtils.ReadFromStreamInt(_Request);
@@ -170,7 +170,7 @@ public static class CPluginHandlers
 		foreach (CServerUser user in shown)
 		{
 			CUtils.WriteToStream(reply, user.m_Id);
-			CUtils.WriteToStream(reply, 1 + users.Count(u => honour(u) > honour(user)));
+			CUtils.WriteToStream(reply, 1 + users.IndexOf(user));
 			CUtils.WriteToStream(reply, user.m_Level);
 			CUtils.WriteToStream(reply, user.m_Name);
 			CUtils.WriteToStream(reply, user.m_Connection != null);
