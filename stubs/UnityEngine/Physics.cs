@@ -74,8 +74,9 @@ namespace UnityEngine
 				tmax = Math.Min(tmax, t2);
 				if (tmin > tmax) return false;
 			}
-			if (tmax < 0) return false;
-			d = Math.Max(tmin, 0);
+			// like Unity, a ray that starts inside the box does not hit it
+			if (tmin < 0) return false;
+			d = tmin;
 			Vector3 n = Vector3.zero;
 			n[axis] = dir[axis] > 0 ? -1 : 1;
 			normal = transform.TransformDirection(n).normalized;
@@ -96,10 +97,9 @@ namespace UnityEngine
 			d = 0;
 			normal = Vector3.zero;
 			if (disc < 0) return false;
-			float s = (float)Math.Sqrt(disc), t = -b - s;
-			if (t < 0) t = -b + s;
+			float t = -b - (float)Math.Sqrt(disc);
 			if (t < 0) return false;
-			d = oc.sqrMagnitude <= r * r ? 0 : t;
+			d = t;
 			normal = (ray.GetPoint(d) - c).normalized;
 			return true;
 		}

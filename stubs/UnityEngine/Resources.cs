@@ -75,6 +75,7 @@ namespace UnityEngine
 
 		static Object LoadFile(string path, Type type)
 		{
+			path = path.TrimStart('/');
 			string dir = Path.Combine(Application.dataPath, "Resources", Path.GetDirectoryName(path) ?? "");
 			string name = Path.GetFileName(path);
 			bool wantsObject = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type == typeof(Object);

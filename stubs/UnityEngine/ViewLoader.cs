@@ -1,6 +1,6 @@
 // Builds GameObjects from a view (*.view): the plain text stand-in for Unity's scene and prefab files.
 // An object line is "Name key=value...", a "+Type member=value..." line adds a component to the object above it;
-// indentation gives the parent.
+// indentation gives the parent; an object without layer= is on its parent's layer.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,7 +62,7 @@ namespace UnityEngine
 					continue;
 				}
 				GameObject go = new GameObject(tokens[0], true);
-				if (parent != null) go.transform.SetParent(parent.transform, false); else roots.Add(go);
+				if (parent != null) { go.transform.SetParent(parent.transform, false); go.layer = parent.layer; } else roots.Add(go);
 				if (!names.ContainsKey(go.name)) names[go.name] = go;
 				for (int i = 1; i < tokens.Count; i++)
 				{

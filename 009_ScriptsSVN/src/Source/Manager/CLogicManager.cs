@@ -318,6 +318,8 @@ public class CLogicManager : CDralaviaManagerBase
                 logic.DestroyScenes();
             }
         }
+        // the logics whose scenes are there get their screens first, then start in order (a match's logic reads its GUI's screen)
+        List<CLogic> starting = new List<CLogic>();
         foreach (CLogic logic in m_Logics.ToArray())
         {
             if (!logic.m_bStarted && !logic.m_bRemoved && logic.m_Loads.TrueForAll(op => op.isDone))
@@ -328,6 +330,13 @@ public class CLogicManager : CDralaviaManagerBase
                     SetLayerDepth((CLogicGui)logic);
                 }
                 logic.m_bStarted = true;
+                starting.Add(logic);
+            }
+        }
+        foreach (CLogic logic in starting)
+        {
+            if (!logic.m_bRemoved)
+            {
                 logic.OnStart();
                 foreach (ILogicManagerListener listener in m_Listeners.ToArray())
                 {
