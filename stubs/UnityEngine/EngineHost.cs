@@ -56,7 +56,7 @@ namespace UnityEngine
 				if (!b.m_Destroyed && b.gameObject.IsLive) MonoBehaviour.Call(b, method, arg);
 		}
 
-		// Runs one frame: Starts, FixedUpdate, Update, Invokes, coroutines, LateUpdate, triggers, end-of-frame coroutines, destroys, scene loads.
+		// Runs one frame: Starts, FixedUpdate, rigidbodies, Update, Invokes, coroutines, LateUpdate, triggers, end-of-frame coroutines, destroys, scene loads.
 		public static void Step(float deltaTime)
 		{
 			Time.Advance(deltaTime);
@@ -64,6 +64,7 @@ namespace UnityEngine
 			RunStarts();
 			foreach (MonoBehaviour b in s_Behaviours.ToArray())
 				if (b.m_Started && Runs(b)) MonoBehaviour.Call(b, "FixedUpdate", null);
+			Physics.Simulate(Time.deltaTime);
 			foreach (MonoBehaviour b in s_Behaviours.ToArray())
 				if (b.m_Started && Runs(b)) MonoBehaviour.Call(b, "Update", null);
 			RunInvokes();

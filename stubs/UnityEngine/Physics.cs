@@ -1,5 +1,5 @@
 // Stand-in for Unity's physics: box and sphere colliders in world space, Physics.Raycast/RaycastAll, trigger callbacks,
-// and a Rigidbody that keeps its fields without simulating.
+// and a Rigidbody that falls with gravity and the forces added to it while it is not kinematic (no contacts).
 using System;
 using System.Collections.Generic;
 
@@ -122,8 +122,29 @@ namespace UnityEngine
 		public float drag { get; set; }
 		public float angularDrag { get; set; } = 0.05f;
 		public RigidbodyConstraints constraints { get; set; }
-		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) { }
-		public void AddExplosionForce(float force, Vector3 position, float radius) { }
+		internal Vector3 m_Acceleration;
+		// Force and Acceleration act over the next step; Impulse and VelocityChange change the velocity at once.
+		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
+		{
+			if (mode == ForceMode.Force || mode == ForceMode.Acceleration) m_Acceleration += mode == ForceMode.Force ? f / mass : f;
+			else velocity += mode == ForceMode.Impulse ? f / mass : f;
+		}
+		// A force away from the position, falling off to nothing at the radius.
+		public void AddExplosionForce(float force, Vector3 position, float radius)
+		{
+			Vector3 d = transform.position - position;
+			if (d.magnitude < radius) AddForce(d.normalized * force * (1 - d.magnitude / radius));
+		}
+		internal void Step(float dt)
+		{
+			if (!isKinematic && gameObject.activeInHierarchy)
+			{
+				velocity += ((useGravity ? Physics.gravity : Vector3.zero) + m_Acceleration) * dt;
+				if ((constraints & RigidbodyConstraints.FreezePositionZ) != 0) velocity = new Vector3(velocity.x, velocity.y, 0);
+				transform.position += velocity * dt;
+			}
+			m_Acceleration = Vector3.zero;
+		}
 	}
 
 	public static class Physics
@@ -159,6 +180,13 @@ namespace UnityEngine
 				foreach (Component c in go.m_Components)
 					if (c is Collider && ((Collider)c).Live) r.Add((Collider)c);
 			return r;
+		}
+
+		internal static void Simulate(float dt)
+		{
+			foreach (GameObject go in EngineHost.s_Objects.ToArray())
+				foreach (Component c in go.m_Components.ToArray())
+					if (c is Rigidbody && go.IsLive) ((Rigidbody)c).Step(dt);
 		}
 
 		static HashSet<KeyValuePair<Collider, Collider>> s_Touching = new HashSet<KeyValuePair<Collider, Collider>>();

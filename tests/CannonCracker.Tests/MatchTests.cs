@@ -53,13 +53,51 @@ namespace CannonCracker.Tests
             GameHost.Start(GameHost.NewSaveFolder());
             GameHost.Click("GuiButton_Start");
             Assert.True(RunUntil(() => CCCMatchManager.Instance != null, 3000));
-            for (int k = 0; k < 20; k++)
+            RunUntil(() => CCCMatchManager.Instance.MatchStart, 600);
+            for (int k = 0; k < 8 && !CCCMatchManager.Instance.MatchFinished; k++)
             {
-                RunUntil(() => false, 30);
+                CCCController me = CCCMatchManager.Instance.GetController(PlayerType.Player1);
+                CCCWeapon w = me.Weapons[0];
+                Vector3 from = Camera.main.WorldToScreenPoint(w.transform.position);
+                Console.Error.WriteLine("weapon at " + w.transform.position + " screen " + from + " spawn " + w.AmmoSpawnPointPosition + " status " + w.WeaponStatus + " ortho " + Camera.main.orthographicSize + " cam " + Camera.main.transform.position);
+                EngineHost.SetMousePosition(from);
+                EngineHost.SetMouseButton(0, true);
+                for (int f = 1; f <= 10; f++) { EngineHost.SetMousePosition(from + new Vector3(-12 * f, -8 * f, 0)); GameHost.Run(1); }
+                EngineHost.SetMouseButton(0, false);
+                GameHost.Run(1);
+                Console.Error.WriteLine("after shot: angle " + w.Angle + " power " + w.Power + " movables " + CCCMatchManager.Instance.MovableObjects.Count);
+                RunUntil(() => false, 120);
                 CCCMatchManager m = CCCMatchManager.Instance;
                 Console.Error.WriteLine("t=" + Time.time + " ready=" + m.ControllerReady + " matchReady=" + m.MatchReady + " start=" + m.MatchStart + " finished=" + m.MatchFinished
                     + " local=" + (m.LocalPlayerFortress ? m.LocalPlayerFortress.transform.position.ToString() : "-") + " other=" + (m.OtherPlayerFortress ? m.OtherPlayerFortress.transform.position.ToString() : "-"));
+                foreach (PlayerType pt in new[] { PlayerType.Player1, PlayerType.Player2 })
+                    foreach (CCCMatchComponent c in m.GetController(pt).Components) Console.Error.WriteLine("  " + pt + " " + c.ComponentFull.GameObjectName + " hp " + c.HpCurrent + " " + c.ComponentStatus + " at " + c.transform.position);
             }
+            RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null, 600);
+            Console.Error.WriteLine("results: " + (CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null));
+            CCCBaseFight fi = CCCMatchManager.Instance.Fight;
+            CCCBasePlayer p = CGameManager.Instance.LocalPlayer;
+            Console.Error.WriteLine("fight winner " + fi.WinnerId + " loser " + fi.LoserId + " wxp " + fi.WinnerXp + " wvc " + fi.WinnerVc + " lxp " + fi.LoserXp + " shots " + fi.WinnerTotalShots + " hits " + fi.WinnerShotsHit + " destr " + fi.WinnerTotalDestructions + " cat " + fi.Category);
+            Console.Error.WriteLine("player id " + p.Id + " xp " + p.Xp + " level " + p.Level + " coins " + p.IngameCoins + " honour " + p.Honour + " energy " + CGameManager.Instance.PremiumAmmos + " levelup " + CGameManager.Instance.HasLeveldUp);
+            foreach (CCCBasePlayerField pf in CCCMemoryDB.PlayerFields) Console.Error.WriteLine("field " + pf.FieldId + " " + pf.Status + " stars " + pf.Stars);
+            GameHost.Click("GuiButton_Continue");
+            RunUntil(() => false, 60);
+            Dump();
+            GameHost.Click("GuiButton_Ok");
+            RunUntil(() => false, 200);
+            Dump();
+        }
+
+        static void Dump()
+        {
+            foreach (GameObject go in EngineHost.GetRootObjects()) Dump(go.transform, 0);
+        }
+        static void Dump(Transform t, int d)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            tk2dTextMesh tm = t.GetComponent<tk2dTextMesh>();
+            Console.Error.WriteLine(new string(' ', 2 * d) + t.name + (tm != null ? " \"" + tm.text + "\"" : ""));
+            for (int i = 0; i < t.childCount; i++) Dump(t.GetChild(i), d + 1);
         }
     }
 }

@@ -371,7 +371,7 @@ public class CCCGuiMatch : CCCLogicGuiTutorial
         }
 
         #region Battle Time. Showing starts
-        if (m_BattleTimeEnabled)
+        if (m_BattleTimeEnabled && CCCMatchManager.Instance != null)
         {
             if (m_BattleTimeAttackPoints == -1 && CCCMatchManager.Instance.OtherPlayerFullComponent != null)
             {
