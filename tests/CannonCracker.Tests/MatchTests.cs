@@ -85,7 +85,39 @@ namespace CannonCracker.Tests
             Dump();
             GameHost.Click("GuiButton_Ok");
             RunUntil(() => false, 200);
+            try { CLogicManager.Instance.RemoveAllLogics(); } catch (Exception) { }
+            ((System.Collections.IList)typeof(CLogicManager).GetField("m_Logics", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CLogicManager.Instance)).Clear();
+            if (CCCLeaderBoardManager.Instance == null) CDralaviaMasterManager.Instance.AddManager<CCCLeaderBoardManager>("LeaderBoardManager");
+            Console.Error.WriteLine("adding selection; tutorial idx " + CCCTutorialManager.Instance.GetCurrentTutorialIdx() + " active " + CCCTutorialManager.IsBaseTutorialActiveStatic());
+            CLogicManager.Instance.AddLogic<CCCMenuGameSelection>();
+            for (int q = 0; q < 30; q++) { Console.Error.WriteLine("frame " + q); GameHost.Run(1); }
             Dump();
+            foreach (CCMonoBehaviour.CCCGuiLevelItem li in UnityEngine.Object.FindObjectsOfType<CCMonoBehaviour.CCCGuiLevelItem>())
+                if (li.PlayerField.FieldId == 2) ClickObject(CUnityUtils.FindGameObject(li.gameObject, "GuiButton_StartLevel"));
+            RunUntil(() => CCCMatchManager.Instance != null, 300);
+            Console.Error.WriteLine("second match: " + (CCCMatchManager.Instance != null) + " field " + CGameManager.Instance.Field.Id + " ai level " + CGameManager.Instance.AILevel);
+            RunUntil(() => CCCMatchManager.Instance.MatchStart, 600);
+            for (int k = 0; k < 40 && !CCCMatchManager.Instance.MatchFinished; k++)
+            {
+                RunUntil(() => false, 30);
+                CCCMatchManager m = CCCMatchManager.Instance;
+                CCCEnemyAIController ai = CCCEnemyAIController.GetInstance();
+                Console.Error.WriteLine("t=" + Time.time + " movables " + m.MovableObjects.Count + " finished " + m.MatchFinished + " start " + m.MatchStart + " tut " + CCCTutorialManager.IsBaseTutorialActiveStatic() + " ai " + ai.Active + " aw " + ai.m_Controller.Weapons[0].WeaponStatus + " " + ai.m_Controller.Weapons[0].Angle + " " + ai.m_Controller.Weapons[0].Power + " delayed " + ai.m_DelayedShotWaiting + " act " + ai.m_ActionTimer);
+                foreach (PlayerType pt in new[] { PlayerType.Player1, PlayerType.Player2 })
+                    foreach (CCCMatchComponent c in m.GetController(pt).Components) Console.Error.WriteLine("  " + pt + " " + c.ComponentFull.GameObjectName + " hp " + c.HpCurrent + " " + c.ComponentStatus);
+            }
+            RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null, 600);
+            Dump();
+        }
+
+        static void ClickObject(GameObject _Go)
+        {
+            Vector3 point = _Go.GetComponent<CGuiElement>().GetCamera().WorldToScreenPoint(_Go.transform.position);
+            EngineHost.SetMousePosition(point);
+            EngineHost.SetMouseButton(0, true);
+            GameHost.Run(1);
+            EngineHost.SetMouseButton(0, false);
+            GameHost.Run(1);
         }
 
         static void Dump()

@@ -318,7 +318,8 @@ public class CLogicManager : CDralaviaManagerBase
                 logic.DestroyScenes();
             }
         }
-        // the logics whose scenes are there get their screens first, then start in order (a match's logic reads its GUI's screen)
+        // the logics whose scenes are there get their screens first, then start in order (a match's logic reads its GUI's
+        // screen), then the listeners hear of them (the tutorial hears of the match once its GUI has started)
         List<CLogic> starting = new List<CLogic>();
         foreach (CLogic logic in m_Logics.ToArray())
         {
@@ -338,7 +339,13 @@ public class CLogicManager : CDralaviaManagerBase
             if (!logic.m_bRemoved)
             {
                 logic.OnStart();
-                foreach (ILogicManagerListener listener in m_Listeners.ToArray())
+            }
+        }
+        foreach (CLogic logic in starting)
+        {
+            foreach (ILogicManagerListener listener in m_Listeners.ToArray())
+            {
+                if (!logic.m_bRemoved)
                 {
                     listener.OnLogicAction(logic, EAction.ADD);
                 }
