@@ -1,7 +1,7 @@
 // Stands in for Unity's player (the host): lays out the first scene (a GameObject carrying the start component,
 // CGameInit), runs frames at a fixed step in real time and feeds them the input lines typed on stdin.
 // Usage: Player [--data ASSETS] [--save DIR] [--editor] [--start TYPE] [KEY=VALUE...]
-// Input: click NAME | drag NAME TARGET | key CODE | type TEXT | screen | wait SECONDS | quit
+// Input: click NAME | drag NAME TARGET | key CODE | type TEXT | screen | wait SECONDS | quit (NAME#K: the K-th of that name)
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -199,8 +199,12 @@ public static class CPlayer
 			_Point = new Vector3(x, y, 0);
 			return true;
 		}
+		// NAME#K: the K-th visible object of that name, in the order `screen` lists them
+		int k = 0, hash = _Target.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(_Target.Substring(hash + 1), out k)) _Target = _Target.Substring(0, hash);
 		List<GameObject> found = new List<GameObject>();
 		foreach (GameObject go in EngineHost.GetRootObjects()) Collect(go.transform, _Target, found);
+		if (k > 0) found = found.Count >= k ? new List<GameObject> { found[k - 1] } : new List<GameObject>();
 		GameObject top = null;
 		Camera cam = null;
 		foreach (GameObject go in found)

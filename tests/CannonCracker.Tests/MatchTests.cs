@@ -54,25 +54,23 @@ namespace CannonCracker.Tests
             GameHost.Click("GuiButton_Start");
             Assert.True(RunUntil(() => CCCMatchManager.Instance != null, 3000));
             RunUntil(() => CCCMatchManager.Instance.MatchStart, 600);
-            for (int k = 0; k < 8 && !CCCMatchManager.Instance.MatchFinished; k++)
+            for (int k = 0; k < 8; k++)
             {
-                CCCController me = CCCMatchManager.Instance.GetController(PlayerType.Player1);
-                CCCWeapon w = me.Weapons[0];
+                CCCWeapon w = CCCMatchManager.Instance.GetController(PlayerType.Player1).Weapons[0];
                 Vector3 from = Camera.main.WorldToScreenPoint(w.transform.position);
-                Console.Error.WriteLine("weapon at " + w.transform.position + " screen " + from + " spawn " + w.AmmoSpawnPointPosition + " status " + w.WeaponStatus + " ortho " + Camera.main.orthographicSize + " cam " + Camera.main.transform.position);
+                from.z = 0;
+                Vector3 to = new Vector3(250, 60, 0);
                 EngineHost.SetMousePosition(from);
                 EngineHost.SetMouseButton(0, true);
-                for (int f = 1; f <= 10; f++) { EngineHost.SetMousePosition(from + new Vector3(-12 * f, -8 * f, 0)); GameHost.Run(1); }
+                GameHost.Run(1);
+                for (int f = 1; f <= 10; f++) { EngineHost.SetMousePosition(Vector3.Lerp(from, to, f / 10f)); GameHost.Run(1); }
                 EngineHost.SetMouseButton(0, false);
                 GameHost.Run(1);
-                Console.Error.WriteLine("after shot: angle " + w.Angle + " power " + w.Power + " movables " + CCCMatchManager.Instance.MovableObjects.Count);
-                RunUntil(() => false, 120);
-                CCCMatchManager m = CCCMatchManager.Instance;
-                Console.Error.WriteLine("t=" + Time.time + " ready=" + m.ControllerReady + " matchReady=" + m.MatchReady + " start=" + m.MatchStart + " finished=" + m.MatchFinished
-                    + " local=" + (m.LocalPlayerFortress ? m.LocalPlayerFortress.transform.position.ToString() : "-") + " other=" + (m.OtherPlayerFortress ? m.OtherPlayerFortress.transform.position.ToString() : "-"));
-                foreach (PlayerType pt in new[] { PlayerType.Player1, PlayerType.Player2 })
-                    foreach (CCCMatchComponent c in m.GetController(pt).Components) Console.Error.WriteLine("  " + pt + " " + c.ComponentFull.GameObjectName + " hp " + c.HpCurrent + " " + c.ComponentStatus + " at " + c.transform.position);
+                GameHost.Run(150);
+                Console.Error.WriteLine("k=" + k + " finished " + CCCMatchManager.Instance.MatchFinished + " logics: " + string.Join(",", Logics()));
+                if (CCCMatchManager.Instance.MatchFinished) break;
             }
+            for (int k = 0; k < 10; k++) { GameHost.Run(30); Console.Error.WriteLine("logics: " + string.Join(",", Logics())); }
             RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null, 600);
             Console.Error.WriteLine("results: " + (CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null));
             CCCBaseFight fi = CCCMatchManager.Instance.Fight;
@@ -108,6 +106,11 @@ namespace CannonCracker.Tests
             }
             RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null, 600);
             Dump();
+        }
+
+        static System.Collections.Generic.IEnumerable<string> Logics()
+        {
+            foreach (object l in (System.Collections.IList)typeof(CLogicManager).GetField("m_Logics", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CLogicManager.Instance)) yield return l.ToString();
         }
 
         static void ClickObject(GameObject _Go)
