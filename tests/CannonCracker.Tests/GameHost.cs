@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 
 namespace CannonCracker.Tests
@@ -17,14 +18,17 @@ namespace CannonCracker.Tests
             return folder;
         }
 
-        public static void Start(string _SaveFolder, params string[] _Start)
+        // _Start: the start component (CGameInit by default); _Editor: played as in Unity's editor.
+        public static void Start(string _SaveFolder, Type _Start = null, bool _Editor = false)
         {
             EngineHost.Quit();
             EngineHost.Reset();
             typeof(CDralaviaMasterManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             EngineHost.Init(Path.Combine(AppContext.BaseDirectory, "Assets"), _SaveFolder);
+            EngineHost.IsEditor = _Editor;
             PlayerPrefs.SetInt("AlwaysUseBuiltInData", 1);
-            new GameObject("CGameInit").AddComponent<CGameInit>();
+            _Start = _Start ?? typeof(CGameInit);
+            new GameObject(_Start.Name).AddComponent(_Start);
             Run(30);
         }
 
@@ -34,6 +38,17 @@ namespace CannonCracker.Tests
             {
                 EngineHost.Step(Step);
             }
+        }
+
+        // Runs frames until _Done holds (the server's replies come over the network), at most _MaxFrames.
+        public static bool RunUntil(Func<bool> _Done, int _MaxFrames = 3000)
+        {
+            for (int i = 0; i < _MaxFrames && !_Done(); i++)
+            {
+                Run(1);
+                Thread.Sleep(2);
+            }
+            return _Done();
         }
 
         public static void Click(string _Name)

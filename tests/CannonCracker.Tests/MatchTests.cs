@@ -27,7 +27,7 @@ namespace CannonCracker.Tests
         {
             int port = FreePort(), http = FreePort();
             string data = GameHost.NewSaveFolder();
-            new Thread(() => CGameServer.Main(new[] { "--port", port.ToString(), "--http", http.ToString(), "--data", data })) { IsBackground = true }.Start();
+            CGameServer.Start(port, http, data);
             CCCAppInfo.ServerName = "http://localhost:" + http + "/serverlist";
             CCCAppInfo.ServerPort = port;
             Thread.Sleep(500);
