@@ -27,6 +27,7 @@ public static class CPluginHandlers
 		Add(GAME, -41, PaymentInfo);
 		Add(GAME, (int)EType.CCCQueryNewsRequest, QueryNews);
 		Add(GAME, -2, AddKpiValue);
+		Add((int)CConnectionPlugin.PluginIds.DynamicData, CCCMessageTypes.C2CDynamicData_RQ_AddFight, AddFight);
 	}
 
 	public static void Add(int _PluginId, int _Type, Action<CServerConnection, Stream> _Handler, bool _Large = false)
@@ -279,5 +280,24 @@ public static class CPluginHandlers
 		MemoryStream reply = new MemoryStream();
 		CUtils.WriteToStream(reply, uuid);
 		_Connection.SendPlugin(GAME, -1, reply);
+	}
+
+	// CCCAddFightRequest (request id, category, start, end, then 16 ints) -> CCCAddFightReply (-117, request id, new id):
+	// the fight is kept in fights.txt, one line per fight; its id is its line number
+	private static void AddFight(CServerConnection _Connection, Stream _Request)
+	{
+		int requestId = CUtils.ReadFromStreamInt(_Request);
+		List<string> fields = new List<string> { CUtils.ReadFromStreamInt(_Request).ToString() };
+		fields.Add(CUtils.ReadFromStreamDouble(_Request).ToString());
+		fields.Add(CUtils.ReadFromStreamDouble(_Request).ToString());
+		for (int i = 0; i < 16; i++)
+			fields.Add(CUtils.ReadFromStreamInt(_Request).ToString());
+		string file = Path.Combine(CGameServer.Users.Folder, "fights.txt");
+		File.AppendAllText(file, string.Join("\t", fields) + "\n");
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, requestId);
+		CUtils.WriteToStream(reply, File.ReadAllLines(file).Length);
+		_Connection.SendPlugin((int)CConnectionPlugin.PluginIds.DynamicData, CCCMessageTypes.C2CDynamicData_RE_AddFight, reply);
 	}
 }

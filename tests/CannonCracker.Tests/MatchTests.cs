@@ -54,21 +54,12 @@ namespace CannonCracker.Tests
             GameHost.Click("GuiButton_Start");
             Assert.True(RunUntil(() => CCCMatchManager.Instance != null, 3000));
             RunUntil(() => CCCMatchManager.Instance.MatchStart, 600);
-            for (int k = 0; k < 8; k++)
+            int shots = 0;
+            while (!CCCMatchManager.Instance.MatchFinished && shots < 20)
             {
-                CCCWeapon w = CCCMatchManager.Instance.GetController(PlayerType.Player1).Weapons[0];
-                Vector3 from = Camera.main.WorldToScreenPoint(w.transform.position);
-                from.z = 0;
-                Vector3 to = new Vector3(250, 60, 0);
-                EngineHost.SetMousePosition(from);
-                EngineHost.SetMouseButton(0, true);
-                GameHost.Run(1);
-                for (int f = 1; f <= 10; f++) { EngineHost.SetMousePosition(Vector3.Lerp(from, to, f / 10f)); GameHost.Run(1); }
-                EngineHost.SetMouseButton(0, false);
-                GameHost.Run(1);
-                GameHost.Run(150);
-                Console.Error.WriteLine("k=" + k + " finished " + CCCMatchManager.Instance.MatchFinished + " logics: " + string.Join(",", Logics()));
-                if (CCCMatchManager.Instance.MatchFinished) break;
+                if (FireAt(CCCMatchManager.Instance.GetController(PlayerType.Player2).Weapons[0].transform.position)) shots++;
+                GameHost.Run(30);
+                Console.Error.WriteLine("shots " + shots + " finished " + CCCMatchManager.Instance.MatchFinished);
             }
             for (int k = 0; k < 10; k++) { GameHost.Run(30); Console.Error.WriteLine("logics: " + string.Join(",", Logics())); }
             RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null, 600);
@@ -83,11 +74,11 @@ namespace CannonCracker.Tests
             Dump();
             GameHost.Click("GuiButton_Ok");
             RunUntil(() => false, 200);
-            try { CLogicManager.Instance.RemoveAllLogics(); } catch (Exception) { }
-            ((System.Collections.IList)typeof(CLogicManager).GetField("m_Logics", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CLogicManager.Instance)).Clear();
-            if (CCCLeaderBoardManager.Instance == null) CDralaviaMasterManager.Instance.AddManager<CCCLeaderBoardManager>("LeaderBoardManager");
-            Console.Error.WriteLine("adding selection; tutorial idx " + CCCTutorialManager.Instance.GetCurrentTutorialIdx() + " active " + CCCTutorialManager.IsBaseTutorialActiveStatic());
-            CLogicManager.Instance.AddLogic<CCCMenuGameSelection>();
+            RunUntil(() => CLogicManager.Instance.GetLogic<CCCGuiEditor>() != null, 300);
+            Console.Error.WriteLine("hub logics: " + string.Join(",", Logics()));
+            GameHost.Click("GuiButton_StartBattle");
+            RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameSelection>() != null, 300);
+            Console.Error.WriteLine("map logics: " + string.Join(",", Logics()));
             for (int q = 0; q < 30; q++) { Console.Error.WriteLine("frame " + q); GameHost.Run(1); }
             Dump();
             foreach (CCMonoBehaviour.CCCGuiLevelItem li in UnityEngine.Object.FindObjectsOfType<CCMonoBehaviour.CCCGuiLevelItem>())
@@ -111,6 +102,19 @@ namespace CannonCracker.Tests
         static System.Collections.Generic.IEnumerable<string> Logics()
         {
             foreach (object l in (System.Collections.IList)typeof(CLogicManager).GetField("m_Logics", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CLogicManager.Instance)) yield return l.ToString();
+        }
+
+        // The local player's weapon fires at _Target as the drag would have aimed it: the lowest angle that reaches it.
+        static bool FireAt(Vector3 _Target)
+        {
+            CCCWeaponController me = (CCCWeaponController)CCCMatchManager.Instance.GetController(PlayerType.Player1);
+            CCCWeapon w = me.ActiveWeaponScript;
+            float angle, power;
+            Vector2 path = (Vector2)_Target - (Vector2)w.AmmoSpawnPointPosition;
+            CUnityUtils.GetSpeedAndAngle(path, 10, w.MaxAngle, 1, w.AdditionalPower, w.MaxPower, 1, CCCMatchManager.Wind - new Vector2(0, 98.1f), out angle, out power);
+            w.SetAngle(angle);
+            w.SetShotPower(power);
+            return me.HostRequestShoot();
         }
 
         static void ClickObject(GameObject _Go)
