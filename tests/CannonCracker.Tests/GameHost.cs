@@ -24,12 +24,31 @@ namespace CannonCracker.Tests
             EngineHost.Quit();
             EngineHost.Reset();
             typeof(CDralaviaMasterManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // as in a new process: the save data's static lists, the sync's pending requests and the button filters
+            // (the login manager's outlives it) start empty
+            ClearStatics(typeof(CCCMemoryDB));
+            ClearStatics(typeof(CCCLocalDataStorageSync));
+            ClearStatics(typeof(CGuiButton));
+            CCCMemoryDB.LastPlayer = new CCCBasePlayer();
             EngineHost.Init(Path.Combine(AppContext.BaseDirectory, "Assets"), _SaveFolder);
             EngineHost.IsEditor = _Editor;
             PlayerPrefs.SetInt("AlwaysUseBuiltInData", 1);
             _Start = _Start ?? typeof(CGameInit);
             new GameObject(_Start.Name).AddComponent(_Start);
             Run(30);
+        }
+
+        static void ClearStatics(Type _Type)
+        {
+            foreach (FieldInfo field in _Type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                object value = field.GetValue(null);
+                MethodInfo clear = value != null ? value.GetType().GetMethod("Clear", Type.EmptyTypes) : null;
+                if (clear != null)
+                {
+                    clear.Invoke(value, null);
+                }
+            }
         }
 
         public static void Run(int _Frames)

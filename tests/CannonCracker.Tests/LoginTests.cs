@@ -9,7 +9,7 @@ namespace CannonCracker.Tests
     // The game logs in to the game server stand-in, started in-process on free ports.
     public class LoginTests
     {
-        static void StartServer()
+        internal static void StartServer()
         {
             int port = FreePort(), http = FreePort();
             CGameServer.Start(port, http, GameHost.NewSaveFolder());

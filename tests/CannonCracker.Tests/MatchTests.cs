@@ -1,142 +1,118 @@
-using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
+using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace CannonCracker.Tests
 {
-    public class MatchTests
+    // Campaign matches in the engine stand-in, logged in to the game server stand-in (in-process, free ports).
+    public class MatchTests : System.IDisposable
     {
-        ITestOutputHelper m_Out;
-        public MatchTests(ITestOutputHelper _Out) { m_Out = _Out; }
-
-        static int FreePort()
+        public void Dispose()
         {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int p = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return p;
+            CGameServer.Stop();
         }
 
-        static void StartServer()
+        // A new player's start: logged in, the first field's match (the tutorial's: the AI does not fire) runs;
+        // the countdown's end spends one energy point.
+        static CCCMatchManager StartFirstMatch()
         {
-            int port = FreePort(), http = FreePort();
-            string data = GameHost.NewSaveFolder();
-            CGameServer.Start(port, http, data);
-            CCCAppInfo.ServerName = "http://localhost:" + http + "/serverlist";
-            CCCAppInfo.ServerPort = port;
-            Thread.Sleep(500);
-        }
-
-        static bool RunUntil(Func<bool> _Done, int _MaxFrames)
-        {
-            for (int i = 0; i < _MaxFrames; i++)
-            {
-                if (_Done()) return true;
-                GameHost.Run(1);
-                Thread.Sleep(1);
-            }
-            return _Done();
-        }
-
-        [Fact]
-        public void DevMatch()
-        {
-            StreamWriter log = new StreamWriter("/tmp/i8-game.log") { AutoFlush = true };
-            Console.SetError(log); Console.SetOut(log);
-            StartServer();
+            LoginTests.StartServer();
             GameHost.Start(GameHost.NewSaveFolder());
             GameHost.Click("GuiButton_Start");
-            Assert.True(RunUntil(() => CCCMatchManager.Instance != null, 3000));
-            RunUntil(() => CCCMatchManager.Instance.MatchStart, 600);
-            int shots = 0;
-            while (!CCCMatchManager.Instance.MatchFinished && shots < 20)
-            {
-                if (FireAt(CCCMatchManager.Instance.GetController(PlayerType.Player2).Weapons[0].transform.position)) shots++;
-                GameHost.Run(30);
-                Console.Error.WriteLine("shots " + shots + " finished " + CCCMatchManager.Instance.MatchFinished);
-            }
-            for (int k = 0; k < 10; k++) { GameHost.Run(30); Console.Error.WriteLine("logics: " + string.Join(",", Logics())); }
-            RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null, 600);
-            Console.Error.WriteLine("results: " + (CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null));
-            CCCBaseFight fi = CCCMatchManager.Instance.Fight;
-            CCCBasePlayer p = CGameManager.Instance.LocalPlayer;
-            Console.Error.WriteLine("fight winner " + fi.WinnerId + " loser " + fi.LoserId + " wxp " + fi.WinnerXp + " wvc " + fi.WinnerVc + " lxp " + fi.LoserXp + " shots " + fi.WinnerTotalShots + " hits " + fi.WinnerShotsHit + " destr " + fi.WinnerTotalDestructions + " cat " + fi.Category);
-            Console.Error.WriteLine("player id " + p.Id + " xp " + p.Xp + " level " + p.Level + " coins " + p.IngameCoins + " honour " + p.Honour + " energy " + CGameManager.Instance.PremiumAmmos + " levelup " + CGameManager.Instance.HasLeveldUp);
-            foreach (CCCBasePlayerField pf in CCCMemoryDB.PlayerFields) Console.Error.WriteLine("field " + pf.FieldId + " " + pf.Status + " stars " + pf.Stars);
-            GameHost.Click("GuiButton_Continue");
-            RunUntil(() => false, 60);
-            Dump();
-            GameHost.Click("GuiButton_Ok");
-            RunUntil(() => false, 200);
-            RunUntil(() => CLogicManager.Instance.GetLogic<CCCGuiEditor>() != null, 300);
-            Console.Error.WriteLine("hub logics: " + string.Join(",", Logics()));
-            GameHost.Click("GuiButton_StartBattle");
-            RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameSelection>() != null, 300);
-            Console.Error.WriteLine("map logics: " + string.Join(",", Logics()));
-            for (int q = 0; q < 30; q++) { Console.Error.WriteLine("frame " + q); GameHost.Run(1); }
-            Dump();
-            foreach (CCMonoBehaviour.CCCGuiLevelItem li in UnityEngine.Object.FindObjectsOfType<CCMonoBehaviour.CCCGuiLevelItem>())
-                if (li.PlayerField.FieldId == 2) ClickObject(CUnityUtils.FindGameObject(li.gameObject, "GuiButton_StartLevel"));
-            RunUntil(() => CCCMatchManager.Instance != null, 300);
-            Console.Error.WriteLine("second match: " + (CCCMatchManager.Instance != null) + " field " + CGameManager.Instance.Field.Id + " ai level " + CGameManager.Instance.AILevel);
-            RunUntil(() => CCCMatchManager.Instance.MatchStart, 600);
-            for (int k = 0; k < 40 && !CCCMatchManager.Instance.MatchFinished; k++)
-            {
-                RunUntil(() => false, 30);
-                CCCMatchManager m = CCCMatchManager.Instance;
-                CCCEnemyAIController ai = CCCEnemyAIController.GetInstance();
-                Console.Error.WriteLine("t=" + Time.time + " movables " + m.MovableObjects.Count + " finished " + m.MatchFinished + " start " + m.MatchStart + " tut " + CCCTutorialManager.IsBaseTutorialActiveStatic() + " ai " + ai.Active + " aw " + ai.m_Controller.Weapons[0].WeaponStatus + " " + ai.m_Controller.Weapons[0].Angle + " " + ai.m_Controller.Weapons[0].Power + " delayed " + ai.m_DelayedShotWaiting + " act " + ai.m_ActionTimer);
-                foreach (PlayerType pt in new[] { PlayerType.Player1, PlayerType.Player2 })
-                    foreach (CCCMatchComponent c in m.GetController(pt).Components) Console.Error.WriteLine("  " + pt + " " + c.ComponentFull.GameObjectName + " hp " + c.HpCurrent + " " + c.ComponentStatus);
-            }
-            RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null, 600);
-            Dump();
+            Assert.True(GameHost.RunUntil(() => CCCMatchManager.Instance != null));
+            float energy = CGameManager.Instance.PremiumAmmos;
+            Assert.True(GameHost.RunUntil(() => CCCMatchManager.Instance.MatchStart));
+            Assert.Equal(energy - 1, CGameManager.Instance.PremiumAmmos);
+            return CCCMatchManager.Instance;
         }
 
-        static System.Collections.Generic.IEnumerable<string> Logics()
-        {
-            foreach (object l in (System.Collections.IList)typeof(CLogicManager).GetField("m_Logics", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CLogicManager.Instance)) yield return l.ToString();
-        }
-
-        // The local player's weapon fires at _Target as the drag would have aimed it: the lowest angle that reaches it.
+        // The local player's weapon fires as a drag would aim it: the lowest angle (from 10 degrees) whose shot reaches _Target.
         static bool FireAt(Vector3 _Target)
         {
             CCCWeaponController me = (CCCWeaponController)CCCMatchManager.Instance.GetController(PlayerType.Player1);
-            CCCWeapon w = me.ActiveWeaponScript;
+            CCCWeapon weapon = me.ActiveWeaponScript;
             float angle, power;
-            Vector2 path = (Vector2)_Target - (Vector2)w.AmmoSpawnPointPosition;
-            CUnityUtils.GetSpeedAndAngle(path, 10, w.MaxAngle, 1, w.AdditionalPower, w.MaxPower, 1, CCCMatchManager.Wind - new Vector2(0, 98.1f), out angle, out power);
-            w.SetAngle(angle);
-            w.SetShotPower(power);
+            CUnityUtils.GetSpeedAndAngle(_Target - weapon.AmmoSpawnPointPosition, 10, weapon.MaxAngle, 1, weapon.AdditionalPower, weapon.MaxPower, 1, CCCMatchManager.Wind - new Vector2(0, 98.1f), out angle, out power);
+            weapon.SetAngle(angle);
+            weapon.SetShotPower(power);
             return me.HostRequestShoot();
         }
 
-        static void ClickObject(GameObject _Go)
+        [Fact]
+        public void ShotsDestroyTheAIsWeaponAndTheFightRecordCarriesTheRewards()
         {
-            Vector3 point = _Go.GetComponent<CGuiElement>().GetCamera().WorldToScreenPoint(_Go.transform.position);
-            EngineHost.SetMousePosition(point);
-            EngineHost.SetMouseButton(0, true);
-            GameHost.Run(1);
-            EngineHost.SetMouseButton(0, false);
-            GameHost.Run(1);
+            CCCMatchManager match = StartFirstMatch();
+            CCCBasePlayer player = CGameManager.Instance.LocalPlayer;
+            int coins = player.IngameCoins, xp = player.Xp;
+            int shots = 0;
+            for (int i = 0; i < 600 && !match.MatchFinished; i++)
+            {
+                shots += FireAt(match.GetController(PlayerType.Player2).Weapons[0].transform.position) ? 1 : 0;
+                GameHost.Run(10);
+            }
+
+            CCCBaseFight fight = match.Fight;
+            Assert.True(match.MatchFinished);
+            Assert.Equal(player.Id, fight.WinnerId);
+            Assert.Equal(-1, fight.LoserId);
+            Assert.Equal(FightCategory.CAMPAIGN, fight.Category);
+            Assert.Equal(shots, fight.WinnerTotalShots);
+            Assert.Equal(shots, fight.WinnerShotsHit);
+            Assert.Equal(CCCMedals.HIT_FIRST | CCCMedals.DESTROYED_FIRST | CCCMedals.MORE_OR_SAME_HITS, fight.WinnerMedals);
+            Assert.Contains(fight, CCCMemoryDB.Fights);
+            Assert.Equal(coins + fight.WinnerVc, player.IngameCoins);
+            Assert.Equal(xp + fight.WinnerXp, player.Xp);
+            Assert.Equal(CGameManager.Instance.CalculateStars(true, fight), CCCMemoryDB.PlayerFields[0].Stars);
+            Assert.Equal(FieldStatus.Available, CCCMemoryDB.PlayerFields[1].Status);
+
+            Assert.True(GameHost.RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null));
+            Assert.Equal(fight.WinnerVc.ToString(), GameObject.Find("GuiTextBox_Result_VC").GetComponent<tk2dTextMesh>().text);
         }
 
-        static void Dump()
+        [Fact]
+        public void DamageAsLargeAsItsHpDestroysAComponentWithWhatStandsOnIt()
         {
-            foreach (GameObject go in EngineHost.GetRootObjects()) Dump(go.transform, 0);
+            CCCMatchManager match = StartFirstMatch();
+            CCCController ai = match.GetController(PlayerType.Player2);
+            CCCMatchComponent holder = ai.Components.First(c => c.ComponentFull.Category == ComponentCategory.WeaponHolder);
+
+            match.HostRequestCollision(PlayerType.Player2, holder, 0, holder.transform.position, 80, AmmoCategory.Cannon);
+            Assert.Equal(120, holder.HpCurrent);
+            Assert.False(match.MatchFinished);
+
+            match.HostRequestCollision(PlayerType.Player2, holder, 0, holder.transform.position, 120, AmmoCategory.Cannon);
+            Assert.Equal(ComponentStatus.Destroyed, holder.ComponentStatus);
+            Assert.Equal(ComponentStatus.Destroyed, ai.Weapons[0].ComponentStatus);
+            Assert.True(match.MatchFinished);
+            Assert.Equal(PlayerType.Player1, match.Winner);
         }
-        static void Dump(Transform t, int d)
+
+        [Fact]
+        public void AIOfTheFieldsLevelFiresWhenItsActionTimerFromTheParamsRunsOut()
         {
-            if (!t.gameObject.activeInHierarchy) return;
-            tk2dTextMesh tm = t.GetComponent<tk2dTextMesh>();
-            Console.Error.WriteLine(new string(' ', 2 * d) + t.name + (tm != null ? " \"" + tm.text + "\"" : ""));
-            for (int i = 0; i < t.childCount; i++) Dump(t.GetChild(i), d + 1);
+            LoginTests.StartServer();
+            GameHost.Start(GameHost.NewSaveFolder());
+            CCCLoginManager.Instance.SkipBaseTutorial = true;
+            GameHost.Click("GuiButton_Start");
+            Assert.True(GameHost.RunUntil(() => CLogicManager.Instance.GetLogic<CCCGuiEditor>() != null));
+            GameHost.Run(30);
+            GameHost.Click("GuiButton_StartBattle");
+            Assert.True(GameHost.RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameSelection>() != null));
+            GameHost.Run(30);
+            GameHost.Click("GuiButton_StartLevel");
+            Assert.True(GameHost.RunUntil(() => CCCMatchManager.Instance != null && CCCMatchManager.Instance.MatchStart));
+
+            CCCEnemyAIController ai = CCCEnemyAIController.GetInstance();
+            Assert.True(ai.Active);
+            Assert.Equal(CGameManager.Instance.Field.LevelIndex, ai.m_Config.Level);
+            Assert.Equal(4f, ai.m_Config.ActionTimer);
+            GameHost.RunUntil(() => CCCMatchManager.Instance.MovableObjects.Values.Any(o => o is CCCAmmo && ((CCCAmmo)o).PlayerType == PlayerType.Player2), 300);
+
+            CCCWeapon weapon = ai.m_Controller.Weapons[0];
+            float firstShot = ai.m_Config.ActionTimer + ai.m_Config.ShotDelayTimer;
+            Assert.InRange(CCCMatchManager.Instance.MatchDuration, firstShot - 2 * GameHost.Step, firstShot + GameHost.Step);
+            Assert.InRange(weapon.Angle, weapon.MinAngle, weapon.MaxAngle);
+            Assert.InRange(weapon.Power, 1f, weapon.MaxPower);
         }
     }
 }
