@@ -402,11 +402,14 @@ public static class CUnityUtils
 			_Start.z);
 	}
 
+	/// <summary>
+	/// The velocity, in the shot's own time, with which a trajectory started at that moment goes on the same way.
+	/// </summary>
 	public static Vector3 GetTrajectoryVelocity(Vector3 _Velocity, float _Time, float _Gravity, float _SpeedFactor, Vector2 _Wind)
 	{
 		float t = _Time * _SpeedFactor;
 		Vector2 acceleration = GetAcceleration(_Gravity, _Wind);
-		return new Vector3((_Velocity.x + acceleration.x * t) * _SpeedFactor, (_Velocity.y + acceleration.y * t) * _SpeedFactor, 0.0f);
+		return new Vector3(_Velocity.x + acceleration.x * t, _Velocity.y + acceleration.y * t, 0.0f);
 	}
 
 	/// <summary>
