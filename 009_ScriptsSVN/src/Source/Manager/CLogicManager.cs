@@ -318,6 +318,9 @@ public class CLogicManager : CDralaviaManagerBase
                 logic.DestroyScenes();
             }
         }
+        // the logics whose scenes are there get their screens first, then start in order (a match's logic reads its GUI's
+        // screen), then the listeners hear of them (the tutorial hears of the match once its GUI has started)
+        List<CLogic> starting = new List<CLogic>();
         foreach (CLogic logic in m_Logics.ToArray())
         {
             if (!logic.m_bStarted && !logic.m_bRemoved && logic.m_Loads.TrueForAll(op => op.isDone))
@@ -328,8 +331,21 @@ public class CLogicManager : CDralaviaManagerBase
                     SetLayerDepth((CLogicGui)logic);
                 }
                 logic.m_bStarted = true;
+                starting.Add(logic);
+            }
+        }
+        foreach (CLogic logic in starting)
+        {
+            if (!logic.m_bRemoved)
+            {
                 logic.OnStart();
-                foreach (ILogicManagerListener listener in m_Listeners.ToArray())
+            }
+        }
+        foreach (CLogic logic in starting)
+        {
+            foreach (ILogicManagerListener listener in m_Listeners.ToArray())
+            {
+                if (!logic.m_bRemoved)
                 {
                     listener.OnLogicAction(logic, EAction.ADD);
                 }
