@@ -24,6 +24,8 @@ namespace CannonCracker.Tests
             EngineHost.Quit();
             EngineHost.Reset();
             typeof(CDralaviaMasterManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // the hub adds the leaderboard manager when there is none yet
+            typeof(CCCLeaderBoardManager).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             // as in a new process: the save data's static lists, the sync's pending requests and the button filters
             // (the login manager's outlives it) start empty
             ClearStatics(typeof(CCCMemoryDB));

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -10,23 +8,6 @@ namespace CannonCracker.Tests
     // Achievements, leaderboard, daily login reward and tutorial on the editor hub, with the server stand-in in-process.
     public class ProgressTests
     {
-        static void StartServer()
-        {
-            int port = FreePort(), http = FreePort();
-            CGameServer.Start(port, http, GameHost.NewSaveFolder());
-            CCCAppInfo.ServerName = "http://localhost:" + http + "/serverlist";
-            CCCAppInfo.ServerPort = port;
-        }
-
-        static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         // Starts the game on _Save and logs in to the hub (the tutorial's first match skipped).
         static void LogInToHub(string _Save)
         {
@@ -53,7 +34,7 @@ namespace CannonCracker.Tests
         [Fact]
         public void AchievementReachedByItsEventPaysItsReward()
         {
-            StartServer();
+            LoginTests.StartServer();
             LogInToHub(GameHost.NewSaveFolder());
             int rc = CGameManager.Instance.PremiumCoins;
 
@@ -71,7 +52,7 @@ namespace CannonCracker.Tests
         [Fact]
         public void LeaderboardShowsThePlayersRankedByHonourAndAFightMovesThem()
         {
-            StartServer();
+            LoginTests.StartServer();
             foreach (var (name, honour) in new[] { ("Bob", 40), ("Alice", 120) })
             {
                 CServerUser user = CGameServer.Users.Create(name, "pw");
@@ -98,7 +79,7 @@ namespace CannonCracker.Tests
         [Fact]
         public void DailyRewardIsPaidOnceADayAndTheStreakStartsAgainAfterAMissedDay()
         {
-            StartServer();
+            LoginTests.StartServer();
             string save = GameHost.NewSaveFolder();
             DateTime day = new DateTime(2030, 5, 10, 12, 0, 0, DateTimeKind.Utc);
             // logs in on the server's _Day, the last daily login _LastLogin days before
@@ -132,7 +113,7 @@ namespace CannonCracker.Tests
         [Fact]
         public void TutorialStepBlocksTheOtherButtonsAndGoesOnWithItsTrigger()
         {
-            StartServer();
+            LoginTests.StartServer();
             string save = GameHost.NewSaveFolder();
             LogInToHub(save);
             Func<string> header = () => (Logic<CCCPopupTutorial>().FindElement("TutorialHeader") as CGuiTextBox).Text;
