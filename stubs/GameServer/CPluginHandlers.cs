@@ -12,6 +12,7 @@ public static class CPluginHandlers
 	private const int GAME = 101;
 	private const int BALANCING = (int)CConnectionPlugin.PluginIds.ExchangeShapeTeaser;
 	private const int VCM = 103;
+	private const int DYNAMIC = (int)CConnectionPlugin.PluginIds.DynamicData;
 
 	private static Dictionary<int, Action<CServerConnection, Stream>> s_Handlers = new Dictionary<int, Action<CServerConnection, Stream>>();
 	private static HashSet<int> s_Large = new HashSet<int>();
@@ -22,6 +23,9 @@ public static class CPluginHandlers
 		Add(BALANCING, CCCMessageTypes.C2STransport_ExchangeShapeTeaser_RQ_FileCheck, BalancingDataCheck);
 		Add(GAME, -21, FirstLogin);
 		Add(GAME, -108, GetUserInfo);
+		Add(GAME, -33, GetLeaderboard);
+		Add(DYNAMIC, CCCMessageTypes.C2CDynamicData_RQ_AddFortressConfiguration, AddFortressConfiguration);
+		Add(DYNAMIC, -126, LatestFortressConfiguration);
 		Add(GAME, -99, SetUserInfo);
 		Add(GAME, -75, SyncChecksums);
 		Add(GAME, -71, SyncLocal);
@@ -35,6 +39,7 @@ public static class CPluginHandlers
 		Add(GAME, -13, CouponGift);
 		Add(GAME, -11, PurchaseValidationAndroid);
 		Add(VCM, -120, VcmBalance);
+		Add((int)CConnectionPlugin.PluginIds.DynamicData, CCCMessageTypes.C2CDynamicData_RQ_AddFight, AddFight);
 	}
 
 	public static void Add(int _PluginId, int _Type, Action<CServerConnection, Stream> _Handler, bool _Large = false)
@@ -151,6 +156,99 @@ public static class CPluginHandlers
 		}
 		CUtils.WriteToStream(reply, CUtils.ReadFromStreamBool(_Request));
 		_Connection.SendPlugin(GAME, -107, reply);
+	}
+
+	// CCCGetLeaderboardRequest (mode, user id) -> CCCGetLeaderboardReply (-32): the named players by honour (weekly: honour won
+	// this week), ranked in that order (equal honour: the older account first); the top 100 and the asking player
+	private static void GetLeaderboard(CServerConnection _Connection, Stream _Request)
+	{
+		CCCGetLeaderboardRequest.Mode mode = (CCCGetLeaderboardRequest.Mode)CUtils.ReadFromStreamInt(_Request);
+		int userId = CUtils.ReadFromStreamInt(_Request);
+		bool weekly = mode == CCCGetLeaderboardRequest.Mode.Weekly;
+		int week = Week();
+		Func<CServerUser, int> honour = u => !weekly ? u.m_Honour : u.m_Week == week ? u.m_WeekHonour : 0;
+		List<CServerUser> users = CGameServer.Users.All.Where(u => u.m_Name != null).OrderByDescending(honour).ThenBy(u => u.m_Id).ToList();
+		List<CServerUser> shown = users.Where((u, i) => i < 100 || u.m_Id == userId).ToList();
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, (int)mode);
+		CUtils.WriteToStream(reply, userId);
+		CUtils.WriteToStream(reply, weekly ? ((week + 1) * 7 - 3) * 86400000.0 : CGameServer.Now() + 60000);
+		CUtils.WriteToStream(reply, shown.Count);
+		foreach (CServerUser user in shown)
+		{
+			CUtils.WriteToStream(reply, user.m_Id);
+			CUtils.WriteToStream(reply, 1 + users.IndexOf(user));
+			CUtils.WriteToStream(reply, user.m_Level);
+			CUtils.WriteToStream(reply, user.m_Name);
+			CUtils.WriteToStream(reply, user.m_Connection != null);
+			CUtils.WriteToStream(reply, honour(user));
+		}
+		_Connection.SendPlugin(GAME, -32, reply);
+	}
+
+	// weeks since 1970, Monday to Sunday
+	private static int Week()
+	{
+		return (int)((CGameServer.Now() / 86400000.0 + 3) / 7);
+	}
+
+	// CCCAddFortressConfigurationRequest -> CCCAddFortressConfiguration (-123: request id, fortress id): kept as the player's
+	// configuration for its slot
+	private static void AddFortressConfiguration(CServerConnection _Connection, Stream _Request)
+	{
+		int requestId = CUtils.ReadFromStreamInt(_Request);
+		CServerFortress fortress = new CServerFortress();
+		fortress.m_Time = CUtils.ReadFromStreamDouble(_Request);
+		fortress.m_Slot = CUtils.ReadFromStreamInt(_Request);
+		fortress.m_Name = CUtils.ReadFromStreamString(_Request);
+		fortress.m_Components = new byte[CUtils.ReadFromStreamInt(_Request)];
+		_Request.ReadExactly(fortress.m_Components);
+		fortress.m_TotalAp = CUtils.ReadFromStreamInt(_Request);
+		fortress.m_TotalHp = CUtils.ReadFromStreamInt(_Request);
+		fortress.m_VanityItems = new int[CUtils.ReadFromStreamInt(_Request)];
+		for (int i = 0; i < fortress.m_VanityItems.Length; i++)
+			fortress.m_VanityItems[i] = CUtils.ReadFromStreamInt(_Request);
+		fortress.m_Id = 1 + CGameServer.Users.All.SelectMany(u => u.m_Fortresses).Select(f => f.m_Id).DefaultIfEmpty().Max();
+		_Connection.m_User.m_Fortresses.RemoveAll(f => f.m_Slot == fortress.m_Slot);
+		_Connection.m_User.m_Fortresses.Add(fortress);
+		CGameServer.Users.Save(_Connection.m_User);
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, requestId);
+		CUtils.WriteToStream(reply, fortress.m_Id);
+		_Connection.SendPlugin(DYNAMIC, CCCMessageTypes.C2CDynamicData_RE_AddFortressConfiguration, reply);
+	}
+
+	// CCCLatestFortressConfigurationRequest (request id, player id, slot) -> CCCLatestFortressConfiguration (-125): the last
+	// configuration that player sent for the slot (failure 1 when there is none)
+	private static void LatestFortressConfiguration(CServerConnection _Connection, Stream _Request)
+	{
+		int requestId = CUtils.ReadFromStreamInt(_Request);
+		CServerUser user = CGameServer.Users.Get(CUtils.ReadFromStreamInt(_Request));
+		int slot = CUtils.ReadFromStreamInt(_Request);
+		CServerFortress fortress = user == null ? null : user.m_Fortresses.LastOrDefault(f => f.m_Slot == slot);
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, requestId);
+		CUtils.WriteToStream(reply, (byte)(fortress == null ? 1 : 0));
+		if (fortress != null)
+		{
+			CUtils.WriteToStream(reply, fortress.m_Id);
+			CUtils.WriteToStream(reply, fortress.m_Time);
+			CUtils.WriteToStream(reply, user.m_Id);
+			CUtils.WriteToStream(reply, fortress.m_Slot);
+			CUtils.WriteToStream(reply, fortress.m_Name);
+			CUtils.WriteToStream(reply, fortress.m_Components.Length);
+			CUtils.WriteToStream(reply, fortress.m_Components, 0, fortress.m_Components.Length);
+			CUtils.WriteToStream(reply, fortress.m_TotalAp);
+			CUtils.WriteToStream(reply, fortress.m_TotalHp);
+			CUtils.WriteToStream(reply, 0f);
+			CUtils.WriteToStream(reply, fortress.m_VanityItems.Length);
+			foreach (int item in fortress.m_VanityItems)
+				CUtils.WriteToStream(reply, item);
+		}
+		_Connection.SendPlugin(DYNAMIC, -125, reply);
 	}
 
 	// CCCSetUserInfoRequest_V2 -> CCCSetUserInfoReply_V2 (-98): the info is kept; the server holds no manual currency grants (id -1)
@@ -411,5 +509,35 @@ public static class CPluginHandlers
 		CUtils.WriteToStream(reply, (long)_Connection.m_User.m_RC);
 		CUtils.WriteToStream(reply, 0L);
 		_Connection.SendPlugin(VCM, -119, reply);
+	}
+
+	// CCCAddFightRequest (request id, category, start, end, then 16 ints) -> CCCAddFightReply (-117, request id, new id):
+	// the fight is kept in fights.txt, one line per fight; its id is its line number
+	private static void AddFight(CServerConnection _Connection, Stream _Request)
+	{
+		int requestId = CUtils.ReadFromStreamInt(_Request);
+		List<string> fields = new List<string> { CUtils.ReadFromStreamInt(_Request).ToString() };
+		fields.Add(CUtils.ReadFromStreamDouble(_Request).ToString());
+		fields.Add(CUtils.ReadFromStreamDouble(_Request).ToString());
+		for (int i = 0; i < 16; i++)
+			fields.Add(CUtils.ReadFromStreamInt(_Request).ToString());
+		string file = Path.Combine(CGameServer.Users.Folder, "fights.txt");
+		File.AppendAllText(file, string.Join("\t", fields) + "\n");
+		// winner and loser (fields 3, 4) get the honour the fight gives them (fields 7, 8)
+		for (int i = 0; i < 2; i++)
+		{
+			CServerUser user = CGameServer.Users.Get(int.Parse(fields[3 + i]));
+			if (user == null || (i == 1 && fields[4] == fields[3]))
+				continue;
+			user.m_Honour += int.Parse(fields[7 + i]);
+			user.m_WeekHonour = (user.m_Week == Week() ? user.m_WeekHonour : 0) + int.Parse(fields[7 + i]);
+			user.m_Week = Week();
+			CGameServer.Users.Save(user);
+		}
+
+		MemoryStream reply = new MemoryStream();
+		CUtils.WriteToStream(reply, requestId);
+		CUtils.WriteToStream(reply, File.ReadAllLines(file).Length);
+		_Connection.SendPlugin((int)CConnectionPlugin.PluginIds.DynamicData, CCCMessageTypes.C2CDynamicData_RE_AddFight, reply);
 	}
 }

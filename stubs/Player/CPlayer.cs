@@ -1,7 +1,7 @@
 // Stands in for Unity's player (the host): lays out the first scene (a GameObject carrying the start component,
 // CGameInit), runs frames at a fixed step in real time and feeds them the input lines typed on stdin.
 // Usage: Player [--data ASSETS] [--save DIR] [--editor] [--start TYPE] [KEY=VALUE...]
-// Input: click NAME | drag NAME TARGET | key CODE | type TEXT | screen | wait SECONDS | quit
+// Input: click NAME | drag NAME TARGET | key CODE | type TEXT | screen | wait SECONDS | quit (NAME#K: the K-th of that name)
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -138,10 +138,11 @@ public static class CPlayer
 		return true;
 	}
 
+	// Drawn: active, its renderer (if any) enabled and seen by an enabled camera.
 	static bool Visible(GameObject _Go)
 	{
 		Renderer r = _Go.GetComponent<Renderer>();
-		return _Go.activeInHierarchy && (r == null || r.enabled);
+		return _Go.activeInHierarchy && (r == null || (r.enabled && Array.Exists(Camera.allCameras, c => (c.cullingMask & (1 << _Go.layer)) != 0)));
 	}
 
 	// The visible objects below _T as a tree; a hidden object's visible children stand at its depth.
@@ -199,8 +200,12 @@ public static class CPlayer
 			_Point = new Vector3(x, y, 0);
 			return true;
 		}
+		// NAME#K: the K-th visible object of that name, in the order `screen` lists them
+		int k = 0, hash = _Target.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(_Target.Substring(hash + 1), out k)) _Target = _Target.Substring(0, hash);
 		List<GameObject> found = new List<GameObject>();
 		foreach (GameObject go in EngineHost.GetRootObjects()) Collect(go.transform, _Target, found);
+		if (k > 0) found = found.Count >= k ? new List<GameObject> { found[k - 1] } : new List<GameObject>();
 		GameObject top = null;
 		Camera cam = null;
 		foreach (GameObject go in found)
