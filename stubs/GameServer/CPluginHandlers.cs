@@ -374,15 +374,15 @@ public static class CPluginHandlers
 			Offer(package.Id, 0, package.PremiumCoins, package.CashValue, package.GameObjectName, currency).Serialize(reply);
 
 		string file = Path.Combine(AppContext.BaseDirectory, "sales.txt");
-		List<string[]> sales = (File.Exists(file) ? File.ReadAllLines(file) : new string[0])
-			.Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToList();
+		List<string[]> sales = (File.Exists(file) ? File.ReadAllLines(file) : new string[0]).Where(l => l.Trim().Length > 0
+			&& !l.StartsWith("#")).Select(l => l.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToList();
 		CUtils.WriteToStream(reply, sales.Count);
 		foreach (string[] sale in sales)
 		{
 			CUtils.WriteToStream(reply, int.Parse(sale[0]));
 			CUtils.WriteToStream(reply, sale[1]);
-			CUtils.WriteToStream(reply, (DateTime.Parse(sale[2], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal) - DateTime.UnixEpoch).TotalMilliseconds);
-			CUtils.WriteToStream(reply, (DateTime.Parse(sale[3], CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal).AddDays(1) - DateTime.UnixEpoch).TotalMilliseconds);
+			CUtils.WriteToStream(reply, (Day(sale[2]) - DateTime.UnixEpoch).TotalMilliseconds);
+			CUtils.WriteToStream(reply, (Day(sale[3]).AddDays(1) - DateTime.UnixEpoch).TotalMilliseconds);
 			CUtils.WriteToStream(reply, double.Parse(sale[4], CultureInfo.InvariantCulture) * 3600);
 			CUtils.WriteToStream(reply, false);
 			CUtils.WriteToStream(reply, true);
@@ -391,6 +391,11 @@ public static class CPluginHandlers
 			CUtils.WriteToStream(reply, 0);
 		}
 		_Connection.SendPlugin(GAME, -40, reply);
+	}
+
+	private static DateTime Day(string _Day)
+	{
+		return DateTime.Parse(_Day, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
 	}
 
 	private static CCCIxtaNoOffer Offer(int _Id, int _DefaultId, int _Diamonds, float _Price, string _ProductId, string _Currency)
@@ -418,11 +423,13 @@ public static class CPluginHandlers
 		_Connection.SendPlugin(GAME, -1, reply);
 	}
 
-	// CCCCheckUsernameRequest (name) -> CCCCheckUsernameReply (-22): a name another player has is refused, a free one becomes the user's
+	// CCCCheckUsernameRequest (name) -> CCCCheckUsernameReply (-22): a name another player has is refused, a free one
+	// becomes the user's
 	private static void CheckUsername(CServerConnection _Connection, Stream _Request)
 	{
 		string name = CUtils.ReadFromStreamString(_Request);
-		bool taken = CGameServer.Users.All.Any(u => u != _Connection.m_User && string.Equals(u.m_Name, name, StringComparison.OrdinalIgnoreCase));
+		bool taken = CGameServer.Users.All.Any(u => u != _Connection.m_User
+			&& string.Equals(u.m_Name, name, StringComparison.OrdinalIgnoreCase));
 		if (!taken)
 		{
 			_Connection.m_User.m_Name = name;
@@ -433,8 +440,8 @@ public static class CPluginHandlers
 		_Connection.SendPlugin(GAME, (int)EMessageType.CCC_CHECK_USERNAME_REPLY, reply);
 	}
 
-	// CCCChangeLoginCredentialsRequest (login, password) -> CCCChangeLoginCredentialsReply (-26): the user logs in with them from now
-	// on, unless another user has that login
+	// CCCChangeLoginCredentialsRequest (login, password) -> CCCChangeLoginCredentialsReply (-26): the user logs in with
+	// them from now on, unless another user has that login
 	private static void ChangeLoginCredentials(CServerConnection _Connection, Stream _Request)
 	{
 		string login = CUtils.ReadFromStreamString(_Request);
