@@ -1,6 +1,6 @@
 // Builds GameObjects from a view (*.view): the plain text stand-in for Unity's scene and prefab files.
 // An object line is "Name key=value...", a "+Type member=value..." line adds a component to the object above it;
-// indentation gives the parent; an object without layer= is on its parent's layer.
+// indentation gives the parent; an object without layer= is on its parent's layer. A Mesh value lists its vertices "x,y,z;x,y,z...".
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -168,6 +168,7 @@ namespace UnityEngine
 				foreach (object o in a) l.Add(o);
 				return l;
 			}
+			if (t == typeof(Mesh)) return new Mesh { vertices = (Vector3[])Convert(s, typeof(Vector3[]), names) };
 			if (s.StartsWith("@") && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) || t == typeof(Object)))
 			{
 				GameObject go;
