@@ -354,6 +354,13 @@ public class CCCMatchManagerBase : CDralaviaManagerBase
 			m_EffectGameObjects.Clear();
 		if(m_EffectGlobalParent != null)
 			Destroy(m_EffectGlobalParent);
+		if(m_SceneEnvironment != null && m_SceneEnvironment.GeneralObjects != null)
+			Destroy(m_SceneEnvironment.GeneralObjects);
+		if(m_ControllersDict != null)
+			foreach(CCCController controller in m_ControllersDict.Values)
+				controller.OnRemoveManager();
+		if(m_cameraMatch != null)
+			Destroy(m_cameraMatch.transform.root.gameObject);
 	}
 
 	#region Overridable Functions Gameplay

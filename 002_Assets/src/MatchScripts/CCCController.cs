@@ -181,7 +181,8 @@ public class CCCController
 	
 	public virtual void	OnRemoveManager()
 	{
-		
+		if (m_AmmoPrefabs != null)
+			UnityEngine.Object.Destroy(m_AmmoPrefabs);
 	}
 
 	//-------------------------------------------------

@@ -57,7 +57,7 @@ public enum AmmoCategory : int
 	NONE = None,
 	CCC_AMMO_CATEGORY_NONE = None,
 	Cracker = None,
-	Count = 11,
+	Count = None,
 	EOL = Count,
 	SPECIAL = 100,
 	turm = 101,

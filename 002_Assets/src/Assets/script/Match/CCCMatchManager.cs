@@ -565,6 +565,11 @@ public class CCCMatchManager : CCCMatchManagerBase
             UnityEngine.Object.Destroy( m_CameraAnimationValues.gameObject );
         }
 
+        if ( m_WhiteFlagText != null )
+        {
+            UnityEngine.Object.Destroy( m_WhiteFlagText.transform.root.gameObject );
+        }
+
         m_Instance = null;
 
         CConnectionManager.Instance.RemovePluginMessageHandler( new CNetObject.PluginMessageHandler( StaticPluginMessageHandler ) );
