@@ -1657,6 +1657,7 @@ public class CCCGuiEditor : CCCLogicGuiTutorial
 	private void LeaveEditor()
 	{
 		CCCLoadingScreenManager.ShowScreen (0f, 0f);
+		CLogicManager.Instance.RemoveLogic(this);
 		CLogicManager.Instance.RemoveLogic(typeof (CCCMenuPlayerInfoLogic));
 		CLogicManager.Instance.AddLogic<CCCMenuGameSelection>();
 
