@@ -28,6 +28,7 @@ public static class CPluginHandlers
 		Add(GAME, (int)EType.CCCQueryNewsRequest, QueryNews);
 		Add(GAME, -2, AddKpiValue);
 		Add((int)CConnectionPlugin.PluginIds.DynamicData, CCCMessageTypes.C2CDynamicData_RQ_AddFight, AddFight);
+		Add(GAME, (int)EMessageType.CCCompleteAttackReportReply, ConfirmAttackReports);
 	}
 
 	public static void Add(int _PluginId, int _Type, Action<CServerConnection, Stream> _Handler, bool _Large = false)
@@ -299,5 +300,73 @@ public static class CPluginHandlers
 		CUtils.WriteToStream(reply, requestId);
 		CUtils.WriteToStream(reply, File.ReadAllLines(file).Length);
 		_Connection.SendPlugin((int)CConnectionPlugin.PluginIds.DynamicData, CCCMessageTypes.C2CDynamicData_RE_AddFight, reply);
+		FightRecorded(_Connection.m_User, fields, File.ReadAllLines(file).Length);
+	}
+
+	// An attack on a player's saved fortress (PVE, sent by the attacker) is reported to the defender, at once when it is
+	// online; a live match (PVP) counts for both players.
+	private static void FightRecorded(CServerUser _Sender, List<string> _Fight, int _Id)
+	{
+		CServerUser winner = CGameServer.Users.Get(int.Parse(_Fight[3]));
+		CServerUser loser = CGameServer.Users.Get(int.Parse(_Fight[4]));
+		if (winner == null || loser == null || winner == loser)
+			return;
+		if (int.Parse(_Fight[0]) == (int)FightCategory.PVP)
+		{
+			winner.m_NumSyncMatches++;
+			winner.m_NumSyncMatchesWon++;
+			loser.m_NumSyncMatches++;
+			loser.m_NumSyncMatchesLost++;
+			CGameServer.Users.Save(loser);
+			CGameServer.Users.Save(winner);
+		}
+		else if (int.Parse(_Fight[0]) == (int)FightCategory.PVE)
+		{
+			bool won = winner != _Sender;
+			CServerUser defender = won ? winner : loser;
+			CServerUser attacker = won ? loser : winner;
+			CServerAttackReport report = new CServerAttackReport();
+			report.m_AttackId = _Id;
+			report.m_Time = double.Parse(_Fight[2]);
+			report.m_EnemyId = attacker.m_Id;
+			report.m_EnemyLevel = attacker.m_Level;
+			report.m_EnemyName = attacker.m_Name ?? string.Empty;
+			report.m_HonourDiff = int.Parse(_Fight[won ? 7 : 8]);
+			report.m_WasWin = won;
+			defender.m_AttackReports.Add(report);
+			CGameServer.Users.Save(defender);
+			SendAttackReports(defender);
+		}
+	}
+
+	// CCCompleteAttackReport (-96): the player's honour, the wins and losses among its unconfirmed reports, the reports
+	public static void SendAttackReports(CServerUser _User)
+	{
+		if (_User == null || _User.m_Connection == null || _User.m_AttackReports.Count == 0)
+			return;
+		MemoryStream message = new MemoryStream();
+		CUtils.WriteToStream(message, _User.m_Honour);
+		CUtils.WriteToStream(message, _User.m_AttackReports.Count(r => r.m_WasWin));
+		CUtils.WriteToStream(message, _User.m_AttackReports.Count(r => !r.m_WasWin));
+		CUtils.WriteToStream(message, _User.m_AttackReports.Count);
+		foreach (CServerAttackReport report in _User.m_AttackReports)
+		{
+			CUtils.WriteToStream(message, report.m_AttackId);
+			CUtils.WriteToStream(message, report.m_Time);
+			CUtils.WriteToStream(message, report.m_EnemyId);
+			CUtils.WriteToStream(message, report.m_EnemyLevel);
+			CUtils.WriteToStream(message, report.m_HonourDiff);
+			CUtils.WriteToStream(message, report.m_EnemyName);
+			CUtils.WriteToStream(message, report.m_WasWin);
+		}
+		_User.m_Connection.SendPlugin(GAME, (int)EMessageType.CCCompleteAttackReport, message);
+	}
+
+	// CCCompleteAttackReportReply (the highest attack id the client took): those reports are not sent again
+	private static void ConfirmAttackReports(CServerConnection _Connection, Stream _Request)
+	{
+		int attackId = CUtils.ReadFromStreamInt(_Request);
+		_Connection.m_User.m_AttackReports.RemoveAll(r => r.m_AttackId <= attackId);
+		CGameServer.Users.Save(_Connection.m_User);
 	}
 }

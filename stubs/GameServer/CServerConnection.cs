@@ -60,6 +60,7 @@ public class CServerConnection
 		}
 		lock (CGameServer.Users)
 		{
+			CServerMatchmaking.Leave(this);
 			if (m_User != null && m_User.m_Connection == this)
 			{
 				m_User.m_Connection = null;
@@ -147,8 +148,10 @@ public class CServerConnection
 			// game id 0 clears the client's list of open games: the server holds none
 			if (request.m_enabled != 0)
 				Send(new NetCmdGameInfoDeleted());
+			// the client asks once logged in, its managers up: the attack reports it has not confirmed yet
+			CPluginHandlers.SendAttackReports(m_User);
 		}
-		else
+		else if (!CServerMatchmaking.Handle(this, _Packet))
 		{
 			Log(_Packet + ": not handled");
 			return;
@@ -166,6 +169,10 @@ public class CServerConnection
 		}
 		int pluginId = data[0];
 		int type = (sbyte)data[1];
+		if (_Cmd.m_routing == (byte)ETargetPlugin.GAME_CURRENT && CServerMatchmaking.GamePlugin(this, data))
+		{
+			return;
+		}
 		MemoryStream payload = new MemoryStream(data, 2, data.Length - 6);
 		Action<CServerConnection, Stream> handler = CPluginHandlers.Get(pluginId, type);
 		if (handler == null)

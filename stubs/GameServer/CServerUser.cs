@@ -22,6 +22,8 @@ public class CServerUser
 	public int m_NumSyncMatchesWon;
 	public int m_NumSyncMatchesLost;
 	public Dictionary<int, CServerBlock> m_Blocks = new Dictionary<int, CServerBlock>();
+	// the attacks on the player's fortress its client has not confirmed yet
+	public List<CServerAttackReport> m_AttackReports = new List<CServerAttackReport>();
 
 	// the connection the user is logged in on, null when offline
 	[JsonIgnore]
