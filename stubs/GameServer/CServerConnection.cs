@@ -171,6 +171,7 @@ public class CServerConnection
 		int type = (sbyte)data[1];
 		if (_Cmd.m_routing == (byte)ETargetPlugin.GAME_CURRENT && CServerMatchmaking.GamePlugin(this, data))
 		{
+			Log("plugin " + pluginId + "/" + type + ": in the game");
 			return;
 		}
 		MemoryStream payload = new MemoryStream(data, 2, data.Length - 6);
@@ -252,7 +253,14 @@ public class CServerConnection
 			int offset = length >= 128 ? 3 : 2;
 			byte[] wire = plain.ToArray();
 			m_Processor.EncryptCipher.ProcessBytes(wire, offset, length, wire, offset);
-			m_Stream.Write(wire, 0, offset + length);
+			try
+			{
+				m_Stream.Write(wire, 0, offset + length);
+			}
+			catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+			{
+				// the connection is closing: its reader ends it
+			}
 		}
 	}
 

@@ -117,7 +117,8 @@ namespace UnityEngine
 		{
 			Type t;
 			if (s_Types.TryGetValue(name, out t)) return t;
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+			// the assemblies loaded beside the engine (a second game in a load context of its own has its own types)
+			foreach (Assembly a in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(ViewLoader).Assembly).Assemblies)
 			{
 				Type[] types;
 				try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }

@@ -27,7 +27,7 @@ namespace CannonCracker.Tests
         }
 
         // The local player's weapon fires as a drag would aim it: the lowest angle (from 10 degrees) whose shot reaches _Target.
-        static bool FireAt(Vector3 _Target)
+        internal static bool FireAt(Vector3 _Target)
         {
             CCCWeaponController me = (CCCWeaponController)CCCMatchManager.Instance.GetController(PlayerType.Player1);
             CCCWeapon weapon = me.ActiveWeaponScript;
