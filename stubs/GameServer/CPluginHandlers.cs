@@ -152,7 +152,8 @@ public static class CPluginHandlers
 	}
 
 	// CCCGetLeaderboardRequest (mode, user id) -> CCCGetLeaderboardReply (-32): the named players by honour (weekly: honour won
-	// this week), ranked in that order (equal honour: the older account first); the top 100 and the asking player
+	// this week), ranked in that order (equal honour: the older account first); the top 100 and the asking player. Searching
+	// opponents: the other players whose fortress the server holds, nearest to the asking player's honour first
 	private static void GetLeaderboard(CServerConnection _Connection, Stream _Request)
 	{
 		CCCGetLeaderboardRequest.Mode mode = (CCCGetLeaderboardRequest.Mode)CUtils.ReadFromStreamInt(_Request);
@@ -162,6 +163,9 @@ public static class CPluginHandlers
 		Func<CServerUser, int> honour = u => !weekly ? u.m_Honour : u.m_Week == week ? u.m_WeekHonour : 0;
 		List<CServerUser> users = CGameServer.Users.All.Where(u => u.m_Name != null).OrderByDescending(honour).ThenBy(u => u.m_Id).ToList();
 		List<CServerUser> shown = users.Where((u, i) => i < 100 || u.m_Id == userId).ToList();
+		if (mode == CCCGetLeaderboardRequest.Mode.SearchOpponents)
+			shown = users.Where(u => u.m_Id != userId && u.m_Fortresses.Count > 0)
+				.OrderBy(u => Math.Abs(u.m_Honour - _Connection.m_User.m_Honour)).Take(100).ToList();
 
 		MemoryStream reply = new MemoryStream();
 		CUtils.WriteToStream(reply, (int)mode);

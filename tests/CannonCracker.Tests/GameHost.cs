@@ -31,6 +31,9 @@ namespace CannonCracker.Tests
             ClearStatics(typeof(CCCMemoryDB));
             ClearStatics(typeof(CCCLocalDataStorageSync));
             ClearStatics(typeof(CGuiButton));
+            // and the data managers that hook their replies on the connection with their first request
+            foreach (Type manager in new[] { typeof(CCCFortressConfigurationManager), typeof(CCCFightDataManager) })
+                manager.GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(manager, true));
             CCCMemoryDB.LastPlayer = new CCCBasePlayer();
             EngineHost.Init(Path.Combine(AppContext.BaseDirectory, "Assets"), _SaveFolder);
             EngineHost.IsEditor = _Editor;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -59,6 +60,46 @@ namespace CannonCracker.Tests
                 Thread.Sleep(2);
             }
             return _Done();
+        }
+
+        [Fact]
+        public void AnAttackOnAFortressTheServerHoldsIsReportedToItsDefender()
+        {
+            LoginTests.StartServer();
+            string defenderSave = GameHost.NewSaveFolder();
+            int defender = LogIn(CCCAppInfo.ServerName, CCCAppInfo.ServerPort, defenderSave);
+            GameHost.Click("GuiButton_StartBattle");
+            Assert.True(GameHost.RunUntil(() => CGameServer.Users.Get(defender).m_Fortresses.Count > 0));
+
+            int attacker = LogIn(CCCAppInfo.ServerName, CCCAppInfo.ServerPort, GameHost.NewSaveFolder());
+            CCCMatchmakingManager.StartAsyncMatch(defender, CGameServer.Users.Get(defender).m_Level);
+            Assert.True(GameHost.RunUntil(MatchStarted));
+            CCCMatchManager match = CCCMatchManager.Instance;
+            for (int i = 0; i < 600 && !match.MatchFinished; i++)
+            {
+                MatchTests.FireAt(match.GetController(PlayerType.Player2).Weapons[0].transform.position);
+                GameHost.Run(10);
+            }
+            CCCBaseFight fight = match.Fight;
+            Assert.Equal(FightCategory.PVE, fight.Category);
+            Assert.Equal(new[] { attacker, defender }.OrderBy(id => id), new[] { fight.WinnerId, fight.LoserId }.OrderBy(id => id));
+            Assert.True(GameHost.RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null));
+            GameHost.Run(30);
+            GameHost.Click("GuiButton_Continue");
+            Assert.True(GameHost.RunUntil(() => CLogicManager.Instance.GetLogic<CCCPopupLevelUpLogic>() != null));
+            GameHost.Run(30);
+            GameHost.Click("GuiButton_Ok");
+            Assert.True(GameHost.RunUntil(() => CGameServer.Users.Get(defender).m_AttackReports.Count > 0));
+
+            LogIn(CCCAppInfo.ServerName, CCCAppInfo.ServerPort, defenderSave);
+            Assert.True(GameHost.RunUntil(() => CCCAttackReportManager.Instance.GetNumAttackReports() > 0));
+            CCCAttackReportManager.AttackReportEntry report = CCCAttackReportManager.Instance.GetAttackReports().Values.Single();
+            Assert.Equal(attacker, report.m_EnemyId);
+            Assert.Equal(fight.WinnerId == defender, report.m_WasWin);
+            GameHost.Click("GuiButton_AttackReport");
+            Assert.True(GameHost.RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuAttackReport>() != null));
+            CCCScrollAreaItemAttackReportEntry entry = UnityEngine.Object.FindObjectOfType<CCCScrollAreaItemAttackReportEntry>();
+            Assert.Equal(report.m_EnemyName, CUnityUtils.FindScript<CGuiTextBox>(entry.gameObject, "GuiTextBox_RankName").Text);
         }
 
         [Fact]

@@ -1658,6 +1658,7 @@ public class CCCGuiEditor : CCCLogicGuiTutorial
 	{
 		CCCLoadingScreenManager.ShowScreen (0f, 0f);
 		CLogicManager.Instance.RemoveLogic(typeof (CCCMenuPlayerInfoLogic));
+		CLogicManager.Instance.RemoveLogic(this);
 		CLogicManager.Instance.AddLogic<CCCMenuGameSelection>();
 
 		if ((object)CCCTutorialManager.Instance != null && CCCTutorialManager.Instance.IsBaseTutorialActive())
