@@ -72,6 +72,7 @@ namespace CannonCracker.Tests
             Assert.True(GameHost.RunUntil(() => CGameServer.Users.Get(defender).m_Fortresses.Count > 0));
 
             int attacker = LogIn(CCCAppInfo.ServerName, CCCAppInfo.ServerPort, GameHost.NewSaveFolder());
+            int coins = CGameManager.Instance.IngameCoins;
             CCCMatchmakingManager.StartAsyncMatch(defender, CGameServer.Users.Get(defender).m_Level);
             Assert.True(GameHost.RunUntil(MatchStarted));
             CCCMatchManager match = CCCMatchManager.Instance;
@@ -83,6 +84,7 @@ namespace CannonCracker.Tests
             CCCBaseFight fight = match.Fight;
             Assert.Equal(FightCategory.PVE, fight.Category);
             Assert.Equal(new[] { attacker, defender }.OrderBy(id => id), new[] { fight.WinnerId, fight.LoserId }.OrderBy(id => id));
+            Assert.Equal(coins + (fight.WinnerId == attacker ? fight.WinnerVc : fight.LoserVc), CGameManager.Instance.IngameCoins);
             Assert.True(GameHost.RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuGameResults>() != null));
             GameHost.Run(30);
             GameHost.Click("GuiButton_Continue");
