@@ -14,6 +14,7 @@ using MinoMex.Server;
 public static class CServerMatchmaking
 {
 	private const byte RANDOM_MATCHING = 2;
+	private const byte MATCH_PLUGIN = (byte)CCCPluginMessage.eType.MatchMakingPlugin;
 
 	// the messages a player sends about itself go to the others only: ping and reply, cancel, weapon angle, fortress exchange
 	private static int[] s_ToOthers = { -2, -3, -70, -80, -93, -94 };
@@ -86,11 +87,11 @@ public static class CServerMatchmaking
 		return true;
 	}
 
-	// A plugin message routed to the player's current game; false when the player is in none.
+	// A match plugin message routed to the player's current game; false when it is another or the player is in no game.
 	public static bool GamePlugin(CServerConnection _Connection, byte[] _Data)
 	{
 		CGroup game = s_Games.FirstOrDefault(g => g.m_Members.Contains(_Connection));
-		if (game == null)
+		if (game == null || _Data[0] != MATCH_PLUGIN)
 			return false;
 		int type = (sbyte)_Data[1];
 		if (type == 1)

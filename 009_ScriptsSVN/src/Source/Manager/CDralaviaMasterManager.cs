@@ -176,8 +176,10 @@ public class CDralaviaMasterManager
             if (m_Managers[i].m_Manager.Name == aManagerName)
             {
                 CDralaviaDebug.Log("Removing manager: \"" + m_Managers[i].m_Manager.Name + "\"");
-                m_Managers[i].m_Manager.CallOnRemoveManager();
-                m_Managers.Remove(m_Managers[i]);
+                // its OnRemoveManager may remove other managers and move it in the list
+                CManagerEntry entry = m_Managers[i];
+                entry.m_Manager.CallOnRemoveManager();
+                m_Managers.Remove(entry);
                 return true;
             }
         }
