@@ -24,6 +24,8 @@ public class CServerUser
 	public Dictionary<int, CServerBlock> m_Blocks = new Dictionary<int, CServerBlock>();
 	// the coupon codes whose gift the user has had
 	public List<string> m_Coupons = new List<string>();
+	// the attacks on the player's fortress its client has not confirmed yet
+	public List<CServerAttackReport> m_AttackReports = new List<CServerAttackReport>();
 
 	// the connection the user is logged in on, null when offline
 	[JsonIgnore]

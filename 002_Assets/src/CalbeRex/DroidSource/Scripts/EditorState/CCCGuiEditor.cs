@@ -1657,8 +1657,8 @@ public class CCCGuiEditor : CCCLogicGuiTutorial
 	private void LeaveEditor()
 	{
 		CCCLoadingScreenManager.ShowScreen (0f, 0f);
-		CLogicManager.Instance.RemoveLogic(this);
 		CLogicManager.Instance.RemoveLogic(typeof (CCCMenuPlayerInfoLogic));
+		CLogicManager.Instance.RemoveLogic(this);
 		CLogicManager.Instance.AddLogic<CCCMenuGameSelection>();
 
 		if ((object)CCCTutorialManager.Instance != null && CCCTutorialManager.Instance.IsBaseTutorialActive())
