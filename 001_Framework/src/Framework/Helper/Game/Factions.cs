@@ -13,7 +13,7 @@ public enum Faction : int
 	///Pirates Fortress.
 	Pirates,
 	FACTION_NEUTRAL = None,
-	Player = 4,
+	Player = Medieval,
 	MedievalFort = Medieval,
 	Knights = Medieval,
 	PiratesFort = Pirates,
