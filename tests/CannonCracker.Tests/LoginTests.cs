@@ -48,7 +48,7 @@ namespace CannonCracker.Tests
         }
 
         [Fact]
-        public void WrongPasswordIsRefusedWithTheGamesMessage()
+        public void WrongPasswordIsRefusedWithTheGamesMessageThenTheRightOneLogsIn()
         {
             StartServer();
             CGameServer.Users.Create("alice@example.com", "secret1");
@@ -68,6 +68,16 @@ namespace CannonCracker.Tests
             CGuiTextBox message = Popup("InvalidPassword").FindElement("GuiTextBox_MessageText") as CGuiTextBox;
             Assert.Equal(CDralaviaLocaManager.GetInstance().Get(1001092), message.Text);
             Assert.Equal(CCELoginState.NOT_RECOGNIZED, CCCLoginManager.Instance.GetState());
+
+            // OK asks for a new password and says so; then the right one logs in
+            GameHost.Click("BtnOkCenter");
+            Assert.True(GameHost.RunUntil(() => Popup("PasswordResetInfo") != null));
+            GameHost.Click("BtnOkCenter");
+            GameHost.Click("GuiButton_Name");
+            EngineHost.SetKeyboardText("secret1");
+            GameHost.Run(2);
+            GameHost.Click("GuiButton_Continue");
+            Assert.True(GameHost.RunUntil(() => CCCLoginManager.Instance.GetState() == CCELoginState.LOGGED_IN));
         }
 
         [Fact]

@@ -138,7 +138,8 @@ public class CTimeManager : CDralaviaManagerBase
 	private void SendRequest()
 	{
 		CConnectionManager connection = CConnectionManager.Instance;
-		if (m_bRequestSent || connection == null || connection.NetObject == null || !connection.IsConnected())
+		if (m_bRequestSent || connection == null || connection.NetObject == null || !connection.IsConnected()
+			|| connection.NetObject.ConnectionState != CNetObject.EConnectionState.CONNECTED)
 		{
 			return;
 		}
