@@ -77,7 +77,11 @@ namespace CannonCracker.Tests
 
         public static void Click(string _Name)
         {
-            GameObject target = GameObject.Find(_Name);
+            Click(GameObject.Find(_Name));
+        }
+
+        public static void Click(GameObject target)
+        {
             Vector3 point = target.GetComponent<CGuiElement>().GetCamera().WorldToScreenPoint(target.transform.position);
             EngineHost.SetMousePosition(point);
             EngineHost.SetMouseButton(0, true);

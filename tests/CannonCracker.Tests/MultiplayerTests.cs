@@ -102,6 +102,11 @@ namespace CannonCracker.Tests
             Assert.True(GameHost.RunUntil(() => CLogicManager.Instance.GetLogic<CCCMenuAttackReport>() != null));
             CCCScrollAreaItemAttackReportEntry entry = UnityEngine.Object.FindObjectOfType<CCCScrollAreaItemAttackReportEntry>();
             Assert.Equal(report.m_EnemyName, CUnityUtils.FindScript<CGuiTextBox>(entry.gameObject, "GuiTextBox_RankName").Text);
+            // Visit opens the attacker's statistics, as Profile does
+            GameHost.Click(CUnityUtils.FindScript<CGuiButton>(entry.gameObject, "GUIButton_ExtendInfo").gameObject);
+            GameHost.Run(10);
+            GameHost.Click("GuiButton_Visit");
+            Assert.True(GameHost.RunUntil(() => CLogicManager.Instance.GetLogic<CCCPopupPlayerStatistics>() != null));
         }
 
         [Fact]

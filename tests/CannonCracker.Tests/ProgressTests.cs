@@ -77,7 +77,7 @@ namespace CannonCracker.Tests
         }
 
         [Fact]
-        public void DailyRewardIsPaidOnceADayAndTheStreakStartsAgainAfterAMissedDay()
+        public void DailyRewardIsPaidOnceADayAndTheCountGoesUpOnTheNextDay()
         {
             LoginTests.StartServer();
             string save = GameHost.NewSaveFolder();
@@ -92,22 +92,18 @@ namespace CannonCracker.Tests
             };
 
             logIn(day, 1);
-            CCCMemoryDB.DailyLoginCount = 2;
+            CCCMemoryDB.DailyLoginCount = 5;
             Assert.True(GameHost.RunUntil(() => Logic<CCCPopupDailyLogin>() != null));
-            int rc = CGameManager.Instance.PremiumCoins;
+            int vc = CGameManager.Instance.IngameCoins;
             GameHost.Run(5);
             GameHost.Click("GuiButton_ClaimBonus");
-            Assert.Equal(rc + 5, CGameManager.Instance.PremiumCoins);
+            Assert.Equal(vc + 150, CGameManager.Instance.IngameCoins);
             Assert.True(GameHost.RunUntil(() => Logic<CCCPopupDailyLogin>() == null));
 
             logIn(day.AddHours(6), 0);
             GameHost.Run(100);
             Assert.Null(Logic<CCCPopupDailyLogin>());
-            Assert.Equal(3, CCCMemoryDB.DailyLoginCount);
-
-            logIn(day.AddDays(2), 0);
-            Assert.True(GameHost.RunUntil(() => Logic<CCCPopupDailyLogin>() != null));
-            Assert.Equal(1, CCCMemoryDB.DailyLoginCount);
+            Assert.Equal(6, CCCMemoryDB.DailyLoginCount);
         }
 
         [Fact]

@@ -163,20 +163,8 @@ public class CCCMenuAttackReport : CCCLogicGuiTutorial
 	
 	void Visit()
 	{
-		if(m_Popup != null)
-		{
-			CCCScrollAreaItemAttackReportEntry reportScript = m_Popup.GetTargetObject();
-			if(reportScript != null && CCCLeaderBoardManager.Instance != null)
-			{
-				CCCPopupVisitPlayerFortressParams _Params = new CCCPopupVisitPlayerFortressParams();
-				_Params.m_PlayerId = reportScript.AttackReportEntry.m_EnemyId;
-				CLogicManager.Instance.AddLogicExclusive<CCCPopupVisitPlayerFortress>(_Params);
-			}
-
-			// Remove popup
-			m_Popup.SetTargetObject(null);
-			m_Popup.Deactivate();
-		}
+		// Currently the same behavior as statistics -> visits profile page
+		Statistics();
 	}
 	
 	void Statistics()

@@ -796,10 +796,6 @@ public class CCCGuiEditor : CCCLogicGuiTutorial
 				TimeSpan diff = now.Subtract(CCCMemoryDB.DailyLoginDate);
 				if (diff.Days > 0)
 				{
-					if (diff.Days > 1)
-					{
-						CCCMemoryDB.DailyLoginCount = 0;
-					}
 					++CCCMemoryDB.DailyLoginCount;
 					if (CCCMemoryDB.DailyLoginCount > 30)
 					{
