@@ -1,6 +1,6 @@
 // Stands in for Unity's player (the host): lays out the first scene (a GameObject carrying the start component,
 // CGameInit), runs frames at a fixed step in real time and feeds them the input lines typed on stdin.
-// Usage: Player [--data ASSETS] [--save DIR] [--editor] [--start TYPE] [KEY=VALUE...]
+// Usage: Player [--data ASSETS] [--save DIR] [--editor] [--start TYPE] [--scene VIEW] [KEY=VALUE...]
 // Input: click NAME | drag NAME TARGET | key CODE | type TEXT | screen | wait SECONDS | quit (NAME#K: the K-th of that name)
 using System;
 using System.Collections.Concurrent;
@@ -11,6 +11,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class CPlayer
 {
@@ -21,7 +22,7 @@ public static class CPlayer
 
 	public static int Main(string[] _Args)
 	{
-		string data = Path.Combine(AppContext.BaseDirectory, "Assets"), save = Path.Combine(AppContext.BaseDirectory, "Save"), start = "CGameInit";
+		string data = Path.Combine(AppContext.BaseDirectory, "Assets"), save = Path.Combine(AppContext.BaseDirectory, "Save"), start = "CGameInit", scene = null;
 		if (!Directory.Exists(data)) data = "Assets";
 		bool editor = false;
 		List<string> prefs = new List<string>();
@@ -32,9 +33,10 @@ public static class CPlayer
 				case "--data": data = _Args[++i]; break;
 				case "--save": save = _Args[++i]; break;
 				case "--start": start = _Args[++i]; break;
+				case "--scene": scene = _Args[++i]; break;
 				case "--editor": editor = true; break;
 				default:
-					if (_Args[i].IndexOf('=') <= 0) { Console.Error.WriteLine("Usage: Player [--data ASSETS] [--save DIR] [--editor] [--start TYPE] [KEY=VALUE...]"); return 1; }
+					if (_Args[i].IndexOf('=') <= 0) { Console.Error.WriteLine("Usage: Player [--data ASSETS] [--save DIR] [--editor] [--start TYPE] [--scene VIEW] [KEY=VALUE...]"); return 1; }
 					prefs.Add(_Args[i]);
 					break;
 			}
@@ -59,6 +61,8 @@ public static class CPlayer
 		GameObject init = new GameObject(start);
 		if (type != null && typeof(Component).IsAssignableFrom(type)) init.AddComponent(type);
 		else Console.Error.WriteLine("Player: no start component " + start + "; the first scene has none");
+		// a level the first scene holds beside the start component (Resources/Scenes/VIEW.view), as the scene open in the editor
+		if (scene != null) SceneManager.LoadScene(scene, LoadSceneMode.Additive);
 
 		Thread reader = new Thread(() =>
 		{

@@ -101,7 +101,8 @@ public class CCCEnemyAIController
 		} // end if
 
 		m_Controller.OnLogAmmoShot = LogAmmoShot;
-		CCCMatchManager.Instance.OnWindChanged = OnWindChanged;
+		if (CCCMatchManager.Instance != null)
+			CCCMatchManager.Instance.OnWindChanged = OnWindChanged;
 
         m_BuffCount = 0;
         m_BuffList = CCCEnemyAIUtils.GetBuffsWithProbability(level);
@@ -440,7 +441,7 @@ public class CCCEnemyAIController
 			Vector2[] trajectory = CCCEnemyAIUtils.GetTrajactory(weapon.AmmoSpawnPoint.transform.position, totalTimeUntilCollision, targetPower, weaponGravity, weaponSpeed, CCCMatchManager.Wind, m_Config.TrajectoryNumSteps);
 
 			if (trajectory != null) {
-				int collisionType = CUnityUtils.CheckForTrajectoryCollision(m_Environment.GeneralObjects.GetComponentsInChildren<MeshCollider>(), trajectory);
+				int collisionType = CUnityUtils.CheckForTrajectoryCollision(m_Environment.GeneralObjects != null ? m_Environment.GeneralObjects.GetComponentsInChildren<MeshCollider>() : new MeshCollider[0], trajectory);
 
 				if (collisionType == 0) {
 					break;

@@ -738,7 +738,7 @@ public class CCCAmmo : CCCMovableObject
         DeactivateGameObject();
 
         // tutorial
-        if (this.PlayerType == CCCMatchManager.Instance.LocalPlayerType)
+        if (this.PlayerType == CCCMatchManagerBase.Instance.LocalPlayerType)
         {
             CCCTutorialManager.ActivateTrigger("#SHOT_EXPLODED#");
         }
