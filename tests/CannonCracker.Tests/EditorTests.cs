@@ -30,21 +30,6 @@ namespace CannonCracker.Tests
             return point;
         }
 
-        // Mouse down on _From, moved over ten frames, up on _To.
-        static void Drag(Vector3 _From, Vector3 _To)
-        {
-            EngineHost.SetMousePosition(_From);
-            EngineHost.SetMouseButton(0, true);
-            for (int i = 1; i <= 10; i++)
-            {
-                GameHost.Run(1);
-                EngineHost.SetMousePosition(Vector3.Lerp(_From, _To, i / 10f));
-            }
-            GameHost.Run(1);
-            EngineHost.SetMouseButton(0, false);
-            GameHost.Run(2);
-        }
-
         static CCCFortressEditorObject Part(string _Name)
         {
             return CCCFortressEditorManager.Instance.EditorObjectDict.Values.First(o => o.name.StartsWith(_Name));
@@ -57,7 +42,7 @@ namespace CannonCracker.Tests
             GameHost.Click("GuiButton_Rider_Weapons_Active");
             GameHost.Run(10);
             CCMonoBehaviour.CCCEditorItem cannon = Object.FindObjectsOfType<CCMonoBehaviour.CCCEditorItem>().First(i => i.IsVisible() && i.GetComponentInChildren<CCCComponent>().name.StartsWith("Medieval_Cannon_00_A"));
-            Drag(ScreenPoint(cannon), ScreenPoint(Part("Medieval_WallBase")));
+            GameHost.Drag(ScreenPoint(cannon), ScreenPoint(Part("Medieval_WallBase")));
             Assert.Equal(CCCGuiEditor.m_IdentResultBuyRequester, CLogicManager.Instance.GetLogic<CCCPopupCurrencyRequest>().Identifier);
             GameHost.Click("BtnBuy");
         }
@@ -113,6 +98,38 @@ namespace CannonCracker.Tests
             Assert.Equal(fortress, CCCFortressConfigurationManager.Instance.LocalLatestConfiguration(0).Components);
             CCCFullComponent tree = CCCFortressConfigurationManager.Instance.FromBytesLocalPlayerComponents(fortress);
             Assert.Equal(4, tree.Anchorpoints.First(a => a.Anchorpoint.Id == 2).AttachedComponent.Anchorpoints.Single(a => a.AttachedComponent != null).AttachedComponent.Id);
+        }
+
+        static string PopupText(string _Popup, string _Text)
+        {
+            return CUnityUtils.FindScript<CGuiTextBox>(GameObject.Find(_Popup), _Text).Text;
+        }
+
+        [Fact]
+        public void APlacedWeaponsInfoAndUpgradePopupsShowItsNameAndTexts()
+        {
+            LoginTests.StartServer();
+            LogInToHub(GameHost.NewSaveFolder());
+            Vector3 cannon = Camera.main.WorldToScreenPoint(((CCCFortressEditorObjectMovable)Part("Medieval_Cannon")).CenterPosition);
+
+            // the pointer over the cannon a frame before its click, as a mouse is
+            EngineHost.SetMousePosition(cannon);
+            GameHost.Run(1);
+            GameHost.Click(cannon);
+            GameHost.Run(10);
+            GameHost.Click("GuiButton_Info");
+            GameHost.Run(30);
+            Assert.Equal("Cannon", PopupText("GuiElement_PopupInfo", "GuiTextBox_Headline"));
+            Assert.Equal("Fires iron cannonballs on a flat arc.", PopupText("GuiElement_PopupInfo", "GuiTextBox_DetailText"));
+
+            EngineHost.KeyDown(KeyCode.Escape);
+            GameHost.Run(1);
+            EngineHost.KeyUp(KeyCode.Escape);
+            GameHost.Run(30);
+            GameHost.Click("GuiButton_Upgrade");
+            GameHost.Run(30);
+            Assert.Equal("Upgrade Cannon", PopupText("GuiElement_PopupUpgrade", "GuiTextBox_Headline"));
+            Assert.Equal("Next: Level 2 of 2", PopupText("GuiElement_PopupUpgrade", "GuiTextBox_UpgradeButtonHead"));
         }
     }
 }

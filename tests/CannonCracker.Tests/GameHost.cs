@@ -78,12 +78,31 @@ namespace CannonCracker.Tests
         public static void Click(string _Name)
         {
             GameObject target = GameObject.Find(_Name);
-            Vector3 point = target.GetComponent<CGuiElement>().GetCamera().WorldToScreenPoint(target.transform.position);
-            EngineHost.SetMousePosition(point);
+            Click(target.GetComponent<CGuiElement>().GetCamera().WorldToScreenPoint(target.transform.position));
+        }
+
+        public static void Click(Vector3 _Point)
+        {
+            EngineHost.SetMousePosition(_Point);
             EngineHost.SetMouseButton(0, true);
             Run(1);
             EngineHost.SetMouseButton(0, false);
             Run(1);
+        }
+
+        // Mouse down on _From, moved over ten frames, up on _To.
+        public static void Drag(Vector3 _From, Vector3 _To)
+        {
+            EngineHost.SetMousePosition(_From);
+            EngineHost.SetMouseButton(0, true);
+            for (int i = 1; i <= 10; i++)
+            {
+                Run(1);
+                EngineHost.SetMousePosition(Vector3.Lerp(_From, _To, i / 10f));
+            }
+            Run(1);
+            EngineHost.SetMouseButton(0, false);
+            Run(2);
         }
     }
 }

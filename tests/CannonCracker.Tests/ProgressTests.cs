@@ -77,6 +77,30 @@ namespace CannonCracker.Tests
         }
 
         [Fact]
+        public void ADragOnTheLeaderboardBringsTheRowsBelowOnScreen()
+        {
+            LoginTests.StartServer();
+            for (int i = 0; i < 20; i++)
+            {
+                CGameServer.Users.Create("P" + i, "pw").m_Name = "P" + i;
+            }
+            LogInToHub(GameHost.NewSaveFolder());
+            CLogicManager.Instance.AddLogicExclusive<CCCMenuLeaderBoards>();
+            Assert.True(GameHost.RunUntil(() => UnityEngine.Object.FindObjectsOfType<CCCScrollAreaItemLeaderBoardEntry>().Length == 21));
+            CGuiElement list = GameObject.Find("ScrollAreaVertical").GetComponent<CGuiElement>();
+            Transform last = UnityEngine.Object.FindObjectsOfType<CCCScrollAreaItemLeaderBoardEntry>().Single(e => e.LeaderBoardUserData.Rank == 21).transform;
+            Func<float> y = () => list.GetCamera().WorldToScreenPoint(last.position).y;
+            Assert.True(y() < 0);
+
+            Vector3 from = list.GetCamera().WorldToScreenPoint(list.transform.position);
+            GameHost.Drag(from, from + new Vector3(0, 300, 0));
+            GameHost.Drag(from, from + new Vector3(0, 300, 0));
+            GameHost.Run(30);
+
+            Assert.InRange(y(), 0, Screen.height);
+        }
+
+        [Fact]
         public void DailyRewardIsPaidOnceADayAndTheStreakStartsAgainAfterAMissedDay()
         {
             LoginTests.StartServer();
