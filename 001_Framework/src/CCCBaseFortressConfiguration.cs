@@ -163,7 +163,7 @@ public class CCCBaseFortressConfiguration
         CUtils.WriteToStream ( ms, ( double ) Time.Ticks );
         CUtils.WriteToStream ( ms, PlayerId );
         CUtils.WriteToStream ( ms, Slot );
-        CUtils.WriteToStream ( ms, string.Empty );
+        CUtils.WriteToStream ( ms, Name ?? string.Empty );
         CUtils.WriteToStream ( ms, Components.Length );
         CUtils.WriteToStream ( ms, Components, 0, Components.Length );
         CUtils.WriteToStream ( ms, TotalAp );

@@ -88,6 +88,8 @@ namespace CannonCracker.Tests
             BuyCannonOnLeftWall();
             int coins = CGameManager.Instance.IngameCoins;
             byte[] fortress = CCCFortressConfigurationManager.Instance.LocalLatestConfiguration(0).Components;
+            string name = CCCFortressConfigurationManager.Instance.LocalLatestConfiguration(0).Name;
+            Assert.NotEmpty(name);
             bool sent = false;
             CCCLocalDataStorageSync.SendToServer(_Ok => sent = _Ok, false);
             Assert.True(GameHost.RunUntil(() => sent));
@@ -96,6 +98,7 @@ namespace CannonCracker.Tests
 
             Assert.Equal(coins, CGameManager.Instance.IngameCoins);
             Assert.Equal(fortress, CCCFortressConfigurationManager.Instance.LocalLatestConfiguration(0).Components);
+            Assert.Equal(name, CCCFortressConfigurationManager.Instance.LocalLatestConfiguration(0).Name);
             CCCFullComponent tree = CCCFortressConfigurationManager.Instance.FromBytesLocalPlayerComponents(fortress);
             Assert.Equal(4, tree.Anchorpoints.First(a => a.Anchorpoint.Id == 2).AttachedComponent.Anchorpoints.Single(a => a.AttachedComponent != null).AttachedComponent.Id);
         }
