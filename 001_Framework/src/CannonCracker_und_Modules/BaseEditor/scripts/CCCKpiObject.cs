@@ -203,7 +203,7 @@ public class CCCKpiObject
 			{
 				_SB.Append(EMAIL);
 				_SB.Append(":'");
-				_SB.Append(player.Email);
+				_SB.Append(EscapeValue(player.Email));
 				_SB.Append("',");
 			}
 			else 
@@ -246,6 +246,13 @@ public class CCCKpiObject
 		m_InnerJsonData.Append(':');
 		AppendJsonDate( m_InnerJsonData, _Time);
 		m_InnerJsonData.Append(',');
+	}
+
+	protected static string EscapeValue(string _Value)
+	{
+		if (_Value == null)
+			return null;
+		return _Value.Replace("\\", "\\\\").Replace("'", "\\'");
 	}
 	
 }

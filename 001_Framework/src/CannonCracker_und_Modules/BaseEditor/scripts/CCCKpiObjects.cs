@@ -24,7 +24,7 @@ public class CCCKPIPurchase : CCCKpiObject
 
 		m_InnerJsonData.Append(PRODUCT_PRICE);
 		m_InnerJsonData.Append(':');
-		m_InnerJsonData.Append(productPrice);
+		m_InnerJsonData.Append(productPrice.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		m_InnerJsonData.Append(',');
 
 		m_InnerJsonData.Append(AMOUNT_RC);
@@ -77,7 +77,7 @@ public class CCCKPIPurchase : CCCKpiObject
 
 		m_InnerJsonData.Append(TRANSACTION_RECEIPT);
 		m_InnerJsonData.Append(":'");
-		m_InnerJsonData.Append(transactionReceipt);
+		m_InnerJsonData.Append(EscapeValue(transactionReceipt));
 		m_InnerJsonData.Append("',");
 	}
 
@@ -452,22 +452,22 @@ public class CCCKPIAccountUpdate : CCCKpiObject
 		
 		m_InnerJsonData.Append(OLD_EMAIL);
 		m_InnerJsonData.Append(":'");
-		m_InnerJsonData.Append(old_email);
+		m_InnerJsonData.Append(EscapeValue(old_email));
 		m_InnerJsonData.Append("',");
 		
 		m_InnerJsonData.Append(NEW_EMAIL);
 		m_InnerJsonData.Append(":'");
-		m_InnerJsonData.Append(new_email);
+		m_InnerJsonData.Append(EscapeValue(new_email));
 		m_InnerJsonData.Append("',");
 
 		m_InnerJsonData.Append(OLD_USER_NAME);
 		m_InnerJsonData.Append(":'");
-		m_InnerJsonData.Append(old_user_name);
+		m_InnerJsonData.Append(EscapeValue(old_user_name));
 		m_InnerJsonData.Append("',");
 
 		m_InnerJsonData.Append(NEW_USER_NAME);
 		m_InnerJsonData.Append(":'");
-		m_InnerJsonData.Append(new_user_name);
+		m_InnerJsonData.Append(EscapeValue(new_user_name));
 		m_InnerJsonData.Append("',");
 	}
 	
