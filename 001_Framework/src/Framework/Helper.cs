@@ -14,6 +14,9 @@ class CProtectedIntArray
 		for ( int i = 0 ; i < m_Ints .Length ; i++ ) {
 			m_Ints[i] = random.Next ();
 		}
+		byte[] array = new byte[m_Ints.Length * 4];
+		Buffer.BlockCopy(m_Ints, 0, array, 0, array.Length);
+		m_MD5 = CUtils.MD5Sum(array);
     }
 
     private bool Check(byte[] _Val1, byte[] _Val2)
@@ -86,6 +89,9 @@ class CProtectedLongArray
 		for ( int i = 0 ; i < m_Ints .Length ; i++ ) {
 			m_Ints[i] = random.Next ();
 		}
+		byte[] array = new byte[m_Ints.Length * 8];
+		Buffer.BlockCopy(m_Ints, 0, array, 0, array.Length);
+		m_MD5 = CUtils.MD5Sum(array);
     }
 
     private bool Check(byte[] _Val1, byte[] _Val2)
