@@ -471,7 +471,7 @@ public class CCCBasePlayer
 
     public bool CheckLevelUp(int _TotalNeededNextLevel)
     {
-        if (m_XpTotalNeededNextLevel <= m_Xp.Xp)
+        if (XpTotalNeededNextLevel <= m_Xp.Xp)
         {
             m_XpTotalNeededNextLevel = -1;
             return true;
