@@ -239,7 +239,7 @@ namespace CCMonoBehaviour
         /// <param name="_EventIdentifier">Button event identifier.</param>
         protected override void OnShopButtonPressed(CGuiButton _Button, string _EventIdentifier)
         {
-            base.OnShopButtonReleased(_Button, _EventIdentifier);
+            base.OnShopButtonPressed(_Button, _EventIdentifier);
 
             if (_EventIdentifier == "BtnStartLevel")
             {
