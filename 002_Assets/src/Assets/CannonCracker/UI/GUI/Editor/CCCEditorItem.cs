@@ -441,19 +441,19 @@ namespace CCMonoBehaviour
             {
                 // try to buy a new item
                 CCCEditableComponent comp = CCCEditableComponent.Manager.GetById(m_InventoryItem.StaticId);
-                if ((Input.GetMouseButton(1) && CDralaviaAppInfo.IsInEditor()) || (CCCFortressEditorManager.IsDefenseCategory(comp.Base.Category)
-                     || CCCFortressEditorManager.IsWeaponCategory(comp.Base.Category)
+                if ((Input.GetMouseButton(1) && CDralaviaAppInfo.IsInEditor()) || ((comp != null && comp.Base != null && (CCCFortressEditorManager.IsDefenseCategory(comp.Base.Category)
+                     || CCCFortressEditorManager.IsWeaponCategory(comp.Base.Category)))
                      || m_InventoryItem.GeneralObjectCategory != GeneralobjectCategory.Part
                      || (comp != null && comp.Base != null && comp.Base.Category == ComponentCategory.Editor)))
                 {
                     bool preventDrag = false;
-                    if (comp.Base.Category == ComponentCategory.Treasure_Room && CCCFortressEditorManager.Instance.GetComponentCategoryCount(ComponentCategory.Treasure_Room) >= 1)
+                    if (comp != null && comp.Base != null && comp.Base.Category == ComponentCategory.Treasure_Room && CCCFortressEditorManager.Instance.GetComponentCategoryCount(ComponentCategory.Treasure_Room) >= 1)
                     {
                         preventDrag = true;
                         CCCPopupRequester.ShowInfo("TreasureRoomUsed", CDralaviaLocaManager.GetInstance().Get(78), CDralaviaLocaManager.GetInstance().Get(79));
                         CDralaviaDebug.LogWarning("already treasure room used");
                     }
-                    else if (comp.Base.Category == ComponentCategory.Weapon_Room && CCCFortressEditorManager.Instance.GetComponentCategoryCount(ComponentCategory.Weapon_Room) >= 1)
+                    else if (comp != null && comp.Base != null && comp.Base.Category == ComponentCategory.Weapon_Room && CCCFortressEditorManager.Instance.GetComponentCategoryCount(ComponentCategory.Weapon_Room) >= 1)
                     {
                         preventDrag = true;
                         CCCPopupRequester.ShowInfo("WeaponRoomUsed", CDralaviaLocaManager.GetInstance().Get(78), CDralaviaLocaManager.GetInstance().Get(79));
