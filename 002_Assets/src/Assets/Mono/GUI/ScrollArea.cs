@@ -189,20 +189,20 @@ namespace CCMonoBehaviour
                                 {
                                     Transform tr = collider1.gameObject.transform;
 
-                                    sc[0].x = collider1.center.x - collider1.size.x;
-                                    sc[0].y = collider1.center.y + collider1.size.y;
+                                    sc[0].x = collider1.center.x - collider1.size.x * 0.5f;
+                                    sc[0].y = collider1.center.y + collider1.size.y * 0.5f;
                                     sc[0].z = collider1.center.z;
 
-                                    sc[1].x = collider1.center.x + collider1.size.x;
-                                    sc[1].y = collider1.center.y + collider1.size.y;
+                                    sc[1].x = collider1.center.x + collider1.size.x * 0.5f;
+                                    sc[1].y = collider1.center.y + collider1.size.y * 0.5f;
                                     sc[1].z = collider1.center.z;
 
-                                    sc[2].x = collider1.center.x + collider1.size.x;
-                                    sc[2].y = collider1.center.y - collider1.size.y;
+                                    sc[2].x = collider1.center.x + collider1.size.x * 0.5f;
+                                    sc[2].y = collider1.center.y - collider1.size.y * 0.5f;
                                     sc[2].z = collider1.center.z;
 
-                                    sc[3].x = collider1.center.x - collider1.size.x;
-                                    sc[3].y = collider1.center.y - collider1.size.y;
+                                    sc[3].x = collider1.center.x - collider1.size.x * 0.5f;
+                                    sc[3].y = collider1.center.y - collider1.size.y * 0.5f;
                                     sc[3].z = collider1.center.z;
 
                                     for (int i = 0; i < 4; i++)
