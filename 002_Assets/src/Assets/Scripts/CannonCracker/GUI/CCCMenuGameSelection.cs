@@ -554,6 +554,7 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 	public override void OnEnd()
 	{
 		base.OnEnd();
+		this.CancelSearchingForOpponent();
 		if (CCCLeaderBoardManager.Instance.PlayerFortressCallback == this)
 		{
 			CCCLeaderBoardManager.Instance.PlayerFortressCallback = null;
