@@ -23,7 +23,7 @@ public class CCCWeaponController : CCCControllerActive
     private CCCBuffObject[] m_buffObjects;
     private CGuiElement m_guiActiveWeapon_Wait;
     private Dictionary<int, GameObject> m_guiWeaponObject;
-    private Dictionary<int, float> m_LastAngles;
+    private Dictionary<int, float> m_LastAngles = new Dictionary<int, float>();
 
     private float m_fColorAnimState;
     private CCCAmmo m_lastBullet;
