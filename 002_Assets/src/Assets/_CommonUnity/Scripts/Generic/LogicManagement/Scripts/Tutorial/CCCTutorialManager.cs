@@ -208,8 +208,11 @@ public class CCCTutorialManager : CDralaviaManagerBase, IGuiButtonFilter, ILogic
                     m_bDirty = true;
                     SaveState();
 
+                    MemoryStream migrated = new MemoryStream();
+                    Serialize(migrated);
+                    migrated.Position = 0;
                     CreateTutorials(CSingleton<CDralaviaFileLoader>.GetInstance().GetAbsoluteResourcesPath() + "Xml/tutorials_v2.xml");
-                    DeSerialize_V2(ms);
+                    DeSerialize_V2(migrated);
                     break;
 
                 case 2:
