@@ -533,9 +533,9 @@ public class CCCMatchManager : CCCMatchManagerBase
 
         try
         {
-            if ( ControllersDict[PlayerType.CAN1].Components != null )
+            if ( ControllersDict[LocalPlayerType].Components != null )
             {
-                foreach ( CCCMatchComponent component in ControllersDict[PlayerType.CAN1].Components )
+                foreach ( CCCMatchComponent component in ControllersDict[LocalPlayerType].Components )
                 {
                     if ( CCCFortressManager.Instance != null && component != null )
                     {
