@@ -118,6 +118,7 @@ public class CCCBuildOverTimeManager : CDralaviaManagerBase
                     else
                     {
                         CloseGuiPopup(m_BoTBarsObjects[i].EditorObject);
+                        m_removeList.Add(m_BoTBarsObjects[i].EditorObject.ComponentScript.ComponentFull.PlayerComponentId);
                         BuildComponentComplete(m_BoTBarsObjects[i].EditorObject);
                     }
                 }
