@@ -342,9 +342,12 @@ public class CCCMatchComponent : CCCComponent
 					{
 						// extra wooka script for movement and colour on wooka game object
 						m_WookaExtraAnimations = m_Wooka.AddComponent<CCCWookaExtra>();
-						m_WookaExtraAnimations.Faction = m_ComponentFull.Faction;
+						m_WookaExtraAnimations.Faction = m_ComponentFull != null ? m_ComponentFull.Faction : Faction.WF_None;
 						m_WookaExtraAnimations.AreaWidth = WookaLine.transform.localScale.x;
-						m_WookaExtraAnimations.RandomSeed = m_ComponentFull.PlayerComponentId;
+						if (m_ComponentFull != null)
+						{
+							m_WookaExtraAnimations.RandomSeed = m_ComponentFull.PlayerComponentId;
+						}
 
 						m_Wooka.transform.parent = WookaLine.transform.parent;
 

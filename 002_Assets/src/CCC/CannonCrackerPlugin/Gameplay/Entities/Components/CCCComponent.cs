@@ -501,9 +501,12 @@ public class CCCComponent : CCCGameObject
                     {
                         m_WookaExtraAnimations = m_Wooka.AddComponent<CCCWookaExtra>();
 
-                        m_WookaExtraAnimations.Faction = m_ComponentFull.Faction;
+                        m_WookaExtraAnimations.Faction = m_ComponentFull != null ? m_ComponentFull.Faction : Faction.Player;
                         m_WookaExtraAnimations.AreaWidth = WookaLine.transform.localScale.x;
-                        m_WookaExtraAnimations.RandomSeed = m_ComponentFull.PlayerComponentId;
+                        if (m_ComponentFull != null)
+                        {
+                            m_WookaExtraAnimations.RandomSeed = m_ComponentFull.PlayerComponentId;
+                        }
 
                         m_Wooka.transform.parent = WookaLine.transform.parent;
                         if (CCCTutorialManager.Training && CCCTutorialManager.TrainingType == TrainingType.Wookas)
