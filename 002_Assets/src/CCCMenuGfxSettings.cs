@@ -223,6 +223,7 @@ public class CCCMenuGfxSettings : CCCLogicGuiTutorial
         }
         else
         {
+            m_fTimer = -1f;
             SetResolution(ref m_LastResolution);
         }
     }
