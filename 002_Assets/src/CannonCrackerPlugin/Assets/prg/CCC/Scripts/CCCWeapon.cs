@@ -823,8 +823,10 @@ public class CCCWeapon : CCCMatchComponent
 
 #region glider reset currentAmmo
 
-            if (m_ComponentFull.WeaponCategory == WeaponCategory.Glider || m_currentAmmo == null)
+            if (m_ComponentFull.WeaponCategory == WeaponCategory.Glider || m_currentAmmo == null || _boosted)
             {
+                if (m_currentAmmo != null && m_ComponentFull.WeaponCategory != WeaponCategory.Glider)
+                    GameObject.Destroy(m_currentAmmo.gameObject);
                 InitCurrentAmmo(true, _boosted);
             }
             else
@@ -1313,7 +1315,7 @@ public class CCCWeapon : CCCMatchComponent
             }
             else
             {
-                currentPosition.x = AmmoSpawnPointPosition.x + endDistance * step;
+                currentPosition.x = AmmoSpawnPointPosition.x + endDistance * step * (Flipped ? -1f : 1f);
                 currentPosition.y = CUnityUtils.GetTrajectoryYPosition(currentPosition.x, AmmoSpawnPointPosition, direction, gravity, speedFactor, CCCMatchManager.Wind);
             }
             resultPoints[step] = currentPosition;
