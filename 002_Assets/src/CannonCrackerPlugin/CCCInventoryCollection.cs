@@ -409,7 +409,7 @@ public abstract class CCCInventoryCollection
             return m_CompRequLevel;
         }
 
-        return ShopItem.RequiredLevel;
+        return ShopItem != null ? ShopItem.RequiredLevel : 0;
     }
 
     public void Dump()

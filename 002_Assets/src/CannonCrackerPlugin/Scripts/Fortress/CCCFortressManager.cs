@@ -1949,7 +1949,7 @@ public class CCCFortressManager : CDralaviaManagerBase
     	if(levelReq >= 0)
     		return levelReq;
 	   	else
-	   		return _InventoryItem.ShopItem.RequiredLevel;
+	   		return _InventoryItem.ShopItem != null ? _InventoryItem.ShopItem.RequiredLevel : 0;
     }
     
     //prevent level up if wrong level reqs are set through _NextLevelLinearId

@@ -681,7 +681,7 @@ namespace CCMonoBehaviour
                     return m_CompRequLevel;
                 }
                
-                return m_InventoryItem.ShopItem.RequiredLevel;
+                return m_InventoryItem.ShopItem != null ? m_InventoryItem.ShopItem.RequiredLevel : 0;
             }
 
             return 0;
