@@ -348,6 +348,10 @@ namespace CCMonoBehaviour
 
                 _go.transform.parent = null;
                 m_ObjectList.Remove(node);
+                if (m_FirstScrolledElement == _go)
+                {
+                    m_FirstScrolledElement = (m_ObjectList.First != null) ? m_ObjectList.First.Value : null;
+                }
                 return _go;
             }
 
