@@ -1333,7 +1333,7 @@ public class CCCMatchManagerBase : CDralaviaManagerBase
 					_config.Buffs[0].Id = -2;
 				}
 
-				CreateFortress(config, _config.Buffs, _config.VanityItems, _config.Name, playerType, FortressType.LocalPlayer);
+				CreateFortress(config, _config.Buffs, _config.VanityItems, _config.Name, playerType, playerType == m_LocalPlayerType ? FortressType.LocalPlayer : FortressType.EnemyPlayer);
 			}
 
 			return true;

@@ -1106,7 +1106,7 @@ public class CCCMatchManager : CCCMatchManagerBase
             if ( fortressExchange != null && OtherPlayerFortress == null )
             {
                 CCCFullComponent fullComponent = CCCFortressConfigurationManager.Instance.FromBytes( fortressExchange.m_Fortress.Components, fortressExchange.m_PlayerComponents );
-                CreateFortress( fullComponent, null, fortressExchange.m_VanityItems, fortressExchange.m_Fortress.Name, LocalPlayerType != PlayerType.CAN1 ? PlayerType.CAN1 : PlayerType.CAN2, FortressType.LocalPlayer );
+                CreateFortress( fullComponent, null, fortressExchange.m_VanityItems, fortressExchange.m_Fortress.Name, LocalPlayerType != PlayerType.CAN1 ? PlayerType.CAN1 : PlayerType.CAN2, FortressType.EnemyPlayer );
                 m_EnemyName = fortressExchange.m_PlayerName;
                 m_EnemyLevel = fortressExchange.m_PlayerLevel;
             }
