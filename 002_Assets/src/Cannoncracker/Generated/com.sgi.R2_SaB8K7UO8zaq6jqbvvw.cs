@@ -67,6 +67,10 @@ public class CHttpRequest
 					{
 						m_eState = EState.ErrorFatal;
 					}
+					else if (m_Url != string.Empty)
+					{
+						BeginRequest();
+					}
 				}
 				else
 				{
