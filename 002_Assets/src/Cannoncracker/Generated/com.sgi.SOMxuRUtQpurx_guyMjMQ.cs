@@ -49,10 +49,10 @@ public class CGuiScrollAreaAdjComponent : UnityEngine.MonoBehaviour
 			screenPosition = CGuiManager.Instance.GetTranslatedPosition(screenPosition);
 		}
 		
-		m_element.Size = 2.0f * screenPosition;
+		screenPosition = 2.0f * screenPosition;
 		
-		this.factorX = this.m_element.Size.x / this.factorX;
-		this.factorY = this.m_element.Size.y / this.factorY;
+		this.factorX = screenPosition.x / this.factorX;
+		this.factorY = screenPosition.y / this.factorY;
 		
 		/* apply resizing factors */
 		m_element.Size = new Vector2(m_element.Size.x * (this.factorX),m_element.Size.y * (this.factorY));
