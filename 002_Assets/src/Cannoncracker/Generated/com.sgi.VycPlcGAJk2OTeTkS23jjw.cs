@@ -43,7 +43,7 @@ public class CHttpRequestManager : CDralaviaManagerBase
 	protected override void OnRemoveManager()
 	{
 		m_Instance = null;
-		base.OnAddManager();
+		base.OnRemoveManager();
 	}
 	
 	protected override void OnUpdateManager(float _TimeElapsed)
