@@ -907,7 +907,7 @@ public class CCCAmmo : CCCMovableObject
             // check if component is nearby
             if (CGameManager.MatchManager != null)
             {
-                if (!(CCCBuffManager.Instance.IsActiveSpecialShieldBuff(
+                if (CCCBuffManager.Instance == null || !(CCCBuffManager.Instance.IsActiveSpecialShieldBuff(
                         m_PlayerType == PlayerType.One ? PlayerType.Two : PlayerType.One,
                         ShieldType.GlobalDefense)))
                 {
