@@ -8,6 +8,9 @@ internal class CProtectedIntArray
         {
             m_Ints[i] = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
         }
+        byte[] data = new byte[m_Ints.Length * 4];
+        System.Buffer.BlockCopy(m_Ints, 0, data, 0, data.Length);
+        m_MD5 = CUtils.MD5Sum(data);
     }
 
     private bool Check(byte[] _Val1, byte[] _Val2)
@@ -19,7 +22,7 @@ internal class CProtectedIntArray
 
         for (int i = 0; i < _Val1.Length; ++i)
         {
-            if (_Val1[i] != _Val1[i])
+            if (_Val1[i] != _Val2[i])
             {
                 return false;
             }
