@@ -67,7 +67,7 @@ public class CCCSubAchievement
 		item = attr.GetNamedItem("priority");
 		if (item != null)
 		{
-			m_Priority = Convert.ToSingle(item.InnerText);	
+			m_Priority = Convert.ToSingle(item.InnerText, System.Globalization.CultureInfo.InvariantCulture);	
 		}
 		item = attr.GetNamedItem("description");
 		if (item != null)

@@ -64,13 +64,13 @@ public class CCCTutorial
 		go = refAttrib.GetNamedItem("timer");
 		if (go != null)
 		{
-			m_fTimer = (float)System.Convert.ToDouble(go.InnerText);
+			m_fTimer = (float)System.Convert.ToDouble(go.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		go = refAttrib.GetNamedItem("btntimer");
 		if (go != null)
 		{
-			m_fBtnTimer = (float)System.Convert.ToDouble(go.InnerText);
+			m_fBtnTimer = (float)System.Convert.ToDouble(go.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 		}
 		else
 		{
@@ -138,7 +138,7 @@ public class CCCTutorial
 				go = tmpRef.GetNamedItem("rotZ");
 				if (go != null)
 				{
-					newData.m_fRotZ = System.Convert.ToSingle(go.InnerText);
+					newData.m_fRotZ = System.Convert.ToSingle(go.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				
 				go = tmpRef.GetNamedItem("adj");
@@ -489,21 +489,21 @@ public class CCCTutorial
 		XmlNode node = tmpRef.GetNamedItem("x");
 		if (node != null)
 		{
-			vec.x = System.Convert.ToSingle(node.InnerText);
+			vec.x = System.Convert.ToSingle(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			bWantedPos = true;
 		}
 		
 		node = tmpRef.GetNamedItem("y");
 		if (node != null)
 		{
-			vec.y = System.Convert.ToSingle(node.InnerText);
+			vec.y = System.Convert.ToSingle(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			bWantedPos = true;
 		}
 		
 		node = tmpRef.GetNamedItem("z");
 		if (node != null)
 		{
-			vec.z = System.Convert.ToSingle(node.InnerText);
+			vec.z = System.Convert.ToSingle(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 			bWantedPos = true;
 		}
 
