@@ -367,22 +367,22 @@ public class CCCController
 				
 				if (comp.ComponentFull.Category == ComponentCategory.weapon)
 				{
+					CCCWeapon newWeapon = comp.gameObject.AddComponent<CCCWeapon>();
+					newComp = newWeapon;
+
+					int weaponIndex = componentsSorted.IndexOf(comp);
+					if (weaponIndex>0)
+					{
+						newWeapon.WeaponIndex = weaponIndex;
+					}
+
 					if (compSetup != null)
 					{
-						CCCWeapon newWeapon = comp.gameObject.AddComponent<CCCWeapon>();
-						newComp = newWeapon;
-
-						int weaponIndex = componentsSorted.IndexOf(comp);
-						if (weaponIndex>0)
-						{
-							newWeapon.WeaponIndex = weaponIndex;
-						}
-
 						newWeapon.GunSprite = compSetup.GunSprite;
 						newWeapon.GunEffect = compSetup.GunEffect;
 						newWeapon.AmmoSpawnPoint = compSetup.AmmoSpawnPoint;
-						_Weapons[newWeapon.WeaponIndex] = newWeapon;
 					}
+					_Weapons[newWeapon.WeaponIndex] = newWeapon;
 				}
 				else
 				{
@@ -405,9 +405,12 @@ public class CCCController
 				newComp.ShadowObject = comp.ShadowObject;
 				newComp.WookaKingObject = comp.WookaKingObject;
 
-				newComp.BaseSprite = compSetup.BaseSprite;
+				if (compSetup != null)
+				{
+					newComp.BaseSprite = compSetup.BaseSprite;
 
-				UnityEngine.Object.Destroy(compSetup);
+					UnityEngine.Object.Destroy(compSetup);
+				}
 
 				if (m_Components.Length > newComp.CompIndex)
 				{
@@ -631,8 +634,8 @@ public class CCCController
 					{
 						if (item.ComponentFull.Category != ComponentCategory.transport)
 						{
-							item.SetDamage(item.HpCurrent);
 							nfallenHP += item.HpCurrent;
+							item.SetDamage(item.HpCurrent);
 						}
 					}
 				}
@@ -703,8 +706,8 @@ public class CCCController
 					{
 						if (item.ComponentFull.Category != ComponentCategory.transport)
 						{
-							item.SetDamage(item.HpCurrent);
 							nfallenHP += item.HpCurrent;
+							item.SetDamage(item.HpCurrent);
 						}
 					}
 				}
