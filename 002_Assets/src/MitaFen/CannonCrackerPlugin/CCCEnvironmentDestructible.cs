@@ -119,7 +119,7 @@ public class CCCEnvironmentDestructible : CCCMovableObject
                     fRangeVertPos = 10.0f;
                 }
 
-                boxCollider.size = new Vector3(10, fRangeVertPos * transform.localScale.y, 200);
+                boxCollider.size = new Vector3(10, fRangeVertPos, 200);
                 boxCollider.center = new Vector3(0, 0, 0);
 
                 CDralaviaDebug.Log("create boxcollider: " + "size " + boxCollider.size + " " + "center " + boxCollider.center, CDralaviaLogType.Env);
