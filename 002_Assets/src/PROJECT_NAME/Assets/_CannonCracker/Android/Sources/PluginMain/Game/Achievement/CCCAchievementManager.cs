@@ -238,6 +238,9 @@ public class CCCAchievementManager : CDralaviaManagerBase
                 // set dirty and save so everything is in a uniform format
                 m_bDirty = true;
                 SaveState();
+                ms = new MemoryStream();
+                Serialize(ms);
+                ms.Position = 0;
             
                 // now create and load V3 achievements
                 CreateAchievements(CSingleton<CDralaviaFileLoader>.GetInstance().GetAbsoluteResourcesPath() + "Xml/achievements_v3.xml");
@@ -252,6 +255,9 @@ public class CCCAchievementManager : CDralaviaManagerBase
                 // set dirty and save so everything is in a uniform format
                 m_bDirty = true;
                 SaveState();
+                ms = new MemoryStream();
+                Serialize(ms);
+                ms.Position = 0;
             
                 // now create and load V3 achievements
                 CreateAchievements(CSingleton<CDralaviaFileLoader>.GetInstance().GetAbsoluteResourcesPath() + "Xml/achievements_v3.xml");
