@@ -386,9 +386,9 @@ public class CCCMatchmakingManager : CDralaviaManagerBase
 			maxLEVEL = level+i;
 			
 			string	queryAP = match_ap ? ",d.ap:{$gte:" + minAP + ", $lte:" + maxAP + "}" : "";
-			string	queryHP = match_hp ? ",d.hp:{$gte:" + minHP + ", $lte:" + maxHP + "}," : "";
+			string	queryHP = match_hp ? ",d.hp:{$gte:" + minHP + ", $lte:" + maxHP + "}" : "";
 
-			string	queryLEVEL = match_level ? ",d.lvl:{$gte:" + minLEVEL + ", $lte:" + maxLEVEL + "}," : "";
+			string	queryLEVEL = match_level ? ",d.lvl:{$gte:" + minLEVEL + ", $lte:" + maxLEVEL + "}" : "";
 			command.m_stageQuery[i] = "{d.name:\"" + CCCGlobals.GameName + "\"" + queryAP + queryHP + queryLEVEL + "}";
 		}
 		
