@@ -168,7 +168,7 @@ public class CCCEnemyAIController
                 resetTimer = false;
             }
 
-			if (ChooseWeapon())
+			if (resetTimer && ChooseWeapon())
             {
 				Shoot ();
 			}
