@@ -346,6 +346,7 @@ public class CCamera2DMatch : CCamera2DSmooth
 		}
 		if (Vector3.Distance(m_vTrackingShotPositionStart, m_vTrackingShotPositionEnd) == 0f)
 		{
+			StopTrackingShot();
 			return;
 		}
 		m_bTrackingShotActive = true;
