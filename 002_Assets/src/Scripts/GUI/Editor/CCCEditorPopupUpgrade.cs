@@ -167,7 +167,7 @@ public class CCCEditorPopupUpgrade : CCCEditorPopupBase
             }
 
             // Update TB for upgrade time cannon
-            if (m_TBReloadTime != null)
+            if (m_TBReloadTime != null && fullCompNextLevel != null)
             {
                 float fCurrentLevelTime = fullCompCurrent.Reloadtime;
                 float fNextLevelTime = fullCompNextLevel.Reloadtime;
