@@ -529,9 +529,11 @@ public class CCCGuiMatch : CCCLogicGuiTutorial
     {
         CDralaviaDebug.Log("OnSyncFinished");
         m_bWaitForCouponData = false;
-        m_WaitForCouponDataTimer = null;
         if (CGameManager.Instance.LocalPlayerCouponData != null && CGameManager.Instance.LocalPlayerCouponData.Reached)
+        {
             m_bCouponDataReady = true;
+            m_WaitForCouponDataTimer = null;
+        }
         CGameManager.Instance.OnSyncPlayerInfoFinished = null;
     }
 
