@@ -149,8 +149,14 @@ public class CCCEditorPopupBase : CCCPopupObjectBase
             m_CurrentEditComp = null;
             m_NextLevelEditComp = null;
 
-            m_ElemAttack.RenderActive = false;
-            m_ElemDefense.RenderActive = false;
+            if (m_ElemAttack != null)
+            {
+                m_ElemAttack.RenderActive = false;
+            }
+            if (m_ElemDefense != null)
+            {
+                m_ElemDefense.RenderActive = false;
+            }
 
             return;
         }
