@@ -275,7 +275,7 @@ public class CCCMenuCredits : CCCLogicGuiTutorial {
     //----------------------------------------------------------------------
 
     private int GetIntFromAttribute(XmlNode node, string attributeName) {
-        string value = ((XmlNode)node.Attributes[attributeName]).InnerText;
+        string value = node.Attributes[attributeName] != null ? ((XmlNode)node.Attributes[attributeName]).InnerText : null;
         int parsedValue;
         if (value != null) {
             try {
@@ -295,11 +295,11 @@ public class CCCMenuCredits : CCCLogicGuiTutorial {
     //----------------------------------------------------------------------
 
     private float GetFloatFromAttribute(XmlNode node, string attributeName) {
-        string value = ((XmlNode)node.Attributes[attributeName]).InnerText;
+        string value = node.Attributes[attributeName] != null ? ((XmlNode)node.Attributes[attributeName]).InnerText : null;
         float parsedValue;
         if (value != null) {
             try {
-                parsedValue = float.Parse(value);
+                parsedValue = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (System.Exception e) {
                 CDralaviaDebug.LogWarning("CCCMenuCredits.getFloatFromXmlNode: Cannot parse value for:" + attributeName + " in node " + node.Name);
