@@ -45,8 +45,10 @@ public class CCCPlayerStatistics : CCCCachedEntryBase
 
 	public void UpdateFromMessage(float _CurrentTime, CCCGetUserInfoReply _Msg)
 	{
-		if (_Msg.m_UserInfo != null && _Msg.m_UserInfo.TryGetValue(m_UserId, out m_UserData))
+		CCCUserInfo userData;
+		if (_Msg.m_UserInfo != null && _Msg.m_UserInfo.TryGetValue(m_UserId, out userData))
 		{
+			m_UserData = userData;
 			this.ResetTimeStamp(_CurrentTime);
 
 			if (CCCLeaderBoardManager.Instance != null)
