@@ -491,7 +491,7 @@ public class CCCEditableAmmo
 
     public void ReloadRelated()
     {
-        _Effect = CCCEditableEffect.Manager.GetById(EffectId);
+        ReloadEffect();
         _BoostedWeapons = CCCEditableComponent.Manager.GetByBoostedAmmoId(Id);
         _StandardWeapons = CCCEditableComponent.Manager.GetByStandardAmmoId(Id);
     }

@@ -352,7 +352,7 @@ public class CCCEditableAnchorpoint
 
     public void ReloadRelated()
     {
-        _Component = CCCEditableComponent.Manager.GetById(ComponentId);
+        ReloadComponent();
     }
     #endregion
     #endregion

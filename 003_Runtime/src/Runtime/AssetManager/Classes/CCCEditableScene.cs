@@ -256,17 +256,17 @@ public class CCCEditableScene : Editable , CCIValuesSetGet, CCIDeeplyCloneable<C
           			return string.Empty;
         		}
      		case "AirDensity":
-        		return AirDensity.ToString();
+        		return AirDensity.ToString(CultureInfo.InvariantCulture);
      		case "Gravity":
-        		return Gravity.ToString();
+        		return Gravity.ToString(CultureInfo.InvariantCulture);
      		case "NumScenarios":
         		return NumScenarios.ToString();
      		case "Faction":
         		return Faction.ToString();
      		case "WindDefaultMax":
-        		return WindDefaultMax.ToString();
+        		return WindDefaultMax.ToString(CultureInfo.InvariantCulture);
      		case "WindDefaultTimer":
-        		return WindDefaultTimer.ToString();
+        		return WindDefaultTimer.ToString(CultureInfo.InvariantCulture);
      		default:
         	CDralaviaDebug.LogError("Unknown Key: " + key);
             break;

@@ -249,13 +249,13 @@ public class CCCEditableEnvironment : Editable, CCIDeeplyCloneable<CCCEditableEn
 			case "Type":
 				return Type != null ? Type.ToString() : string.Empty;
 			case "Hp":
-				return Hp.ToString();
+				return Hp.ToString(CultureInfo.InvariantCulture);
 			case "Damage":
-				return Damage.ToString();
+				return Damage.ToString(CultureInfo.InvariantCulture);
 			case "Mass":
-				return Mass.ToString();
+				return Mass.ToString(CultureInfo.InvariantCulture);
 			case "SpeedFactor":
-				return SpeedFactor.ToString();
+				return SpeedFactor.ToString(CultureInfo.InvariantCulture);
 			case "EffectId":
 				return EffectId.ToString();
 			default:
@@ -276,7 +276,7 @@ public class CCCEditableEnvironment : Editable, CCIDeeplyCloneable<CCCEditableEn
 	}
 
 	public void ReloadRelated() {
-		_Effect = CCCEditableEffect.Manager.GetById(EffectId);
+		ReloadEffect();
 	}
 
 	#endregion
@@ -284,7 +284,7 @@ public class CCCEditableEnvironment : Editable, CCIDeeplyCloneable<CCCEditableEn
 	#region CCIToStringable
 
 	public override string ToString() {
-		return Type.ToString();
+		return Type != null ? Type.ToString() : string.Empty;
 	}
 
 	#endregion

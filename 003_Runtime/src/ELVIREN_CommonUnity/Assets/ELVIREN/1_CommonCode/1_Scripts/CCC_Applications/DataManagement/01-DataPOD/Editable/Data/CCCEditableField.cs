@@ -622,7 +622,7 @@ public class CCCEditableField : Editable, CCIDeeplyCloneable<CCCEditableField>, 
 	}
 
 	public void ReloadRelated() {
-		_StaticFortress = CCCEditableStaticFortressConfiguration.Manager.GetById(StaticFortressId);
+		ReloadStaticFortress();
 	}
 
 	#endregion
