@@ -581,11 +581,11 @@ public class CCCEditableField : Editable, CCIDeeplyCloneable<CCCEditableField>, 
 			case "StaticFortressId":
 				return StaticFortressId.ToString();
 			case "WindMax":
-				return WindMax.ToString();
+				return WindMax.ToString(CultureInfo.InvariantCulture);
 			case "WindTimer":
-				return WindTimer.ToString();
+				return WindTimer.ToString(CultureInfo.InvariantCulture);
 			case "WindMaxChange":
-				return WindMaxChange.ToString();
+				return WindMaxChange.ToString(CultureInfo.InvariantCulture);
 			case "WindDirection":
 				return WindDirection.ToString();
 			case "MinAp":
