@@ -172,11 +172,11 @@ public class CCCEditableFightReward : Editable, CCIDeeplyCloneable<CCCEditableFi
 			case "Type":
 				return Type.ToString();
 			case "Xp":
-				return Xp.ToString();
+				return Xp.ToString(CultureInfo.InvariantCulture);
 			case "Vc":
-				return Vc.ToString();
+				return Vc.ToString(CultureInfo.InvariantCulture);
 			case "Rc":
-				return Rc.ToString();
+				return Rc.ToString(CultureInfo.InvariantCulture);
 			default:
 				CDralaviaDebug.LogError("Unknown Key: " + key);
 				return string.Empty;
