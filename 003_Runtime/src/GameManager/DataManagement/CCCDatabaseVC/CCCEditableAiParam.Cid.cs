@@ -291,21 +291,21 @@ public class CCCEditableAiParam
         if (key == "Level1Value")
         {
             float ret = Level1Value;
-            return ret.ToString();
+            return ret.ToString(CultureInfo.InvariantCulture);
         }
         if (key == "Level50Value")
         {
             float ret = Level50Value;
-            return ret.ToString();
+            return ret.ToString(CultureInfo.InvariantCulture);
         }
         if (key == "Minimum")
         {
             float ret = Minimum;
-            return ret.ToString();
+            return ret.ToString(CultureInfo.InvariantCulture);
         }
         if (key == "Maximum")
         {
-            return Maximum.ToString();
+            return Maximum.ToString(CultureInfo.InvariantCulture);
         }
         CDralaviaDebug.LogError("Unknown Key: " + key);
         return string.Empty;
