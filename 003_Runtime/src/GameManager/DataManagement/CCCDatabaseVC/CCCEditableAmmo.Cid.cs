@@ -432,12 +432,12 @@ public class CCCEditableAmmo
         if (key == "DefaultDamage")
         {
             float ret = DefaultDamage;
-            return ret.ToString();
+            return ret.ToString(CultureInfo.InvariantCulture);
         }
         if (key == "DefaultMass")
         {
             float ret = DefaultMass;
-            return ret.ToString();
+            return ret.ToString(CultureInfo.InvariantCulture);
         }
         if (key == "EffectId")
         {
@@ -445,7 +445,7 @@ public class CCCEditableAmmo
         }
         if (key == "DefaultSpeedFactor")
         {
-            return DefaultSpeedFactor.ToString();
+            return DefaultSpeedFactor.ToString(CultureInfo.InvariantCulture);
         }
         CDralaviaDebug.LogError("Unknown Key: " + key);
         return string.Empty;
