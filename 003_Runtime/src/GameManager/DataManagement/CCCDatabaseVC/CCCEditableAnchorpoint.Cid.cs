@@ -326,11 +326,11 @@ public class CCCEditableAnchorpoint
         if (key == "OffsetX")
         {
             float ret = OffsetX;
-            return ret.ToString();
+            return ret.ToString(CultureInfo.InvariantCulture);
         }
         if (key == "OffsetY")
         {
-            return OffsetY.ToString();
+            return OffsetY.ToString(CultureInfo.InvariantCulture);
         }
         CDralaviaDebug.LogError("Unknown Key: " + key);
         return string.Empty;
