@@ -136,7 +136,7 @@ public class CNetObject : NetCmdExecDefault
     {
         CDralaviaDebug.Log("UserOnline: " + _Msg, CDralaviaLogType.Network);
         m_LastMessageReceived = DateTime.UtcNow;
-        if (_Msg.m_online.Length == 0 && _Msg.m_offline.Length == 0)
+        if ((null == _Msg.m_online || _Msg.m_online.Length == 0) && (null == _Msg.m_offline || _Msg.m_offline.Length == 0))
         {
             m_OnlineUsers.Clear();
         }

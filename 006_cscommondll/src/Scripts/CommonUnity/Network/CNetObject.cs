@@ -83,7 +83,7 @@ public class CNetObject : NetCmdExecDefault
     {
         CDralaviaDebug.Log("UserOnline: " + _Msg, CDralaviaLogType.COMMON);
 
-        if ((_Msg.m_online.Length == 0) && (_Msg.m_offline.Length == 0))
+        if (((_Msg.m_online == null) || (_Msg.m_online.Length == 0)) && ((_Msg.m_offline == null) || (_Msg.m_offline.Length == 0)))
         {
             // Re-send online
             m_OnlineUsers.Clear();
