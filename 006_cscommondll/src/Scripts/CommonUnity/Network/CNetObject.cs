@@ -307,7 +307,10 @@ public class CNetObject : NetCmdExecDefault
     public override void OnNetCmdPluginReply(NetCmdPluginReply _Msg)
     {
         CPluginMessage Msg = CPluginMessage.Create(_Msg.m_data, m_PluginMessageFactory);        
-        this.OnPluginMsgHandler(m_PluginMsgHandler, Msg);
+        if (Msg != null)
+        {
+            this.OnPluginMsgHandler(m_PluginMsgHandler, Msg);
+        }
     }
 
     private void OnPluginMsgHandler(PluginMessageHandler _Handler, CPluginMessage _Msg)

@@ -59,6 +59,7 @@ public abstract class CPluginMessage
         if (instance == null)
         {
             CDralaviaDebug.LogError("Cant create message: pluginId: " + pluginId + " iType: " + iType);
+            return null;
         }
 
 
