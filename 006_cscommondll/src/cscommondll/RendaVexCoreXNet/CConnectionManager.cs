@@ -303,6 +303,7 @@ public class CConnectionManager : CDralaviaManagerBase
                 CDralaviaDebug.LogError("Connection lost - Calling connection lost handler") ;
                 m_NetObject.OnConnectionLost() ;
                 Disconnect() ;
+                bCallConnectionLost = false ;
             }
             
             if(m_TcpClient != null && m_TcpClient.Connected && m_NetProcessor != null && m_NetObject != null && m_SslStream != null && m_TcpClient.Client != null )
