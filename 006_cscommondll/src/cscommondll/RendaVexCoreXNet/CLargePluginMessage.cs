@@ -38,7 +38,7 @@ public abstract class CLargePluginMessage : CPluginMessage
             Part.m_Type = m_Type;
             Part.m_eTargetPlugin = m_eTargetPlugin;
             Part.m_PluginId = m_PluginId;
-            bSucceeded              = Part.Send(connectionManager);
+            bSucceeded              = Part.Send(connectionManager) && bSucceeded;
         }
         return bSucceeded ;
     }
@@ -73,6 +73,8 @@ public abstract class CLargePluginMessage : CPluginMessage
             Stream = m_MemStream;
             m_MemStream = new MemoryStream();
             Vector = s_ChunkBuffer[Part.m_UUID];
+            s_ChunkBuffer.Remove(Part.m_UUID);
+            s_ChunkBufferCount.Remove(Part.m_UUID);
         }
 
         if (m_Completed && Vector != null)
