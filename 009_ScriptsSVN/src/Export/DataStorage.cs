@@ -1100,8 +1100,7 @@ public class CDataStorage
 
         internal int CopyToArray(byte[] _Data, int _Offset, int _BlockDataSize)
         {
-            int copySize = Math.Min(_Data.Length - _Offset, _BlockDataSize);
-            UsedSize = copySize;
+            int copySize = Math.Min(Math.Min(_Data.Length - _Offset, _BlockDataSize), UsedSize);
 
             if (copySize == 0)
             {
