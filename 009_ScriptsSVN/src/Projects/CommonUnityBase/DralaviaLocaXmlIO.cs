@@ -243,6 +243,9 @@ public class CDralaviaLocaXmlIO : CSingleton<CDralaviaLocaXmlIO>, IDralaviaLocaI
 			++counter;
 		}
 
+		if(counter > upper)
+			throw new InvalidOperationException("No free text id in range " + lower + " - " + upper);
+
 		return counter;
 	}
 
