@@ -81,9 +81,9 @@ namespace Dralavia.Xml
             m_bCompressed = compressed;
             if (compressed && !m_bAsyncParse)
             {
-                int bufferSize = BitConverter.ToInt32(data, 0);
+                int bufferSize = BitConverter.ToInt32(data, m_bBinaryHasHash ? 16 : 0);
                 byte[] outputData = new byte[bufferSize];
-                int ucsize = (new Lzf.LZF()).Decompress(data, data.Length, 4, outputData, outputData.Length);
+                int ucsize = (new Lzf.LZF()).Decompress(data, data.Length, m_bBinaryHasHash ? 20u : 4u, outputData, outputData.Length);
                 if (ucsize != bufferSize)
                 {
                     CDralaviaDebug.LogError("LZF-Buffer size mismatch! Got: " + ucsize + " Expected: " + bufferSize);
@@ -206,7 +206,14 @@ namespace Dralavia.Xml
         public void Worker(object _Obj)
         {
             ManualResetEvent doneEvent = (ManualResetEvent)_Obj;
-            m_Root = XmlParser.ParseDocument(ref m_StringBuffer) as XmlElement;
+            try
+            {
+                m_Root = XmlParser.ParseDocument(ref m_StringBuffer) as XmlElement;
+            }
+            catch (Exception e)
+            {
+                m_Error = e;
+            }
             m_StringBuffer = null;
             doneEvent.Set();
 
@@ -256,7 +263,7 @@ namespace Dralavia.Xml
         public void Save(string _Path)
         {
             string header = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n";
-            File.WriteAllText(_Path, header + m_Root.ToXmlString(), Encoding.UTF8);
+            File.WriteAllText(_Path, header + DocumentElement.ToXmlString(), Encoding.UTF8);
         }
 
         public XmlElement CreateElement(string _ElemName)
