@@ -49,7 +49,7 @@ public class CDralaviaDebug
 
         string lMsg = string.Format("[{0,-15}] {1}", type, _Obj.ToString());;
         
-        if( ( level & CDralaviaLogLevel.Warning ) == CDralaviaLogLevel.Warning )
+        if( ( level & CDralaviaLogLevel.Error ) != CDralaviaLogLevel.Error && ( level & CDralaviaLogLevel.Warning ) == CDralaviaLogLevel.Warning )
 		{
 			// Wenn wir im Editor Modus sind ODER am Iphone verbunden sind...  
 			if( CDralaviaAppInfo.IsInEditor() || Application.platform == RuntimePlatform.IPhonePlayer )
