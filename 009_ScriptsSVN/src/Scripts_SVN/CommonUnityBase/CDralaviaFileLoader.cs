@@ -111,7 +111,7 @@ public class CDralaviaFileLoader : CSingleton< CDralaviaFileLoader >
 		{
 			string[] restSplit = _path.Split((char)'/');
    
-			int lResourcesIndex = 0;
+			int lResourcesIndex = -1;
 			for( int i = 0; i < restSplit.Length; ++i )
 			{
 				restSplit[i].Trim((char)'/');
