@@ -39,14 +39,14 @@ namespace MinoMex.Server
 
 		protected override void Serialize(BinaryWriter w)
 		{
-			CDralaviaDebug.Assert(m_pos.Length >= 0 && m_pos.Length <= 2);
-			m_prefixArraySizes |= (byte)(m_pos.Length << (0));
-			CDralaviaDebug.Assert(m_fVal.Length >= 0 && m_fVal.Length <= 3);
-			m_prefixArraySizes |= (byte)(m_fVal.Length << (2));
-			CDralaviaDebug.Assert(m_iVal.Length >= 0 && m_iVal.Length <= 2);
-			m_prefixArraySizes |= (byte)(m_iVal.Length << (4));
-			CDralaviaDebug.Assert(m_sVal.Length >= 0 && m_sVal.Length <= 1);
-			m_prefixArraySizes |= (byte)(m_sVal.Length << (6));
+			CDralaviaDebug.Assert(m_pos == null || (m_pos.Length >= 0 && m_pos.Length <= 2));
+			m_prefixArraySizes |= (byte)(((m_pos != null) ? m_pos.Length : 0) << (0));
+			CDralaviaDebug.Assert(m_fVal == null || (m_fVal.Length >= 0 && m_fVal.Length <= 3));
+			m_prefixArraySizes |= (byte)(((m_fVal != null) ? m_fVal.Length : 0) << (2));
+			CDralaviaDebug.Assert(m_iVal == null || (m_iVal.Length >= 0 && m_iVal.Length <= 2));
+			m_prefixArraySizes |= (byte)(((m_iVal != null) ? m_iVal.Length : 0) << (4));
+			CDralaviaDebug.Assert(m_sVal == null || (m_sVal.Length >= 0 && m_sVal.Length <= 1));
+			m_prefixArraySizes |= (byte)(((m_sVal != null) ? m_sVal.Length : 0) << (6));
 			w.Write(m_prefixArraySizes);
 			w.Write(m_eventType);
 			if (m_pos != null) { for (int _i = 0; _i < m_pos.Length; _i++) w.Write(m_pos[_i]); }
