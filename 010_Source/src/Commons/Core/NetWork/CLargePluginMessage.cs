@@ -45,7 +45,7 @@ public abstract class CLargePluginMessage : CPluginMessage
             plMessage.m_eTargetPlugin = m_eTargetPlugin;
             plMessage.m_PluginId = m_PluginId;
 
-            succResult = plMessage.Send(connectionManager);
+            succResult = plMessage.Send(connectionManager) && succResult;
         }
         return succResult;
     }
@@ -90,6 +90,8 @@ public abstract class CLargePluginMessage : CPluginMessage
             tempMemStream = m_MemStream;
             m_MemStream = new MemoryStream();
             buffer = s_ChunkBuffer[part.m_UUID];
+            s_ChunkBuffer.Remove(part.m_UUID);
+            s_ChunkBufferCount.Remove(part.m_UUID);
         }
 
         if ((m_Completed) && (buffer != null))
