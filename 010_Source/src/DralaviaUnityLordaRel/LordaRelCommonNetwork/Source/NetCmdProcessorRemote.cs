@@ -141,7 +141,7 @@ namespace MinoMex.Server
                 while (m_Received.Count > 0)
                 {
                     DataPacket packet = m_Received.Dequeue();
-                    if (m_ContinueReading) packet.Exec(exec);
+                    if (m_ReadStarted) packet.Exec(exec);
                     CDralaviaDebug.Log("Received: " + packet.ToString());
                 }
             }
@@ -210,7 +210,7 @@ namespace MinoMex.Server
 
             if (numBytes == 0)
             {
-                Thread.Sleep(10);
+                throw new IOException("Connection closed by remote host");
             }
 
             if (firstData && m_BufferPos != m_BufferEnd)
@@ -262,8 +262,11 @@ namespace MinoMex.Server
 
                     if (m_LargeSize >= 16)
                     {
-                        int headerLen = DecryptCipher.ProcessBytes(m_LargeBuffer, 0, 16, m_LargeHeader, 0);
-                        DecryptedBytes += headerLen;
+                        if (m_LargeSize - size < 16)
+                        {
+                            int headerLen = DecryptCipher.ProcessBytes(m_LargeBuffer, 0, 16, m_LargeHeader, 0);
+                            DecryptedBytes += headerLen;
+                        }
 
                         int realSize = 0;
                         for (int j = 0; j < 4; j++)
