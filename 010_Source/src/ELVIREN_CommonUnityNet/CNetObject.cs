@@ -283,6 +283,12 @@ public class CNetObject : NetCmdExecDefault
             {
                 chatRoomInfo.FromGameInfo(_Msg);
             }
+            else
+            {
+                chatRoomInfo = new CChatRoomInfo();
+                chatRoomInfo.FromGameInfo(_Msg);
+                m_OpenChatRooms[_Msg.m_roomId] = chatRoomInfo;
+            }
         }
     }
     public override void OnNetCmdChatRoomInfoDeleted(NetCmdChatRoomInfoDeleted _Msg)

@@ -225,6 +225,12 @@ public class CNetObject : NetCmdExecDefault
             {
                 OpenChat.FromGameInfo(_Msg);
             }
+            else
+            {
+                OpenChat = new CChatRoomInfo();
+                OpenChat.FromGameInfo(_Msg);
+                m_OpenChatRooms[_Msg.m_roomId] = OpenChat;
+            }
         }
     }
 
