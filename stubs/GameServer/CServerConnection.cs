@@ -79,7 +79,7 @@ public class CServerConnection
 		// the header states the padded plaintext length; the body is one RSA block of the key's size
 		ReadLength();
 		byte[] block = ReadBytes(CRsaHelper.GetPrivateKey(CGameServer.PrivateKey).Modulus.BitLength / 8);
-		CServerLogin login = new CServerLogin();
+		NetCmdLogin login = new NetCmdLogin();
 		login.Deserialize(new BinaryReader(new MemoryStream(CRsaHelper.RsaDecrypt(block, CGameServer.PrivateKey))));
 		m_Processor = new NetCmdProcessorRemote(login);
 

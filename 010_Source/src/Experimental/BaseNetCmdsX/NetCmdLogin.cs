@@ -43,6 +43,8 @@ namespace MinoMex.Server
 			m_dataCrc = r.ReadUInt32();
 			m_isSecondary = r.ReadByte();
 			m_startupId = ReadUtf8(r);
+			m_Key = ReadBlob(r);
+			m_IV = ReadBlob(r);
 		}
 
 
