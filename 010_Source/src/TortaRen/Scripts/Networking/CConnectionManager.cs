@@ -467,6 +467,7 @@ public class CConnectionManager : CDralaviaManagerBase
                 CDralaviaDebug.LogError("Connection lost - Calling connection lost handler", CDralaviaLogType.NETWORK);
                 m_NetObject.OnConnectionLost();
                 Disconnect();
+                return;
             }
 
             // for updates inside (connection failed/disconnected)
