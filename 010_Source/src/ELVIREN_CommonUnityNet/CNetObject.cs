@@ -369,7 +369,10 @@ public class CNetObject : NetCmdExecDefault
     {
         m_LastMessageReceived = DateTime.UtcNow;
         CPluginMessage pluginMsg = CPluginMessage.Create(_Msg.m_data, m_PluginMessageFactory);
-        OnPluginMsgHandler(m_PluginMsgHandler, pluginMsg);
+        if (null != pluginMsg)
+        {
+            OnPluginMsgHandler(m_PluginMsgHandler, pluginMsg);
+        }
     }
 
     public override void OnNetCmdPluginReply(CPluginMessage msg)

@@ -65,6 +65,7 @@ public abstract class CPluginMessage
         if (msg == null)
         {
             CDralaviaDebug.LogError("Cant create message: pluginId: " + pluginId + " iType: " + type);
+            return null;
         }
 
         // calculate timings for data requests
