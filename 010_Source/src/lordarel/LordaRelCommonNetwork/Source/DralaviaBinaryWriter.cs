@@ -45,13 +45,13 @@ public override void Write(uint value)
 
 public override void Write(ulong value)
 {
-    byte[] bytes = CUtils.ToBigEndianArray((float)value);
+    byte[] bytes = CUtils.ToBigEndianArray(unchecked((long)value));
     Write(bytes);
 }
 
 public override void Write(ushort value)
 {
-    byte[] bytes = CUtils.ToBigEndianArray((int)value);
+    byte[] bytes = CUtils.ToBigEndianArray(unchecked((short)value));
     Write(bytes);
 }  
 }
