@@ -73,68 +73,68 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 		this.m_ImgAsyncOppLevel = (base.FindElement("Image_Icon_LevelStar") as CGuiImage);
 		this.m_MultiplayerOpponentLevel = (base.FindElement("GuiText_OpponentLevel") as CGuiTextBox);
 		this.m_MultiplayerOpponentName = (base.FindElement("GuiText_OpponentName") as CGuiTextBox);
-		CGuiTextBox cGuiTextBox = base.FindElement("GUITextBox_PlayerHonor") as CGuiTextBox;
-		cGuiTextBox.Text = CGameManager.Instance.LocalPlayer.Honour.ToString();
+		CGuiTextBox playerHonorText = base.FindElement("GUITextBox_PlayerHonor") as CGuiTextBox;
+		playerHonorText.Text = CGameManager.Instance.LocalPlayer.Honour.ToString();
 		this.m_AttackButtonAsync = (base.FindElement("GuiButton_AsyncAttack") as CGuiButton);
 		CCCEnergyManager.SetEnergyPrice(this.m_AttackButtonAsync);
 		this.m_MultiplayerHonorWin = (base.FindElement("GuiText_HonorWin") as CGuiTextBox);
 		this.m_MultiplayerHonorLose = (base.FindElement("GuiText_HonorLoose") as CGuiTextBox);
-		CGuiElement cGuiElement = base.FindElement("GuiMarkerLeft");
-		CGuiElement cGuiElement2 = base.FindElement("GuiMarkerRight");
-		CGuiElement cGuiElement3 = base.FindElement("GuiElement_Header");
-		cGuiElement3.transform.position = Vector3.Lerp(cGuiElement.transform.position, cGuiElement2.transform.position, 0.5f);
+		CGuiElement markerLeft = base.FindElement("GuiMarkerLeft");
+		CGuiElement markerRight = base.FindElement("GuiMarkerRight");
+		CGuiElement header = base.FindElement("GuiElement_Header");
+		header.transform.position = Vector3.Lerp(markerLeft.transform.position, markerRight.transform.position, 0.5f);
 		CGuiElement level = base.FindElement("LevelItem");
 		this.m_ScrollArea = (base.FindElement("ScrollBase") as CCMonoBehaviour.CCCGuiScrollArea);
 		Vector2 size = this.m_ScrollArea.Size;
 		size.x *= CGuiManager.Instance.CorrectionFactor.x;
 		size.y *= CGuiManager.Instance.CorrectionFactor.y;
-		float num = (size.x - this.m_ScrollArea.Size.x) * 0.5f;
+		float widthOffset = (size.x - this.m_ScrollArea.Size.x) * 0.5f;
 		this.m_ScrollArea.Size = size;
-		CGuiElement cGuiElement4 = CUnityUtils.FindScript<CGuiElement>(this.m_ScrollArea.gameObject, "ScrollArea");
-		cGuiElement4.Size = size;
+		CGuiElement scrollAreaElement = CUnityUtils.FindScript<CGuiElement>(this.m_ScrollArea.gameObject, "ScrollArea");
+		scrollAreaElement.Size = size;
 		this.m_ScrollArea.Init();
-		int num2 = CCCMenuGameSelection.CreateNewPlayerFields();
-		int num3 = Mathf.CeilToInt((float)num2 / 12f);
-		int num4 = this.SetupLevelMap(level);
-		CCMonoBehaviour.CCCGuiLevelItem component = level.GetComponent<CCMonoBehaviour.CCCGuiLevelItem>();
-		component.Init(CCCMemoryDB.PlayerFields[0], this);
-		num4 += component.GetStars();
-		int num5 = 108;
-		CGuiTextBox cGuiTextBox2 = base.FindElement("GUITextBox_CampaignProgress") as CGuiTextBox;
-		cGuiTextBox2.Text = num4.ToString() + "/" + num5;
+		int fieldCount = CCCMenuGameSelection.CreateNewPlayerFields();
+		int pageCount = Mathf.CeilToInt((float)fieldCount / 12f);
+		int stars = this.SetupLevelMap(level);
+		CCMonoBehaviour.CCCGuiLevelItem levelItem = level.GetComponent<CCMonoBehaviour.CCCGuiLevelItem>();
+		levelItem.Init(CCCMemoryDB.PlayerFields[0], this);
+		stars += levelItem.GetStars();
+		int maxStars = 108;
+		CGuiTextBox campaignProgressText = base.FindElement("GUITextBox_CampaignProgress") as CGuiTextBox;
+		campaignProgressText.Text = stars.ToString() + "/" + maxStars;
 		this.m_ScrollArea.SetSnapDimensions(new Vector2(560f, 0f));
-		int num6 = -1;
+		int lastOpenFieldIndex = -1;
 		for (int i = 0; i < CCCMemoryDB.PlayerFields.Count; i++)
 		{
 			if (CCCMemoryDB.PlayerFields[i].Status == FieldStatus.Locked)
 			{
 				break;
 			}
-			num6++;
+			lastOpenFieldIndex++;
 			if (CCCMemoryDB.PlayerFields[i].Status == FieldStatus.Available)
 			{
 				break;
 			}
 		}
-		int num7 = num6 / 12;
-		this.m_ScrollArea.GoToElement(num7, 0);
+		int currentPage = lastOpenFieldIndex / 12;
+		this.m_ScrollArea.GoToElement(currentPage, 0);
 		if (CGameManager.Instance.Level < CCCBaseConfiguration.Instance.MinPlayerLevelMultiplayer)
 		{
-			CGuiElement cGuiElement5 = base.FindElement("GUIElement_ChallengePlayer");
-			cGuiElement5.RenderActive = false;
-			cGuiElement5.Enabled = false;
-			CGuiElement cGuiElement6 = base.FindElement("GUIElement_LiveBattle");
-			cGuiElement6.RenderActive = false;
-			cGuiElement6.Enabled = false;
-			CGuiElement cGuiElement7 = base.FindElement("GUIElement_Player_Honor_Pos");
-			cGuiElement7.RenderActive = false;
-			cGuiElement7.Enabled = false;
-			CGuiImage cGuiImage = base.FindElement("GuiImage_Lock") as CGuiImage;
-			if (cGuiImage != null)
+			CGuiElement challengePlayerElement = base.FindElement("GUIElement_ChallengePlayer");
+			challengePlayerElement.RenderActive = false;
+			challengePlayerElement.Enabled = false;
+			CGuiElement liveBattleElement = base.FindElement("GUIElement_LiveBattle");
+			liveBattleElement.RenderActive = false;
+			liveBattleElement.Enabled = false;
+			CGuiElement playerHonorPosElement = base.FindElement("GUIElement_Player_Honor_Pos");
+			playerHonorPosElement.RenderActive = false;
+			playerHonorPosElement.Enabled = false;
+			CGuiImage lockImage = base.FindElement("GuiImage_Lock") as CGuiImage;
+			if (lockImage != null)
 			{
-				cGuiImage.RenderActive = true;
-				CGuiTextBox cGuiTextBox3 = CUnityUtils.FindScript<CGuiTextBox>(cGuiImage.gameObject, "GuiTextBox");
-				cGuiTextBox3.SetTextParameters(new object[]
+				lockImage.RenderActive = true;
+				CGuiTextBox lockText = CUnityUtils.FindScript<CGuiTextBox>(lockImage.gameObject, "GuiTextBox");
+				lockText.SetTextParameters(new object[]
 				{
 					CCCBaseConfiguration.Instance.MinPlayerLevelMultiplayer
 				});
@@ -142,14 +142,14 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 		}
 		else
 		{
-			CGuiTextBox cGuiTextBox4 = base.FindElement("GuiText_Headline_ChallengePlayer") as CGuiTextBox;
-			cGuiTextBox4.GetComponent<Renderer>().material = CCCGlobalMaterials.BlackTextMaterial;
-			cGuiTextBox4 = (base.FindElement("GuiText_LiveBattle") as CGuiTextBox);
-			cGuiTextBox4.GetComponent<Renderer>().material = CCCGlobalMaterials.BlackTextMaterial;
-			CGuiButton cGuiButton = base.FindElement("GuiButton_MatchLive") as CGuiButton;
-			if (cGuiButton != null)
+			CGuiTextBox headlineText = base.FindElement("GuiText_Headline_ChallengePlayer") as CGuiTextBox;
+			headlineText.GetComponent<Renderer>().material = CCCGlobalMaterials.BlackTextMaterial;
+			headlineText = (base.FindElement("GuiText_LiveBattle") as CGuiTextBox);
+			headlineText.GetComponent<Renderer>().material = CCCGlobalMaterials.BlackTextMaterial;
+			CGuiButton matchLiveButton = base.FindElement("GuiButton_MatchLive") as CGuiButton;
+			if (matchLiveButton != null)
 			{
-				CCCEnergyManager.SetEnergyPrice(cGuiButton);
+				CCCEnergyManager.SetEnergyPrice(matchLiveButton);
 			}
 			else
 			{
@@ -173,14 +173,14 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 			this.EnableEnemyAttack(false);
 			return;
 		}
-		CCCFullComponent cCCFullComponent = CCCFortressConfigurationManager.Instance.FromBytes(baseFortressConfiguration.Components, null);
-		if (cCCFullComponent != null)
+		CCCFullComponent fortressComponent = CCCFortressConfigurationManager.Instance.FromBytes(baseFortressConfiguration.Components, null);
+		if (fortressComponent != null)
 		{
 			if (this.m_ObjPlayerFortress != null)
 			{
 				UnityEngine.Object.DestroyImmediate(this.m_ObjPlayerFortress);
 			}
-			this.m_ObjPlayerFortress = CCCFortressManager.Instance.CreateFortress(cCCFullComponent, baseFortressConfiguration.Name, true, false, false, FortressType.EnemyPlayer);
+			this.m_ObjPlayerFortress = CCCFortressManager.Instance.CreateFortress(fortressComponent, baseFortressConfiguration.Name, true, false, false, FortressType.EnemyPlayer);
 			if (this.m_ObjPlayerFortress != null)
 			{
 				if (this.m_ElemFortressPosition == null)
@@ -234,36 +234,36 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 	}
 	public static int CreateNewPlayerFields()
 	{
-		Dictionary<int, CCCBaseField> dictionary = new Dictionary<int, CCCBaseField>();
-		foreach (CCCEditableField cCCEditableField in CCCEditableField.Manager.GetAll())
+		Dictionary<int, CCCBaseField> missingFields = new Dictionary<int, CCCBaseField>();
+		foreach (CCCEditableField editableField in CCCEditableField.Manager.GetAll())
 		{
-			dictionary.Add(cCCEditableField.Id, cCCEditableField.Base);
+			missingFields.Add(editableField.Id, editableField.Base);
 		}
-		foreach (CCCBasePlayerField cCCBasePlayerField in CCCMemoryDB.PlayerFields)
+		foreach (CCCBasePlayerField playerField in CCCMemoryDB.PlayerFields)
 		{
-			dictionary.Remove(cCCBasePlayerField.FieldId);
+			missingFields.Remove(playerField.FieldId);
 		}
-		foreach (KeyValuePair<int, CCCBaseField> current2 in dictionary)
+		foreach (KeyValuePair<int, CCCBaseField> missingField in missingFields)
 		{
-			CCCBasePlayerField cCCBasePlayerField2 = new CCCBasePlayerField
+			CCCBasePlayerField newPlayerField = new CCCBasePlayerField
 			{
-				FieldId = current2.Key,
+				FieldId = missingField.Key,
 				Status = FieldStatus.Locked,
 				FortressId = 0,
-				BaseField = current2.Value,
+				BaseField = missingField.Value,
 				Stars = 0
 			};
-			if (current2.Key == 1)
+			if (missingField.Key == 1)
 			{
-				cCCBasePlayerField2.Status = FieldStatus.Available;
+				newPlayerField.Status = FieldStatus.Available;
 			}
-			if (current2.Value.StaticFortressId != int.MinValue)
+			if (missingField.Value.StaticFortressId != int.MinValue)
 			{
-				cCCBasePlayerField2.FortressId = 0;
+				newPlayerField.FortressId = 0;
 			}
-			if (cCCBasePlayerField2 != null && cCCBasePlayerField2.BaseField != null && cCCBasePlayerField2.BaseField.LevelIndex > 0 && cCCBasePlayerField2.BaseField.Category != FieldCategory.Challenge)
+			if (newPlayerField != null && newPlayerField.BaseField != null && newPlayerField.BaseField.LevelIndex > 0 && newPlayerField.BaseField.Category != FieldCategory.Challenge)
 			{
-				CCCMemoryDB.PlayerFields.Add(cCCBasePlayerField2);
+				CCCMemoryDB.PlayerFields.Add(newPlayerField);
 			}
 		}
 		CCCMemoryDB.Dirty |= DirtyFlags.PlayerFields;
@@ -283,39 +283,39 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 	}
 	private void SetupPageIndices(int _NumIndices)
 	{
-		CGuiElement cGuiElement = base.FindElement("GUIElement_PageIndex");
-		CGuiElement cGuiElement2 = CUnityUtils.FindScript<CGuiElement>(cGuiElement.gameObject, "GUIElement_PageIndex_A");
+		CGuiElement pageIndexRoot = base.FindElement("GUIElement_PageIndex");
+		CGuiElement pageIndexTemplate = CUnityUtils.FindScript<CGuiElement>(pageIndexRoot.gameObject, "GUIElement_PageIndex_A");
 		this.m_PageIndices = new CCCMenuGameSelection.SPageIndex[_NumIndices];
-		this.m_PageIndices[0] = new CCCMenuGameSelection.SPageIndex(cGuiElement2.gameObject);
-		float num = 23f;
+		this.m_PageIndices[0] = new CCCMenuGameSelection.SPageIndex(pageIndexTemplate.gameObject);
+		float spacing = 23f;
 		float x = CGuiManager.Instance.GetTranslatedPosition(new Vector3(450f, 0f, 0f)).x;
-		num = 2f * x / (float)_NumIndices;
-		float num2 = 0.8f * num;
-		float num3 = num * 0.5f + -num * ((float)_NumIndices * 0.5f);
+		spacing = 2f * x / (float)_NumIndices;
+		float buttonWidth = 0.8f * spacing;
+		float startX = spacing * 0.5f + -spacing * ((float)_NumIndices * 0.5f);
 		for (int i = 0; i < _NumIndices; i++)
 		{
-			CGuiButton cGuiButton;
+			CGuiButton pageButton;
 			if (i != 0)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(cGuiElement2.gameObject);
-				gameObject.transform.parent = cGuiElement.gameObject.transform;
-				gameObject.transform.localPosition = new Vector3(num3 + num * (float)i, 0f, 0f);
-				cGuiButton = gameObject.GetComponent<CGuiButton>();
-				this.m_PageIndices[i] = new CCCMenuGameSelection.SPageIndex(gameObject);
+				GameObject pageIndexObject = UnityEngine.Object.Instantiate<GameObject>(pageIndexTemplate.gameObject);
+				pageIndexObject.transform.parent = pageIndexRoot.gameObject.transform;
+				pageIndexObject.transform.localPosition = new Vector3(startX + spacing * (float)i, 0f, 0f);
+				pageButton = pageIndexObject.GetComponent<CGuiButton>();
+				this.m_PageIndices[i] = new CCCMenuGameSelection.SPageIndex(pageIndexObject);
 			}
 			else
 			{
-				cGuiElement2.transform.localPosition = new Vector3(num3 + num * (float)i, 0f, 0f);
-				cGuiButton = cGuiElement2.GetComponent<CGuiButton>();
+				pageIndexTemplate.transform.localPosition = new Vector3(startX + spacing * (float)i, 0f, 0f);
+				pageButton = pageIndexTemplate.GetComponent<CGuiButton>();
 			}
-			cGuiButton.EventIdentifier = "PageIndex" + i;
-			cGuiButton.Size = new Vector2(num2, cGuiButton.Size.y);
+			pageButton.EventIdentifier = "PageIndex" + i;
+			pageButton.Size = new Vector2(buttonWidth, pageButton.Size.y);
 		}
 	}
 	public override void OnUpdate()
 	{
-		bool flag = this.m_Popup != null && this.m_Popup.IsActive();
-		if (flag)
+		bool popupActive = this.m_Popup != null && this.m_Popup.IsActive();
+		if (popupActive)
 		{
 			CGuiElement popupRoot = this.m_Popup.PopupRoot;
 			popupRoot.ScreenUpdate();
@@ -335,14 +335,14 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 			Vector3 mousePosNormalized = CUnityUtils.GetMousePosNormalized();
 			if (this.m_bHaslastMousePos)
 			{
-				Vector3 vector = this.m_vLastMousePos - mousePosNormalized;
-				if ((double)vector.x > 0.05)
+				Vector3 mouseDelta = this.m_vLastMousePos - mousePosNormalized;
+				if ((double)mouseDelta.x > 0.05)
 				{
 					int selectedElementX = this.m_ScrollArea.GetSelectedElementX();
 				}
-				else if (vector.x < -0.05f)
+				else if (mouseDelta.x < -0.05f)
 				{
-					int selectedElementX2 = this.m_ScrollArea.GetSelectedElementX();
+					int selectedElementX = this.m_ScrollArea.GetSelectedElementX();
 				}
 			}
 			this.m_vLastMousePos = mousePosNormalized;
@@ -369,9 +369,9 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 		}
 		if (_EventIdentifier.StartsWith("PageIndex"))
 		{
-			string s = _EventIdentifier.Substring(9);
-			int num = int.Parse(s);
-			this.m_ScrollArea.GoToElement(num, 0);
+			string pageText = _EventIdentifier.Substring(9);
+			int pageIndex = int.Parse(pageText);
+			this.m_ScrollArea.GoToElement(pageIndex, 0);
 		}
 		else if (_EventIdentifier == "Campaign")
 		{
@@ -436,59 +436,59 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 		}
 		else if (_EventIdentifier == "BtnInfoAsync")
 		{
-			CCCPopupRequesterParams cCCPopupRequesterParams = new CCCPopupRequesterParams();
-			cCCPopupRequesterParams.m_Identifier = "InfoAsync";
-			cCCPopupRequesterParams.m_PopupHeadline = CDralaviaLocaManager.GetInstance().Get(3210);
-			cCCPopupRequesterParams.m_PopupMessage = CDralaviaLocaManager.GetInstance().Get(3211);
-			cCCPopupRequesterParams.m_bShowCancel = false;
-			cCCPopupRequesterParams.m_bShowOK = true;
-			cCCPopupRequesterParams.m_bShowOKLeft = false;
-			CLogicManager.Instance.AddLogicExclusive<CCCPopupRequester>(cCCPopupRequesterParams);
+			CCCPopupRequesterParams asyncInfoParams = new CCCPopupRequesterParams();
+			asyncInfoParams.m_Identifier = "InfoAsync";
+			asyncInfoParams.m_PopupHeadline = CDralaviaLocaManager.GetInstance().Get(3210);
+			asyncInfoParams.m_PopupMessage = CDralaviaLocaManager.GetInstance().Get(3211);
+			asyncInfoParams.m_bShowCancel = false;
+			asyncInfoParams.m_bShowOK = true;
+			asyncInfoParams.m_bShowOKLeft = false;
+			CLogicManager.Instance.AddLogicExclusive<CCCPopupRequester>(asyncInfoParams);
 		}
 		else if (_EventIdentifier == "BtnInfoSync")
 		{
-			CCCPopupRequesterParams cCCPopupRequesterParams2 = new CCCPopupRequesterParams();
-			cCCPopupRequesterParams2.m_Identifier = "InfoSync";
-			cCCPopupRequesterParams2.m_PopupHeadline = CDralaviaLocaManager.GetInstance().Get(3200);
-			cCCPopupRequesterParams2.m_PopupMessage = CDralaviaLocaManager.GetInstance().Get(3201);
-			cCCPopupRequesterParams2.m_bShowCancel = false;
-			cCCPopupRequesterParams2.m_bShowOK = true;
-			cCCPopupRequesterParams2.m_bShowOKLeft = false;
-			CLogicManager.Instance.AddLogicExclusive<CCCPopupRequester>(cCCPopupRequesterParams2);
+			CCCPopupRequesterParams syncInfoParams = new CCCPopupRequesterParams();
+			syncInfoParams.m_Identifier = "InfoSync";
+			syncInfoParams.m_PopupHeadline = CDralaviaLocaManager.GetInstance().Get(3200);
+			syncInfoParams.m_PopupMessage = CDralaviaLocaManager.GetInstance().Get(3201);
+			syncInfoParams.m_bShowCancel = false;
+			syncInfoParams.m_bShowOK = true;
+			syncInfoParams.m_bShowOKLeft = false;
+			CLogicManager.Instance.AddLogicExclusive<CCCPopupRequester>(syncInfoParams);
 		}
 	}
 	private void Statistics()
 	{
-		CCCLeaderboardUserData cCCLeaderboardUserData = this.m_CurrentOpponent;
-		if (cCCLeaderboardUserData != null && CCCLeaderBoardManager.Instance != null)
+		CCCLeaderboardUserData opponent = this.m_CurrentOpponent;
+		if (opponent != null && CCCLeaderBoardManager.Instance != null)
 		{
-			CCCPopupPlayerStatisticsParams cCCPopupPlayerStatisticsParams = new CCCPopupPlayerStatisticsParams();
-			cCCPopupPlayerStatisticsParams.m_PlayerId = cCCLeaderboardUserData.Id;
-			cCCPopupPlayerStatisticsParams.m_Identifier = "PopupPlayerStatistic";
-			CCCPopupPlayerStatistics cCCPopupPlayerStatistics = CLogicManager.Instance.AddLogicExclusive<CCCPopupPlayerStatistics>(cCCPopupPlayerStatisticsParams);
+			CCCPopupPlayerStatisticsParams statisticsParams = new CCCPopupPlayerStatisticsParams();
+			statisticsParams.m_PlayerId = opponent.Id;
+			statisticsParams.m_Identifier = "PopupPlayerStatistic";
+			CCCPopupPlayerStatistics statisticsPopup = CLogicManager.Instance.AddLogicExclusive<CCCPopupPlayerStatistics>(statisticsParams);
 		}
 	}
 	private void ChangeState(CCCMenuGameSelection.State _eState)
 	{
 		if (this.m_eState != _eState)
 		{
-			bool flag = _eState == CCCMenuGameSelection.State.Campaign;
-			this.m_CategoryButtons[0].Enabled = flag;
-			this.m_CategoryButtons[0].RenderActive = flag;
-			this.m_CategoryButtons[1].Enabled = !flag;
-			this.m_CategoryButtons[1].RenderActive = !flag;
-			this.m_CategoryButtons[2].Enabled = !flag;
-			this.m_CategoryButtons[2].RenderActive = !flag;
-			this.m_CategoryButtons[3].Enabled = flag;
-			this.m_CategoryButtons[3].RenderActive = flag;
+			bool isCampaign = _eState == CCCMenuGameSelection.State.Campaign;
+			this.m_CategoryButtons[0].Enabled = isCampaign;
+			this.m_CategoryButtons[0].RenderActive = isCampaign;
+			this.m_CategoryButtons[1].Enabled = !isCampaign;
+			this.m_CategoryButtons[1].RenderActive = !isCampaign;
+			this.m_CategoryButtons[2].Enabled = !isCampaign;
+			this.m_CategoryButtons[2].RenderActive = !isCampaign;
+			this.m_CategoryButtons[3].Enabled = isCampaign;
+			this.m_CategoryButtons[3].RenderActive = isCampaign;
 			this.m_eState = _eState;
-			this.m_LevelFrameElement.RenderActive = flag;
-			this.m_LevelFrameElement.Enabled = flag;
-			this.m_LevelPageIndex.RenderActive = flag;
-			this.m_LevelPageIndex.Enabled = flag;
-			this.m_MultiplayerSection.RenderActive = !flag;
-			this.m_MultiplayerSection.Enabled = !flag;
-			if (flag)
+			this.m_LevelFrameElement.RenderActive = isCampaign;
+			this.m_LevelFrameElement.Enabled = isCampaign;
+			this.m_LevelPageIndex.RenderActive = isCampaign;
+			this.m_LevelPageIndex.Enabled = isCampaign;
+			this.m_MultiplayerSection.RenderActive = !isCampaign;
+			this.m_MultiplayerSection.Enabled = !isCampaign;
+			if (isCampaign)
 			{
 				this.CancelSearchingForOpponent();
 			}
@@ -504,30 +504,30 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 	}
 	private int SetupLevelMap(CGuiElement _Element)
 	{
-		CGuiElement cGuiElement = base.FindElement("ScrolledElements");
-		CGuiElement cGuiElement2 = CUnityUtils.FindScript<CGuiElement>(cGuiElement.gameObject, "Image_Map_Campaign_A");
-		int num = 0;
+		CGuiElement scrolledElements = base.FindElement("ScrolledElements");
+		CGuiElement campaignMap = CUnityUtils.FindScript<CGuiElement>(scrolledElements.gameObject, "Image_Map_Campaign_A");
+		int stars = 0;
 		for (int i = 1; i < CCCMemoryDB.PlayerFields.Count; i++)
 		{
 			if (i < CCCMemoryDB.PlayerFields.Count && CCCMemoryDB.PlayerFields[i].BaseField.LevelIndex > 0)
 			{
-				CGuiElement cGuiElement3 = CUnityUtils.FindScript<CGuiElement>(cGuiElement2.gameObject, string.Format("Element_LevelIndicator_{0:00}", i));
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(_Element.gameObject);
-				gameObject.transform.parent = cGuiElement3.transform;
-				gameObject.transform.localPosition = Vector3.zero;
-				CCMonoBehaviour.CCCGuiLevelItem component = gameObject.GetComponent<CCMonoBehaviour.CCCGuiLevelItem>();
-				component.Init(CCCMemoryDB.PlayerFields[i], this);
-				num += component.GetStars();
+				CGuiElement levelIndicator = CUnityUtils.FindScript<CGuiElement>(campaignMap.gameObject, string.Format("Element_LevelIndicator_{0:00}", i));
+				GameObject levelItemObject = UnityEngine.Object.Instantiate<GameObject>(_Element.gameObject);
+				levelItemObject.transform.parent = levelIndicator.transform;
+				levelItemObject.transform.localPosition = Vector3.zero;
+				CCMonoBehaviour.CCCGuiLevelItem levelItem = levelItemObject.GetComponent<CCMonoBehaviour.CCCGuiLevelItem>();
+				levelItem.Init(CCCMemoryDB.PlayerFields[i], this);
+				stars += levelItem.GetStars();
 			}
 		}
-		return num;
+		return stars;
 	}
 	public override void OnChildLogicRemoved(CLogicResult _Result)
 	{
-		CCCMenuProfileResult cCCMenuProfileResult = _Result as CCCMenuProfileResult;
-		if (cCCMenuProfileResult != null)
+		CCCMenuProfileResult profileResult = _Result as CCCMenuProfileResult;
+		if (profileResult != null)
 		{
-			if (cCCMenuProfileResult.LoginSuccess)
+			if (profileResult.LoginSuccess)
 			{
 				if (this.m_MatchMaking)
 				{
@@ -544,8 +544,8 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 				this.m_MatchMaking = false;
 			}
 		}
-		CCCPopupRequesterResult cCCPopupRequesterResult = _Result as CCCPopupRequesterResult;
-		if (cCCPopupRequesterResult != null && cCCPopupRequesterResult.m_Identifier != "InfoAsync" && cCCPopupRequesterResult.m_Identifier != "InfoSync" && cCCPopupRequesterResult.m_ePopupResult == CCCPopupRequesterResult.EResult.CANCEL)
+		CCCPopupRequesterResult requesterResult = _Result as CCCPopupRequesterResult;
+		if (requesterResult != null && requesterResult.m_Identifier != "InfoAsync" && requesterResult.m_Identifier != "InfoSync" && requesterResult.m_ePopupResult == CCCPopupRequesterResult.EResult.CANCEL)
 		{
 			this.m_MatchMaking = false;
 			CDralaviaMasterManager.Instance.RemoveManager("MatchmakingManager");
@@ -605,39 +605,39 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 		{
 			this.m_rejectedIds.Clear();
 		}
-		int num = CGameManager.Rand.Next(this.m_OpponentList.Count);
-		int num2 = this.m_OpponentList.Count;
-		while (this.m_rejectedIds.Contains(this.m_OpponentList[num].Value.Id) && num2 > 0)
+		int opponentIndex = CGameManager.Rand.Next(this.m_OpponentList.Count);
+		int attemptsLeft = this.m_OpponentList.Count;
+		while (this.m_rejectedIds.Contains(this.m_OpponentList[opponentIndex].Value.Id) && attemptsLeft > 0)
 		{
-			num2--;
-			num++;
-			if (num >= this.m_OpponentList.Count)
+			attemptsLeft--;
+			opponentIndex++;
+			if (opponentIndex >= this.m_OpponentList.Count)
 			{
-				num = 0;
+				opponentIndex = 0;
 			}
 		}
-		this.m_CurrentOpponent = this.m_OpponentList[num].Value;
+		this.m_CurrentOpponent = this.m_OpponentList[opponentIndex].Value;
 		this.m_rejectedIds.Add(this.m_CurrentOpponent.Id);
 		this.m_MultiplayerOpponentLevel.Text = this.m_CurrentOpponent.Level.ToString();
 		this.m_MultiplayerOpponentName.Text = CGameManager.ClampUsername(this.m_CurrentOpponent.Name);
-		float num3 = Mathf.Round(CGameManager.GetMatchResultHonorValue((float)CGameManager.Instance.LocalPlayer.Honour, (float)this.m_CurrentOpponent.Honour, true));
-		float num4 = Mathf.Round(CGameManager.GetMatchResultHonorValue((float)this.m_CurrentOpponent.Honour, (float)CGameManager.Instance.LocalPlayer.Honour, false));
-		if (num3 != 0f)
+		float honorWin = Mathf.Round(CGameManager.GetMatchResultHonorValue((float)CGameManager.Instance.LocalPlayer.Honour, (float)this.m_CurrentOpponent.Honour, true));
+		float honorLose = Mathf.Round(CGameManager.GetMatchResultHonorValue((float)this.m_CurrentOpponent.Honour, (float)CGameManager.Instance.LocalPlayer.Honour, false));
+		if (honorWin != 0f)
 		{
 			this.m_MultiplayerHonorWin.Text = CDralaviaLocaManager.GetInstance().Get(42, new object[]
 			{
-				num3.ToString()
+				honorWin.ToString()
 			});
 		}
 		else
 		{
 			this.m_MultiplayerHonorWin.Text = "0";
 		}
-		if (num4 != 0f)
+		if (honorLose != 0f)
 		{
 			this.m_MultiplayerHonorLose.Text = CDralaviaLocaManager.GetInstance().Get(41, new object[]
 			{
-				Mathf.Abs(num4).ToString()
+				Mathf.Abs(honorLose).ToString()
 			});
 		}
 		else
@@ -656,10 +656,10 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 		}
 		this.m_bSearch = true;
 		CConnectionManager.Instance.AddPluginMessageHandler(new CNetObject.PluginMessageHandler(this.PluginMessageHandler));
-		CCCGetLeaderboardRequest cCCGetLeaderboardRequest = new CCCGetLeaderboardRequest();
-		cCCGetLeaderboardRequest.m_Mode = CCCGetLeaderboardRequest.Mode.SearchOpponents;
-		cCCGetLeaderboardRequest.m_UserId = CGameManager.Instance.LocalPlayer.Id;
-		if (!cCCGetLeaderboardRequest.Send())
+		CCCGetLeaderboardRequest request = new CCCGetLeaderboardRequest();
+		request.m_Mode = CCCGetLeaderboardRequest.Mode.SearchOpponents;
+		request.m_UserId = CGameManager.Instance.LocalPlayer.Id;
+		if (!request.Send())
 		{
 			CDralaviaDebug.LogError("Could not send search request user list");
 		}
@@ -701,12 +701,12 @@ public class CCCMenuGameSelection : CCCLogicGuiTutorial, IPlayerFortressDataCall
 		while (this.m_OpponentList.Count < CCCBaseConfiguration.Instance.MatchMakingMinNumOpponents && step <= CCCBaseConfiguration.Instance.MatchMakingMaxSearchSteps);
 		if (this.m_OpponentList.Count == 0)
 		{
-			foreach (CCCLeaderboardUserData userData2 in reply.m_Ranking)
+			foreach (CCCLeaderboardUserData userData in reply.m_Ranking)
 			{
-				if (userData2.Id != CGameManager.Instance.LocalPlayer.Id && userData2.Level >= CCCBaseConfiguration.Instance.MinPlayerLevelMultiplayer)
+				if (userData.Id != CGameManager.Instance.LocalPlayer.Id && userData.Level >= CCCBaseConfiguration.Instance.MinPlayerLevelMultiplayer)
 				{
-					int honorDistance2 = Mathf.Abs(userData2.Honour - honour);
-					this.m_OpponentList.Add(new KeyValuePair<int, CCCLeaderboardUserData>(honorDistance2, userData2));
+					int honorDistance = Mathf.Abs(userData.Honour - honour);
+					this.m_OpponentList.Add(new KeyValuePair<int, CCCLeaderboardUserData>(honorDistance, userData));
 				}
 			}
 			CDralaviaDebug.LogError("searching opponents failed! all opponents are listed");
