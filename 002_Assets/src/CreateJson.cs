@@ -52,25 +52,25 @@ public class CCCIxtaNoEvent
   {
     this.m_Id = CUtils.ReadFromStreamInt(_Stream);
     this.m_Name = CUtils.ReadFromStreamString(_Stream);
-    long num = (long) CUtils.ReadFromStreamDouble(_Stream);
-    DateTime dateTime1 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-    this.m_StartTime = new DateTime(dateTime1.Ticks + num * 10000L, DateTimeKind.Utc);
-    long ticks1 = (long) CUtils.ReadFromStreamDouble(_Stream);
-    DateTime dateTime2 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-    this.m_EndTime = new DateTime(dateTime2.Ticks + ticks1 * 10000L, DateTimeKind.Utc);
+    long startMillis = (long) CUtils.ReadFromStreamDouble(_Stream);
+    DateTime startEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    this.m_StartTime = new DateTime(startEpoch.Ticks + startMillis * 10000L, DateTimeKind.Utc);
+    long endMillis = (long) CUtils.ReadFromStreamDouble(_Stream);
+    DateTime endEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    this.m_EndTime = new DateTime(endEpoch.Ticks + endMillis * 10000L, DateTimeKind.Utc);
     this.m_Duration = TimeSpan.FromSeconds((double) (long) CUtils.ReadFromStreamDouble(_Stream));
     this.m_OnePurchaseOffer = CUtils.ReadFromStreamBool(_Stream);
     this.m_Promote = CUtils.ReadFromStreamBool(_Stream);
-    int num1 = CCCIxtaNoEvent.ReadCount(_Stream);
-    this.m_Offers = new CCCIxtaNoOffer[num1];
-    for (int index = 0; index < num1; ++index)
+    int offerCount = CCCIxtaNoEvent.ReadCount(_Stream);
+    this.m_Offers = new CCCIxtaNoOffer[offerCount];
+    for (int index = 0; index < offerCount; ++index)
     {
       this.m_Offers[index] = new CCCIxtaNoOffer();
       this.m_Offers[index].DeSerialize(_Stream);
     }
-    int length = CCCIxtaNoEvent.ReadCount(_Stream);
-    this.m_Filters = new CCCIxtaNoFilter[length];
-    for (int index = 0; index < length; ++index)
+    int filterCount = CCCIxtaNoEvent.ReadCount(_Stream);
+    this.m_Filters = new CCCIxtaNoFilter[filterCount];
+    for (int index = 0; index < filterCount; ++index)
     {
       this.m_Filters[index] = new CCCIxtaNoFilter();
       this.m_Filters[index].DeSerialize(_Stream);
@@ -239,40 +239,40 @@ internal class CCCIxtaNoPaymentManager : CDralaviaManagerBase
     if (!this.m_IsInCallback)
       CDralaviaDebug.LogError("GetCurrentOffers must be done in RefreshData-Callback!!!");
     DateTime time = CTimeManager.GetTime();
-    List<int> intList = new List<int>(16);
-    List<CCCIxtaNoOffer> ixtaNoOfferList = new List<CCCIxtaNoOffer>(16);
-    foreach (KeyValuePair<int, CCCIxtaNoEvent> keyValuePair in this.m_Events)
+    List<int> defaultOfferIds = new List<int>(16);
+    List<CCCIxtaNoOffer> offers = new List<CCCIxtaNoOffer>(16);
+    foreach (KeyValuePair<int, CCCIxtaNoEvent> eventEntry in this.m_Events)
     {
-      if (!(keyValuePair.Value.m_StartTime > time) && !(keyValuePair.Value.m_EndTime < time) && (!this.IsFiltered(keyValuePair.Value) && keyValuePair.Value.m_Duration.TotalSeconds > 0.0))
+      if (!(eventEntry.Value.m_StartTime > time) && !(eventEntry.Value.m_EndTime < time) && (!this.IsFiltered(eventEntry.Value) && eventEntry.Value.m_Duration.TotalSeconds > 0.0))
       {
-        DateTime dateTime;
-        if (this.m_Durations.TryGetValue(keyValuePair.Value.m_Id, out dateTime))
+        DateTime customEndTime;
+        if (this.m_Durations.TryGetValue(eventEntry.Value.m_Id, out customEndTime))
         {
-          if (dateTime < time)
+          if (customEndTime < time)
             continue;
         }
         else if (_MarkAsViewed)
         {
-          this.m_Durations[keyValuePair.Value.m_Id] = time + keyValuePair.Value.m_Duration;
+          this.m_Durations[eventEntry.Value.m_Id] = time + eventEntry.Value.m_Duration;
           this.m_bDirty = true;
         }
-        if (keyValuePair.Value.m_OnePurchaseOffer && this.IsPurchasable(keyValuePair.Value.m_Id) || !keyValuePair.Value.m_OnePurchaseOffer)
+        if (eventEntry.Value.m_OnePurchaseOffer && this.IsPurchasable(eventEntry.Value.m_Id) || !eventEntry.Value.m_OnePurchaseOffer)
         {
-          foreach (CCCIxtaNoOffer ixtaNoOffer in keyValuePair.Value.m_Offers)
+          foreach (CCCIxtaNoOffer offer in eventEntry.Value.m_Offers)
           {
-            ixtaNoOfferList.Add(ixtaNoOffer);
-            intList.Add(ixtaNoOffer.m_DefaultId);
-            ixtaNoOffer.m_DefaultOffer = this.GetOfferById(ixtaNoOffer.m_DefaultId);
+            offers.Add(offer);
+            defaultOfferIds.Add(offer.m_DefaultId);
+            offer.m_DefaultOffer = this.GetOfferById(offer.m_DefaultId);
           }
         }
       }
     }
-    foreach (KeyValuePair<int, CCCIxtaNoOffer> keyValuePair in this.m_Offers)
+    foreach (KeyValuePair<int, CCCIxtaNoOffer> offerEntry in this.m_Offers)
     {
-      if (!intList.Contains(keyValuePair.Key))
-        ixtaNoOfferList.Add(keyValuePair.Value);
+      if (!defaultOfferIds.Contains(offerEntry.Key))
+        offers.Add(offerEntry.Value);
     }
-    return ixtaNoOfferList;
+    return offers;
   }
 
   private CCCIxtaNoOffer GetOfferById(int _Id)
@@ -298,10 +298,10 @@ internal class CCCIxtaNoPaymentManager : CDralaviaManagerBase
 
   public CCCIxtaNoEvent GetEventForOffer(CCCIxtaNoOffer _Offer)
   {
-    foreach (KeyValuePair<int, CCCIxtaNoEvent> keyValuePair in this.m_Events)
+    foreach (KeyValuePair<int, CCCIxtaNoEvent> eventEntry in this.m_Events)
     {
-      if (keyValuePair.Value.m_Offers.Contains<CCCIxtaNoOffer>(_Offer))
-        return keyValuePair.Value;
+      if (eventEntry.Value.m_Offers.Contains<CCCIxtaNoOffer>(_Offer))
+        return eventEntry.Value;
     }
     return null;
   }
@@ -338,18 +338,18 @@ internal class CCCIxtaNoPaymentManager : CDralaviaManagerBase
 
   private void TestAction(CCCIxtaNoPaymentManager _Manager)
   {
-    List<CCCIxtaNoOffer> ixtaNoOfferList = _Manager.GetCurrentOffers(false);
-    CDralaviaDebug.Log("NumOffers: " + ixtaNoOfferList.Count);
+    List<CCCIxtaNoOffer> offers = _Manager.GetCurrentOffers(false);
+    CDralaviaDebug.Log("NumOffers: " + offers.Count);
   }
 
   private void SendRequest(int _RequestId)
   {
     CConnectionManager.Instance.AddPluginMessageHandler(new CNetObject.PluginMessageHandler(this.PluginMessageHandler));
-    CCCPaymentInfoRequest cccPaymentInfoRequest = new CCCPaymentInfoRequest();
-    cccPaymentInfoRequest.m_Identifier = _RequestId;
-    cccPaymentInfoRequest.m_Platform = this.m_Platform;
-    cccPaymentInfoRequest.m_Currency = this.m_Currency;
-    cccPaymentInfoRequest.Send();
+    CCCPaymentInfoRequest request = new CCCPaymentInfoRequest();
+    request.m_Identifier = _RequestId;
+    request.m_Platform = this.m_Platform;
+    request.m_Currency = this.m_Currency;
+    request.Send();
     CDralaviaDebug.Log("CCCPaymentInfoRequest: Platform: " + this.m_Platform + " Currency " + this.m_Currency + " ReqId: " + _RequestId);
   }
 
@@ -357,24 +357,24 @@ internal class CCCIxtaNoPaymentManager : CDralaviaManagerBase
   {
     if (_Msg.m_eTargetPlugin != ETargetPlugin.CC || _Msg.m_PluginId != 101 || _Msg.m_Type != -40)
       return;
-    CCCPaymentInfoReply cccPaymentInfoReply = (CCCPaymentInfoReply) _Msg;
-    if (cccPaymentInfoReply == null)
+    CCCPaymentInfoReply reply = (CCCPaymentInfoReply) _Msg;
+    if (reply == null)
       return;
-    int requestIdentifier = cccPaymentInfoReply.m_RequestIdentifier;
+    int requestIdentifier = reply.m_RequestIdentifier;
     CDralaviaDebug.Log("CCCPaymentInfoReply: Platform: " + this.m_Platform + " Currency " + this.m_Currency + " ReqId: " + requestIdentifier);
-    foreach (CCCIxtaNoEvent ixtaNoEvent in cccPaymentInfoReply.m_Events)
+    foreach (CCCIxtaNoEvent paymentEvent in reply.m_Events)
     {
-      this.m_Events[ixtaNoEvent.m_Id] = ixtaNoEvent;
-      if (ixtaNoEvent.m_Offers != null)
+      this.m_Events[paymentEvent.m_Id] = paymentEvent;
+      if (paymentEvent.m_Offers != null)
       {
-        foreach (CCCIxtaNoOffer ixtaNoOffer in ixtaNoEvent.m_Offers)
-          this.AddProductId(ixtaNoOffer.m_ProductIdentifier);
+        foreach (CCCIxtaNoOffer offer in paymentEvent.m_Offers)
+          this.AddProductId(offer.m_ProductIdentifier);
       }
     }
-    foreach (CCCIxtaNoOffer ixtaNoOffer in cccPaymentInfoReply.m_Offers)
+    foreach (CCCIxtaNoOffer offer in reply.m_Offers)
     {
-      this.m_Offers[ixtaNoOffer.m_Id] = ixtaNoOffer;
-      this.AddProductId(ixtaNoOffer.m_ProductIdentifier);
+      this.m_Offers[offer.m_Id] = offer;
+      this.AddProductId(offer.m_ProductIdentifier);
     }
     if (this.m_DataFreshActions == null)
       return;
@@ -402,18 +402,18 @@ internal class CCCIxtaNoPaymentManager : CDralaviaManagerBase
 
   public List<CCCIxtaNoOffer> GetAllOffers()
   {
-    List<CCCIxtaNoOffer> ixtaNoOfferList = new List<CCCIxtaNoOffer>();
-    foreach (KeyValuePair<int, CCCIxtaNoEvent> keyValuePair in this.m_Events)
+    List<CCCIxtaNoOffer> offers = new List<CCCIxtaNoOffer>();
+    foreach (KeyValuePair<int, CCCIxtaNoEvent> eventEntry in this.m_Events)
     {
-      foreach (CCCIxtaNoOffer ixtaNoOffer in keyValuePair.Value.m_Offers)
+      foreach (CCCIxtaNoOffer offer in eventEntry.Value.m_Offers)
       {
-        ixtaNoOffer.m_DefaultOffer = this.GetOfferById(ixtaNoOffer.m_DefaultId);
-        ixtaNoOfferList.Add(ixtaNoOffer);
+        offer.m_DefaultOffer = this.GetOfferById(offer.m_DefaultId);
+        offers.Add(offer);
       }
     }
-    foreach (KeyValuePair<int, CCCIxtaNoOffer> keyValuePair in this.m_Offers)
-      ixtaNoOfferList.Add(keyValuePair.Value);
-    return ixtaNoOfferList;
+    foreach (KeyValuePair<int, CCCIxtaNoOffer> offerEntry in this.m_Offers)
+      offers.Add(offerEntry.Value);
+    return offers;
   }
 
   protected override void OnUpdateManager(float aTimeElapsed)
@@ -439,36 +439,36 @@ internal class CCCIxtaNoPaymentManager : CDralaviaManagerBase
 
   public void Load()
   {
-    byte[] dataBlock1 = CCCLocalDataStorage.Instance.GetDataBlock((byte) 17);
-    if (dataBlock1 != null && dataBlock1.Length > 0)
+    byte[] stateBlock = CCCLocalDataStorage.Instance.GetDataBlock((byte) 17);
+    if (stateBlock != null && stateBlock.Length > 0)
     {
-      MemoryStream _Stream = new MemoryStream(dataBlock1);
-      this.DeSerialize(_Stream);
+      MemoryStream stateStream = new MemoryStream(stateBlock);
+      this.DeSerialize(stateStream);
     }
-    byte[] dataBlock2 = CCCLocalDataStorage.Instance.GetDataBlock((byte) 18);
-    if (dataBlock2 == null || dataBlock2.Length <= 0)
+    byte[] purchaseBlock = CCCLocalDataStorage.Instance.GetDataBlock((byte) 18);
+    if (purchaseBlock == null || purchaseBlock.Length <= 0)
       return;
-    MemoryStream _Stream1 = new MemoryStream(dataBlock2);
-    if (!CUtils.ReadFromStreamBool(_Stream1))
+    MemoryStream purchaseStream = new MemoryStream(purchaseBlock);
+    if (!CUtils.ReadFromStreamBool(purchaseStream))
       return;
     this.m_CurrentPurchase = new CCCPurchase();
-    this.m_CurrentPurchase.DeSerialize(_Stream1);
+    this.m_CurrentPurchase.DeSerialize(purchaseStream);
   }
 
   public void Save()
   {
-    MemoryStream memoryStream1 = new MemoryStream();
-    this.Serialize(memoryStream1);
-    CCCLocalDataStorage.Instance.QueueWriteDataBlock((byte) 17, memoryStream1.ToArray(), (int) memoryStream1.Length);
-    MemoryStream memoryStream2 = new MemoryStream();
+    MemoryStream stateStream = new MemoryStream();
+    this.Serialize(stateStream);
+    CCCLocalDataStorage.Instance.QueueWriteDataBlock((byte) 17, stateStream.ToArray(), (int) stateStream.Length);
+    MemoryStream purchaseStream = new MemoryStream();
     if (this.m_CurrentPurchase != null)
     {
-      CUtils.WriteToStream(memoryStream2, true);
-      this.m_CurrentPurchase.Serialize(memoryStream2);
+      CUtils.WriteToStream(purchaseStream, true);
+      this.m_CurrentPurchase.Serialize(purchaseStream);
     }
     else
-      CUtils.WriteToStream(memoryStream2, false);
-    CCCLocalDataStorage.Instance.QueueWriteDataBlock((byte) 18, memoryStream2.ToArray(), (int) memoryStream2.Length);
+      CUtils.WriteToStream(purchaseStream, false);
+    CCCLocalDataStorage.Instance.QueueWriteDataBlock((byte) 18, purchaseStream.ToArray(), (int) purchaseStream.Length);
     CCCLocalDataStorage.Instance.Flush();
   }
 
@@ -483,22 +483,22 @@ internal class CCCIxtaNoPaymentManager : CDralaviaManagerBase
     if (this.m_Durations == null)
       return;
     CUtils.WriteToStream(_Stream, this.m_Durations.Count);
-    foreach (KeyValuePair<int, DateTime> keyValuePair in this.m_Durations)
+    foreach (KeyValuePair<int, DateTime> durationEntry in this.m_Durations)
     {
-      CUtils.WriteToStream(_Stream, keyValuePair.Key);
-      CUtils.WriteToStream(_Stream, keyValuePair.Value.Ticks);
+      CUtils.WriteToStream(_Stream, durationEntry.Key);
+      CUtils.WriteToStream(_Stream, durationEntry.Value.Ticks);
     }
   }
 
   protected void DeSerialize(Stream _Stream)
   {
     this.m_PurchasedOneTimeEventIds.Clear();
-    int num1 = CUtils.ReadFromStreamInt(_Stream);
-    for (int index = 0; index < num1; ++index)
+    int purchasedCount = CUtils.ReadFromStreamInt(_Stream);
+    for (int index = 0; index < purchasedCount; ++index)
       this.m_PurchasedOneTimeEventIds.Add(CUtils.ReadFromStreamInt(_Stream));
     this.m_Durations.Clear();
-    int num2 = CUtils.ReadFromStreamInt(_Stream);
-    for (int index = 0; index < num2; ++index)
+    int durationCount = CUtils.ReadFromStreamInt(_Stream);
+    for (int index = 0; index < durationCount; ++index)
       this.m_Durations.Add(CUtils.ReadFromStreamInt(_Stream), new DateTime(CUtils.ReadFromStreamLong(_Stream), DateTimeKind.Utc));
   }
 }
@@ -574,8 +574,8 @@ public class CCCGameObject : MonoBehaviour
     aIgnoreList.Add("ChildComponents");
     aIgnoreList.Add("EffectParent");
     aIgnoreList.Add("PiratesShip");
-    List<tk2dSprite> scripts = CUnityUtils.GetScripts<tk2dSprite>(this.transform, aIgnoreList);
-    this.m_Sprites = scripts.ToArray();
+    List<tk2dSprite> sprites = CUnityUtils.GetScripts<tk2dSprite>(this.transform, aIgnoreList);
+    this.m_Sprites = sprites.ToArray();
   }
 
   protected virtual void Update()
@@ -663,11 +663,11 @@ public class CCCGameObject : MonoBehaviour
 
   private void SetChildsFlipped(bool _flipped)
   {
-    CCCGameObject[] componentsInChildren = this.gameObject.GetComponentsInChildren<CCCGameObject>();
-    if (componentsInChildren == null)
+    CCCGameObject[] children = this.gameObject.GetComponentsInChildren<CCCGameObject>();
+    if (children == null)
       return;
-    foreach (CCCGameObject cccGameObject in componentsInChildren)
-      cccGameObject.Flipped = _flipped;
+    foreach (CCCGameObject child in children)
+      child.Flipped = _flipped;
   }
 }
 
@@ -709,13 +709,13 @@ public class CCCGetFacebookFriendsReply : CPluginMessage
 
   protected override void DeSerializeData()
   {
-    int capacity = this.ReadEntryCount();
-    this.m_Entries = new Dictionary<int, FBUserEntry>(capacity);
-    for (int index = 0; index < capacity; ++index)
+    int entryCount = this.ReadEntryCount();
+    this.m_Entries = new Dictionary<int, FBUserEntry>(entryCount);
+    for (int index = 0; index < entryCount; ++index)
     {
-      FBUserEntry fbUserEntry = new FBUserEntry();
-      fbUserEntry.DeSerializeData(this.m_MemStream);
-      this.m_Entries.Add(fbUserEntry.m_UserId, fbUserEntry);
+      FBUserEntry entry = new FBUserEntry();
+      entry.DeSerializeData(this.m_MemStream);
+      this.m_Entries.Add(entry.m_UserId, entry);
     }
   }
 
@@ -747,13 +747,13 @@ public class CCCGetFacebookFriendsRequest : CPluginMessage
 
   protected override void SerializeData()
   {
-    int count1 = this.m_FacebookIds.Count;
-    this.Write(count1);
-    for (int index = 0; index < count1; ++index)
+    int facebookIdCount = this.m_FacebookIds.Count;
+    this.Write(facebookIdCount);
+    for (int index = 0; index < facebookIdCount; ++index)
       this.Write(this.m_FacebookIds[index]);
-    int count2 = this.m_Ids.Count;
-    this.Write(count2);
-    for (int index = 0; index < count2; ++index)
+    int idCount = this.m_Ids.Count;
+    this.Write(idCount);
+    for (int index = 0; index < idCount; ++index)
       this.Write(this.m_Ids[index]);
   }
 
@@ -783,8 +783,8 @@ public class CCCGetLeaderboardReply : CPluginMessage
     long ticks = (long) this.ReadDouble();
     if (ticks < 0L)
       ticks = 0L;
-    DateTime dateTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-    this.m_UntilDate = new DateTime(dateTime.Ticks + ticks * 10000L, DateTimeKind.Utc);
+    DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+    this.m_UntilDate = new DateTime(epoch.Ticks + ticks * 10000L, DateTimeKind.Utc);
     CDralaviaDebug.LogWarning("Ranking Valid until:" + this.m_UntilDate.ToString());
     this.m_Ranking = new CCCLeaderboardUserData[this.ReadEntryCount()];
     for (int index = 0; index < this.m_Ranking.Length; ++index)
@@ -871,30 +871,30 @@ public class CCCGetUserInfoReply : CPluginMessage
   protected override void DeSerializeData()
   {
     this.m_RequestIdentifier = this.ReadInt();
-    int num = this.ReadInt();
+    int userCount = this.ReadInt();
     this.m_UserInfo = new Dictionary<int, CCCUserInfo>();
-    for (int index = 0; index < num; ++index)
+    for (int index = 0; index < userCount; ++index)
     {
       if (this.ReadBool())
       {
-        CCCUserInfo cccUserInfo = new CCCUserInfo();
-        cccUserInfo.Id = this.ReadInt();
-        cccUserInfo.Name = this.ReadString();
-        cccUserInfo.IsOnline = this.ReadBool();
-        cccUserInfo.Level = this.ReadInt();
-        cccUserInfo.Xp = this.ReadInt();
-        cccUserInfo.Honour = this.ReadInt();
-        cccUserInfo.Rank = this.ReadInt();
-        cccUserInfo.LastLogin = this.ReadTime();
-        cccUserInfo.Achievement = this.ReadInt();
-        cccUserInfo.Campaign = this.ReadInt();
-        cccUserInfo.Stars = this.ReadInt();
-        cccUserInfo.NumSyncMatches = this.ReadInt();
-        cccUserInfo.NumSyncMatchesWon = this.ReadInt();
-        cccUserInfo.NumSyncMatchesLost = this.ReadInt();
-        cccUserInfo.VC = this.ReadInt();
-        cccUserInfo.RC = this.ReadInt();
-        this.m_UserInfo.Add(cccUserInfo.Id, cccUserInfo);
+        CCCUserInfo userInfo = new CCCUserInfo();
+        userInfo.Id = this.ReadInt();
+        userInfo.Name = this.ReadString();
+        userInfo.IsOnline = this.ReadBool();
+        userInfo.Level = this.ReadInt();
+        userInfo.Xp = this.ReadInt();
+        userInfo.Honour = this.ReadInt();
+        userInfo.Rank = this.ReadInt();
+        userInfo.LastLogin = this.ReadTime();
+        userInfo.Achievement = this.ReadInt();
+        userInfo.Campaign = this.ReadInt();
+        userInfo.Stars = this.ReadInt();
+        userInfo.NumSyncMatches = this.ReadInt();
+        userInfo.NumSyncMatchesWon = this.ReadInt();
+        userInfo.NumSyncMatchesLost = this.ReadInt();
+        userInfo.VC = this.ReadInt();
+        userInfo.RC = this.ReadInt();
+        this.m_UserInfo.Add(userInfo.Id, userInfo);
       }
     }
     this.m_bExtendedInfo = this.ReadBool();
@@ -941,12 +941,12 @@ public class CCCGetUserOnlineReply : CPluginMessage
   protected override void DeSerializeData()
   {
     this.m_UserOnline = new Dictionary<int, bool>();
-    int num = this.ReadInt();
-    for (int index = 0; index < num; ++index)
+    int userCount = this.ReadInt();
+    for (int index = 0; index < userCount; ++index)
     {
-      int key = this.ReadInt();
-      bool flag = this.ReadBool();
-      this.m_UserOnline.Add(key, flag);
+      int userId = this.ReadInt();
+      bool isOnline = this.ReadBool();
+      this.m_UserOnline.Add(userId, isOnline);
     }
   }
 
