@@ -87,28 +87,28 @@ public class CCCWookaExtra : CCCWooka
 		}
 		else if (base.transform.localPosition == this.m_WookaTargetPos)
 		{
-			float num;
-			float num2 = (float)CGameManager.Rand.NextDouble() * 0.4f;
-			if (num2 < 0.2f)
+			float targetX;
+			float randomValue = (float)CGameManager.Rand.NextDouble() * 0.4f;
+			if (randomValue < 0.2f)
 			{
-				num = -this.m_fAreaWidth * num2;
+				targetX = -this.m_fAreaWidth * randomValue;
 			}
 			else
 			{
-				num = this.m_fAreaWidth * (num2 - 0.2f);
+				targetX = this.m_fAreaWidth * (randomValue - 0.2f);
 			}
-			if (num < this.m_fAreaWidth * 0.1f && num > -this.m_fAreaWidth * 0.1f)
+			if (targetX < this.m_fAreaWidth * 0.1f && targetX > -this.m_fAreaWidth * 0.1f)
 			{
-				if (num > 0f)
+				if (targetX > 0f)
 				{
-					num += this.m_fAreaWidth * 0.1f;
+					targetX += this.m_fAreaWidth * 0.1f;
 				}
 				else
 				{
-					num -= this.m_fAreaWidth * 0.1f;
+					targetX -= this.m_fAreaWidth * 0.1f;
 				}
 			}
-			this.m_WookaTargetPos = new Vector3(num, base.transform.localPosition.y, base.transform.localPosition.z);
+			this.m_WookaTargetPos = new Vector3(targetX, base.transform.localPosition.y, base.transform.localPosition.z);
 			this.m_fWaitTimer = (float)CGameManager.Rand.NextDouble() * 10f;
 			this.WookaWalk = false;
 		}
