@@ -10,23 +10,23 @@ public class CClippingSettings
 			return;
 		}
 		this.m_VisibleRect = _VisibleRect;
-		Vector2 vector = new Vector2(512f, 384f);
-		CClippingSettings cclippingSettings = this;
+		Vector2 referenceSize = new Vector2(512f, 384f);
+		CClippingSettings settings = this;
 		Vector4 shaderRect = default(Vector4);
-		cclippingSettings.m_ShaderRect = shaderRect;
-		this.m_ShaderRect.x = _VisibleRect.xMin / vector.x;
-		this.m_ShaderRect.y = _VisibleRect.xMax / vector.x;
+		settings.m_ShaderRect = shaderRect;
+		this.m_ShaderRect.x = _VisibleRect.xMin / referenceSize.x;
+		this.m_ShaderRect.y = _VisibleRect.xMax / referenceSize.x;
 		this.m_ShaderRect.x = this.m_ShaderRect.x / CGuiManager.Instance.CorrectionFactor.x;
 		this.m_ShaderRect.y = this.m_ShaderRect.y / CGuiManager.Instance.CorrectionFactor.x;
 		if (CDralaviaAppInfo.IsInEditor())
 		{
-			this.m_ShaderRect.z = -_VisibleRect.yMax / vector.y;
-			this.m_ShaderRect.w = -_VisibleRect.yMin / vector.y;
+			this.m_ShaderRect.z = -_VisibleRect.yMax / referenceSize.y;
+			this.m_ShaderRect.w = -_VisibleRect.yMin / referenceSize.y;
 		}
 		else
 		{
-			this.m_ShaderRect.z = _VisibleRect.yMin / vector.y;
-			this.m_ShaderRect.w = _VisibleRect.yMax / vector.y;
+			this.m_ShaderRect.z = _VisibleRect.yMin / referenceSize.y;
+			this.m_ShaderRect.w = _VisibleRect.yMax / referenceSize.y;
 		}
 		this.ConfigureShader(ref CClippingSettings.s_ShaderBlendVertexColor, "dralavia/ScissoredBlendVertexColor");
 		this.ConfigureShader(ref CClippingSettings.s_ShaderPremulVertexColor, "dralavia/ScissoredPremulVertexColor");
@@ -40,8 +40,8 @@ public class CClippingSettings
 	{
 		if (_Target != null)
 		{
-			Renderer[] componentsInChildren = _Target.GetComponentsInChildren<Renderer>();
-			foreach (Renderer renderer in componentsInChildren)
+			Renderer[] renderers = _Target.GetComponentsInChildren<Renderer>();
+			foreach (Renderer renderer in renderers)
 			{
 				if (!(renderer.sharedMaterial == null) && !(renderer.sharedMaterial.shader == null))
 				{
@@ -90,15 +90,15 @@ public class CClippingSettings
 		if (_Element != null)
 		{
 			Vector3 relativeAnchor = _Element.GetRelativeAnchor();
-			Transform transform = _Element.transform;
-			Vector3 vector = relativeAnchor + transform.position;
-			float num = vector.x - _Element.Size.x * 0.5f;
-			float num2 = vector.y - _Element.Size.y * 0.5f;
-			float num3 = num + _Element.Size.x;
-			float num4 = num2 + _Element.Size.y;
-			if ((num >= this.m_VisibleRect.xMin && num <= this.m_VisibleRect.xMax) || (num3 >= this.m_VisibleRect.xMin && num3 <= this.m_VisibleRect.xMax))
+			Transform elementTransform = _Element.transform;
+			Vector3 elementPosition = relativeAnchor + elementTransform.position;
+			float minX = elementPosition.x - _Element.Size.x * 0.5f;
+			float minY = elementPosition.y - _Element.Size.y * 0.5f;
+			float maxX = minX + _Element.Size.x;
+			float maxY = minY + _Element.Size.y;
+			if ((minX >= this.m_VisibleRect.xMin && minX <= this.m_VisibleRect.xMax) || (maxX >= this.m_VisibleRect.xMin && maxX <= this.m_VisibleRect.xMax))
 			{
-				if ((num2 >= this.m_VisibleRect.yMin && num2 <= this.m_VisibleRect.yMax) || (num4 >= this.m_VisibleRect.yMin && num4 <= this.m_VisibleRect.yMax))
+				if ((minY >= this.m_VisibleRect.yMin && minY <= this.m_VisibleRect.yMax) || (maxY >= this.m_VisibleRect.yMin && maxY <= this.m_VisibleRect.yMax))
 				{
 					return true;
 				}
