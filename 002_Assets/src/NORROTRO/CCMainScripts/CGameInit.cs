@@ -39,12 +39,12 @@ public class CGameInit : MonoBehaviour
 		Time.timeScale = 1f;
 		Application.backgroundLoadingPriority = ThreadPriority.BelowNormal;
 		CLogicShowError.FontName = "RionSans";
-		int num = 0;
+		int outputFlags = 0;
 		if (PlayerPrefs.HasKey("EnableOutput"))
 		{
-			num = PlayerPrefs.GetInt("EnableOutput");
+			outputFlags = PlayerPrefs.GetInt("EnableOutput");
 		}
-		if ((num & 2) == 0)
+		if ((outputFlags & 2) == 0)
 		{
 			CDralaviaDebug.LogFilter = new Dictionary<CDralaviaLogLevel, CDralaviaLogType>
 			{
@@ -88,9 +88,9 @@ public class CGameInit : MonoBehaviour
 		}));
 		CDralaviaLocaManager.SetDefaultSystemLanguage();
 		CDralaviaMasterManager.Instance.AddManager<CInputManager>("InputManager");
-		CConnectionManager cConnectionManager = (CConnectionManager)CDralaviaMasterManager.Instance.AddManager<CConnectionManager>("ConnectionManager");
+		CConnectionManager connectionManager = (CConnectionManager)CDralaviaMasterManager.Instance.AddManager<CConnectionManager>("ConnectionManager");
 		CDralaviaMasterManager.Instance.AddManager<CCCNewsManager>("NewsManager");
-		cConnectionManager.RegisterFactory(new CPluginMessageFactory(new Action<CPluginMessageFactory>(this.RegisterPluginMessages)));
+		connectionManager.RegisterFactory(new CPluginMessageFactory(new Action<CPluginMessageFactory>(this.RegisterPluginMessages)));
 		CDralaviaMasterManager.Instance.AddManager<CGuiManager>("GuiManager");
 		CDralaviaMasterManager.Instance.AddManager<CCCLoadingScreenManager>("LoadingScreen");
 		CDralaviaMasterManager.Instance.AddManager<CLogicManager>("LogicManager");
@@ -111,38 +111,38 @@ public class CGameInit : MonoBehaviour
 		CDralaviaMasterManager.Instance.AddManager<CCCFileManager>("FileManager");
 		if (!CDralaviaAppInfo.IsInEditor())
 		{
-			CDralaviaLocaXmlIO cDralaviaLocaXmlIO = (CDralaviaLocaXmlIO)CDralaviaLocaManager.GetInstance().IOManager;
-			cDralaviaLocaXmlIO.ReloadLocaData(CCCFileManager.Instance.GetXmlDocument("texts.xml"));
+			CDralaviaLocaXmlIO locaXmlIO = (CDralaviaLocaXmlIO)CDralaviaLocaManager.GetInstance().IOManager;
+			locaXmlIO.ReloadLocaData(CCCFileManager.Instance.GetXmlDocument("texts.xml"));
 		}
 		if (CCCAppInfo.BundleIdentifier != null)
 		{
 			CDralaviaDebug.Log("Bundle identifier: " + CCCAppInfo.BundleIdentifier);
 		}
-		bool flag = false;
-		if (CCCAppHelper.IsEnabledPlugin(num, CCCAppHelper.PluginType.FacebookComplete))
+		bool facebookEnabled = false;
+		if (CCCAppHelper.IsEnabledPlugin(outputFlags, CCCAppHelper.PluginType.FacebookComplete))
 		{
 			if (CCCAppInfo.GetCurrentClientVersion() == CCCAppInfo.ClientVersion.DEV)
 			{
 				CConnectionManager.Instance.ServerAddress = "qa.matchserver.example";
 				CConnectionManager.Instance.ServerPort = 10001;
-				flag = true;
+				facebookEnabled = true;
 			}
 			else if (CCCAppInfo.GetCurrentClientVersion() == CCCAppInfo.ClientVersion.QA || CCCAppInfo.GetCurrentClientVersion() == CCCAppInfo.ClientVersion.PRE)
 			{
-				flag = true;
+				facebookEnabled = true;
 			}
 			else
 			{
 				CConnectionManager.Instance.ServerAddress = "live.matchserver.example";
 				CConnectionManager.Instance.ServerPort = 10001;
-				flag = true;
+				facebookEnabled = true;
 			}
 		}
-		if (flag)
+		if (facebookEnabled)
 		{
 			CDralaviaMasterManager.Instance.AddManager<CShareManager>("ShareManager");
 		}
-		if (flag)
+		if (facebookEnabled)
 		{
 			CDralaviaMasterManager.Instance.AddManager<CCCFacebookPrime31Manager>("FacebookManager");
 			((CFacebookManager)CCCFacebookPrime31Manager.Instance).Init();
@@ -162,21 +162,21 @@ public class CGameInit : MonoBehaviour
 		CDralaviaDebug.Log("SystemMemSize: " + systemMemorySize);
 		if (!CDralaviaAppInfo.IsInEditor())
 		{
-			int num2 = Mathf.Min(CDralaviaHelper.GetMaxSupportedTextureSize(), 4096);
+			int maxTextureSize = Mathf.Min(CDralaviaHelper.GetMaxSupportedTextureSize(), 4096);
 			long memTotal = CDralaviaHelper.GetMemTotal();
 			CDralaviaDebug.Log("MemTotal: " + memTotal);
 			long memFree = CDralaviaHelper.GetMemFree();
 			CDralaviaDebug.Log("MemFree: " + memFree);
 			if (SystemInfo.systemMemorySize >= 800)
 			{
-				if (num2 >= 4096)
+				if (maxTextureSize >= 4096)
 				{
 					CDralaviaDebug.LogWarning("Changing font texture to highres texture");
-					TextAsset textAsset = CSingleton<CDralaviaFileLoader>.GetInstance().LoadFile<TextAsset>(CDralaviaFileLoader.LoadMode.LM_RESOURCES, "Resources/Font/merged.png.bytes", typeof(TextAsset));
-					if (textAsset != null)
+					TextAsset fontAsset = CSingleton<CDralaviaFileLoader>.GetInstance().LoadFile<TextAsset>(CDralaviaFileLoader.LoadMode.LM_RESOURCES, "Resources/Font/merged.png.bytes", typeof(TextAsset));
+					if (fontAsset != null)
 					{
 						CDralaviaDebug.LogWarning("Texture found");
-						byte[] bytes = textAsset.bytes;
+						byte[] bytes = fontAsset.bytes;
 						((Texture2D)CCCGlobalMaterials.BlackTextMaterial.mainTexture).LoadImage(bytes);
 						CDralaviaDebug.LogWarning("Change done");
 						GC.Collect();
@@ -184,7 +184,7 @@ public class CGameInit : MonoBehaviour
 						CDralaviaDebug.LogWarning("Resources cleared");
 					}
 				}
-				else if (num2 <= 0)
+				else if (maxTextureSize <= 0)
 				{
 					CDralaviaDebug.LogError("Could not get max supported texture size!");
 				}
