@@ -102,13 +102,13 @@ public class CCamera2DMatch : CCamera2DSmooth
 	{
 		int flags = 17;
 		Activate(_leftBottomBorderPos, _rightTopRightPos, 5f, 1.5f, 1f, 1f, 300f, _cameraFlipped, flags);
-		float num = CGameGlobals.screenAspectRatio;
-		float num2 = 1f;
-		if (num < 4f / 3f)
+		float aspectRatio = CGameGlobals.screenAspectRatio;
+		float aspectCorrection = 1f;
+		if (aspectRatio < 4f / 3f)
 		{
-			num2 = 4f / 3f / num;
+			aspectCorrection = 4f / 3f / aspectRatio;
 		}
-		m_fOldSceneArenaScaleFactor = num2 * m_vArenaSize.x * 0.5f / m_fOldSceneArenaSizeX;
+		m_fOldSceneArenaScaleFactor = aspectCorrection * m_vArenaSize.x * 0.5f / m_fOldSceneArenaSizeX;
 		m_fOldSceneArenaScaleModCorrectionFactor = 1f;
 		if (m_fOldSceneArenaScaleFactor < 1f)
 		{
@@ -192,53 +192,53 @@ public class CCamera2DMatch : CCamera2DSmooth
 					{
 						continue;
 					}
-					float num = CSceneManager.Instance.SceneControl.SceneLayers[i].ParallaxRelation;
+					float parallaxRelation = CSceneManager.Instance.SceneControl.SceneLayers[i].ParallaxRelation;
 					if (m_fOldSceneArenaScaleModCorrectionFactor != 1f)
 					{
-						num *= m_fOldSceneArenaScaleModCorrectionFactor * m_fOldSceneArenaScaleFactor;
-						if (num > 1f)
+						parallaxRelation *= m_fOldSceneArenaScaleModCorrectionFactor * m_fOldSceneArenaScaleFactor;
+						if (parallaxRelation > 1f)
 						{
-							num = 1f;
+							parallaxRelation = 1f;
 						}
-						else if (num < -1f)
+						else if (parallaxRelation < -1f)
 						{
-							num = -1f;
+							parallaxRelation = -1f;
 						}
 					}
-					float num2 = 1f;
-					if (num < 0f)
+					float layerScale = 1f;
+					if (parallaxRelation < 0f)
 					{
-						num2 = (m_fAspectRadioCorrectionFactor * m_fOldSceneArenaScaleFactor * 1f - _currentScrollZoomRation * -num * Mathf.Abs(num)) * m_correctionScaleFactor;
+						layerScale = (m_fAspectRadioCorrectionFactor * m_fOldSceneArenaScaleFactor * 1f - _currentScrollZoomRation * -parallaxRelation * Mathf.Abs(parallaxRelation)) * m_correctionScaleFactor;
 						Vector3 localScale = CSceneManager.Instance.SceneControl.SceneLayers[i].LayerObject.transform.localScale;
-						localScale.x = num2;
-						localScale.y = num2;
+						localScale.x = layerScale;
+						localScale.y = layerScale;
 						CSceneManager.Instance.SceneControl.SceneLayers[i].LayerObject.transform.localScale = localScale;
 					}
-					Transform transform = CSceneManager.Instance.SceneControl.SceneLayers[i].LayerObject.transform;
-					Vector3 vector = CSceneManager.Instance.SceneControl.SceneLayerOriginalPositions[i];
+					Transform layerTransform = CSceneManager.Instance.SceneControl.SceneLayers[i].LayerObject.transform;
+					Vector3 layerPosition = CSceneManager.Instance.SceneControl.SceneLayerOriginalPositions[i];
 					_backupLocalPosition.z = 0f;
-					vector.x += m_vPositionOrigin.x;
-					float num3 = ((m_vFixScrollLeftPosition.y < m_vFixScrollRightPosition.y) ? m_vFixScrollLeftPosition.y : m_vFixScrollRightPosition.y) + 220f;
-					vector.y += num3 * num2;
-					float num4 = vector.y;
-					float x = 0f;
-					x = base.Position.x - m_vPositionOrigin.x;
+					layerPosition.x += m_vPositionOrigin.x;
+					float lowerScrollY = ((m_vFixScrollLeftPosition.y < m_vFixScrollRightPosition.y) ? m_vFixScrollLeftPosition.y : m_vFixScrollRightPosition.y) + 220f;
+					layerPosition.y += lowerScrollY * layerScale;
+					float minLayerY = layerPosition.y;
+					float cameraOffsetX = 0f;
+					cameraOffsetX = base.Position.x - m_vPositionOrigin.x;
 					float _parallaxY = 0f;
-					_parallaxY = (base.Position.y - num4) * ((m_vFixScrollRightPosition.y - m_vFixScrollLeftPosition.y) / (m_vFixScrollRightPosition.x - m_vFixScrollLeftPosition.x));
-					vector.x -= x * num;
+					_parallaxY = (base.Position.y - minLayerY) * ((m_vFixScrollRightPosition.y - m_vFixScrollLeftPosition.y) / (m_vFixScrollRightPosition.x - m_vFixScrollLeftPosition.x));
+					layerPosition.x -= cameraOffsetX * parallaxRelation;
 					if (CSceneManager.Instance.SceneControl.SceneLayers[i].ParallaxRelation == -1f)
 					{
-						vector.y = base.Position.y;
+						layerPosition.y = base.Position.y;
 					}
 					else
 					{
-						vector.y -= _parallaxY * num * m_fOldSceneArenaScaleModCorrectionFactor;
-						if (vector.y < num4)
+						layerPosition.y -= _parallaxY * parallaxRelation * m_fOldSceneArenaScaleModCorrectionFactor;
+						if (layerPosition.y < minLayerY)
 						{
-							vector.y = num4;
+							layerPosition.y = minLayerY;
 						}
 					}
-					transform.position = vector;
+					layerTransform.position = layerPosition;
 				}
 			}
 			return true;
@@ -282,16 +282,16 @@ public class CCamera2DMatch : CCamera2DSmooth
 					CDralaviaDebug.LogError("Screen Shake Error", CDralaviaLogType.Gameplay);
 				}
 			}
-			float num = (float)m_iScreenShakeCurrentStep / (float)m_iScreenShakeStepNum;
-			m_fScreenShakeCurrentTimer = m_fScreenShakeStepDelay * num;
+			float stepRatio = (float)m_iScreenShakeCurrentStep / (float)m_iScreenShakeStepNum;
+			m_fScreenShakeCurrentTimer = m_fScreenShakeStepDelay * stepRatio;
 			if ((m_iScreenShakeStepNum - m_iScreenShakeCurrentStep) % 2 == 0)
 			{
-				float num2 = num * m_fScreenShakeOrthoSizeDiff;
+				float shakeOffset = stepRatio * m_fScreenShakeOrthoSizeDiff;
 				if (m_bScreenShakeGoNegative)
 				{
-					num2 *= -1f;
+					shakeOffset *= -1f;
 				}
-				SetCamParentPos(new Vector3(m_fScreenShakeSavedPos.x - num2, m_fScreenShakeSavedPos.y - num2, m_fScreenShakeSavedPos.z));
+				SetCamParentPos(new Vector3(m_fScreenShakeSavedPos.x - shakeOffset, m_fScreenShakeSavedPos.y - shakeOffset, m_fScreenShakeSavedPos.z));
 			}
 			else
 			{
@@ -376,61 +376,61 @@ public class CCamera2DMatch : CCamera2DSmooth
 
 	protected void UpdateTrackingShot()
 	{
-		float num = 60f * CUtils.DeltaTime;
-		Vector3 localPosition = base.transform.localPosition;
-		float num2;
-		float num3;
-		float num4;
+		float frameFactor = 60f * CUtils.DeltaTime;
+		Vector3 targetPosition = base.transform.localPosition;
+		float distance;
+		float easeFactor;
+		float easeInDistance;
 		if (Vector2.Distance(base.Position, m_vTrackingShotPositionStart) < m_fTrackingShotHalfWay)
 		{
-			num2 = Vector2.Distance(m_vTrackingShotPositionMiddle, base.Position);
-			num3 = 1f;
-			num4 = m_fTrackingShotHalfWay * m_fTrackingShotAccFactor;
-			if (num2 > m_fTrackingShotHalfWay - num4)
+			distance = Vector2.Distance(m_vTrackingShotPositionMiddle, base.Position);
+			easeFactor = 1f;
+			easeInDistance = m_fTrackingShotHalfWay * m_fTrackingShotAccFactor;
+			if (distance > m_fTrackingShotHalfWay - easeInDistance)
 			{
-				num3 = CUtils.GetEaseFactor(CUtils.EaseType.EaseIn, num2 - (m_fTrackingShotHalfWay - num4), 0f, num4);
+				easeFactor = CUtils.GetEaseFactor(CUtils.EaseType.EaseIn, distance - (m_fTrackingShotHalfWay - easeInDistance), 0f, easeInDistance);
 			}
 		}
 		else
 		{
-			num2 = Vector2.Distance(m_vTrackingShotPositionEnd, base.Position);
-			num3 = CUtils.GetEaseFactor(CUtils.EaseType.EaseOut, num2, 0f, m_fTrackingShotHalfWay * m_fTrackingShotDeAccFactor, 0.01f);
+			distance = Vector2.Distance(m_vTrackingShotPositionEnd, base.Position);
+			easeFactor = CUtils.GetEaseFactor(CUtils.EaseType.EaseOut, distance, 0f, m_fTrackingShotHalfWay * m_fTrackingShotDeAccFactor, 0.01f);
 		}
-		Vector2 vector = localPosition;
-		vector += m_vTrackingShotDirection * m_fTrackingShotMaxVelocity * num3 * num;
-		float x = vector.x;
-		float y = vector.y;
-		Vector3 localPosition2 = base.transform.localPosition;
-		localPosition = new Vector3(x, y, localPosition2.z);
-		bool flag = false;
+		Vector2 movedPosition = targetPosition;
+		movedPosition += m_vTrackingShotDirection * m_fTrackingShotMaxVelocity * easeFactor * frameFactor;
+		float x = movedPosition.x;
+		float y = movedPosition.y;
+		Vector3 currentLocalPosition = base.transform.localPosition;
+		targetPosition = new Vector3(x, y, currentLocalPosition.z);
+		bool orthoSizeChanged = false;
 		if (m_fTrackingShotOrthoSizeEnd > 0f && !IsTrackingShotEndOrthoSizeArrived())
 		{
-			float num5 = m_instanceUnityCamera.orthographicSize;
-			num5 += m_fTrackingShotOrthoSizeMaxVelocity * num3 * num;
-			if (m_instanceUnityCamera.orthographicSize != num5)
+			float orthoSize = m_instanceUnityCamera.orthographicSize;
+			orthoSize += m_fTrackingShotOrthoSizeMaxVelocity * easeFactor * frameFactor;
+			if (m_instanceUnityCamera.orthographicSize != orthoSize)
 			{
-				num5 = CUtils.Clamp(num5, m_fOrthoSizeMin, m_fOrthoSizeMax);
-				SetSaveOrthoSize(num5);
+				orthoSize = CUtils.Clamp(orthoSize, m_fOrthoSizeMin, m_fOrthoSizeMax);
+				SetSaveOrthoSize(orthoSize);
 				m_fOrthoSizeTargetValue = m_instanceUnityCamera.orthographicSize;
 				CalcCameraPositionLimits();
-				flag = true;
+				orthoSizeChanged = true;
 			}
 		}
-		if (base.transform.localPosition != localPosition)
+		if (base.transform.localPosition != targetPosition)
 		{
-			Vector3 localPosition3 = base.transform.localPosition;
-			AdjustCameraPosition(ClampTargetCameraPosition(localPosition));
-			if (!flag && localPosition3 == base.transform.localPosition && localPosition != base.transform.localPosition)
+			Vector3 positionBeforeAdjust = base.transform.localPosition;
+			AdjustCameraPosition(ClampTargetCameraPosition(targetPosition));
+			if (!orthoSizeChanged && positionBeforeAdjust == base.transform.localPosition && targetPosition != base.transform.localPosition)
 			{
 				StopTrackingShot();
 				if (CCCGlobals.bGeneralShowDebugInfos)
 				{
-					CDralaviaDebug.LogWarning("kameraPos: " + base.transform.localPosition + " CalcPos: " + localPosition);
+					CDralaviaDebug.LogWarning("kameraPos: " + base.transform.localPosition + " CalcPos: " + targetPosition);
 				}
 			}
 			m_vPositionTargetValue = base.Position;
 		}
-		if (IsTrackingShotEndPosArrived(flag))
+		if (IsTrackingShotEndPosArrived(orthoSizeChanged))
 		{
 			StopTrackingShot();
 		}
