@@ -40,27 +40,27 @@ public class CCCAchievement
 	public CCCAchievement(XmlNode _Achievement)
 	{
 		XmlAttributeCollection attributes = _Achievement.Attributes;
-		XmlNode namedItem = attributes.GetNamedItem("id");
-		if (namedItem != null)
+		XmlNode attribute = attributes.GetNamedItem("id");
+		if (attribute != null)
 		{
-			m_Id = Convert.ToInt32(namedItem.InnerText);
+			m_Id = Convert.ToInt32(attribute.InnerText);
 		}
-		namedItem = attributes.GetNamedItem("name");
-		if (namedItem != null)
+		attribute = attributes.GetNamedItem("name");
+		if (attribute != null)
 		{
-			m_NameId = Convert.ToInt32(namedItem.InnerText);
+			m_NameId = Convert.ToInt32(attribute.InnerText);
 		}
-		namedItem = attributes.GetNamedItem("icon");
-		if (namedItem != null)
+		attribute = attributes.GetNamedItem("icon");
+		if (attribute != null)
 		{
-			m_IconName = namedItem.InnerText;
+			m_IconName = attribute.InnerText;
 		}
-		int num = 0;
+		int index = 0;
 		m_SubAchievements = new CCCSubAchievement[_Achievement.ChildNodes.Count];
 		foreach (XmlNode childNode in _Achievement.ChildNodes)
 		{
-			m_SubAchievements[num] = new CCCSubAchievement(childNode, this);
-			num++;
+			m_SubAchievements[index] = new CCCSubAchievement(childNode, this);
+			index++;
 		}
 		Array.Sort(m_SubAchievements, CompareByPriority);
 	}
@@ -151,11 +151,11 @@ public class CCCAchievement
 
 	public void DeSerialize_V3(MemoryStream _ms)
 	{
-		int num = CUtils.ReadFromStreamInt(_ms);
-		for (int i = 0; i < num; i++)
+		int subAchievementCount = CUtils.ReadFromStreamInt(_ms);
+		for (int i = 0; i < subAchievementCount; i++)
 		{
-			int num2 = CUtils.ReadFromStreamInt(_ms);
-			CCCSubAchievement subAchievement = GetSubAchievement(num2);
+			int subAchievementId = CUtils.ReadFromStreamInt(_ms);
+			CCCSubAchievement subAchievement = GetSubAchievement(subAchievementId);
 			if (subAchievement != null)
 			{
 				subAchievement.DeSerialize_V3(_ms);
@@ -169,8 +169,8 @@ public class CCCAchievement
 
 	public static void Skip_V3(MemoryStream _ms)
 	{
-		int num = CUtils.ReadFromStreamInt(_ms);
-		for (int i = 0; i < num; i++)
+		int subAchievementCount = CUtils.ReadFromStreamInt(_ms);
+		for (int i = 0; i < subAchievementCount; i++)
 		{
 			CUtils.ReadFromStreamInt(_ms);
 			CCCSubAchievement.Skip_V3(_ms);
