@@ -195,11 +195,11 @@ public class CCCGuiMatch : CCCLogicGuiTutorial
                 bool bEnemyInfoSet = false;
                 if (CGameManager.Instance.OtherPlayer != null) //multiplayer
                 {
-                    CGuiElement Pos1 = FindElement("GUIElement_Player_NameLevel_Pos");
+                    CGuiElement PlayerInfoPos = FindElement("GUIElement_Player_NameLevel_Pos");
                     float ProgressValue = getProgress();
-                    bPlayerInfoSet = SetInfo(Pos1, LocalPlayer.Name, LocalPlayer.Level, ProgressValue, false);
+                    bPlayerInfoSet = SetInfo(PlayerInfoPos, LocalPlayer.Name, LocalPlayer.Level, ProgressValue, false);
 
-                    CGuiElement Pos2 = FindElement("GUIElement_Enemy_NameLevel_Pos");
+                    CGuiElement EnemyInfoPos = FindElement("GUIElement_Enemy_NameLevel_Pos");
                     bEnemyInfoSet = false;
 
                     CCCBasePlayer OtherPlayer = CGameManager.Instance.OtherPlayer;
@@ -208,32 +208,32 @@ public class CCCGuiMatch : CCCLogicGuiTutorial
                         ProgressValue = getProgress();
                         if (ProgressValue < 0)
                             ProgressValue = 0;
-                        bEnemyInfoSet = SetInfo(Pos2, OtherPlayer.Name, OtherPlayer.Level, ProgressValue, true);
+                        bEnemyInfoSet = SetInfo(EnemyInfoPos, OtherPlayer.Name, OtherPlayer.Level, ProgressValue, true);
                     }
                     else
                     {
-                        bEnemyInfoSet = SetInfo(Pos2, CCCMatchManager.Instance.EnemyName,
+                        bEnemyInfoSet = SetInfo(EnemyInfoPos, CCCMatchManager.Instance.EnemyName,
                             CCCMatchManager.Instance.EnemyLevel, -1, true);
                     }
                 }
 
                 if (!bPlayerInfoSet || !bEnemyInfoSet)
                 {
-                    CGuiElement obj = FindElement("GuiButton_Menu");
+                    CGuiElement menuButton = FindElement("GuiButton_Menu");
                     Vector3 pos;
-                    if (obj != null)
+                    if (menuButton != null)
                     {
-                        pos = obj.transform.localPosition;
+                        pos = menuButton.transform.localPosition;
                         pos.y = 340;
-                        obj.transform.localPosition = pos;
+                        menuButton.transform.localPosition = pos;
                     }
 
-                    CGuiElement obj3 = FindElement("GUIElement_Player_Ammo_Pos");
-                    if (obj3 != null)
+                    CGuiElement ammoPosElement = FindElement("GUIElement_Player_Ammo_Pos");
+                    if (ammoPosElement != null)
                     {
-                        Vector3 pos3 = obj3.transform.localPosition;
-                        pos3.y = 340;
-                        obj3.transform.localPosition = pos3;
+                        Vector3 ammoPos = ammoPosElement.transform.localPosition;
+                        ammoPos.y = 340;
+                        ammoPosElement.transform.localPosition = ammoPos;
                     }
                 }
             }
