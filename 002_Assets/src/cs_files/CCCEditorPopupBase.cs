@@ -229,8 +229,8 @@ public class CCCEditorPopupBase : CCCPopupObjectBase
             float fMaxHp = m_fMaxHp;
             float fMaxAp = m_fMaxAp;
 
-            string text1 = m_StringNA;
-            string text2 = string.Empty;
+            string valueText = m_StringNA;
+            string deltaText = string.Empty;
 
             float fCurrentHP = 0f;
             float fNextHP = -1f;
@@ -250,11 +250,11 @@ public class CCCEditorPopupBase : CCCPopupObjectBase
 
             if (fCurrentHP >= 1f)
             {
-                text1 = fCurrentHP.ToString();
+                valueText = fCurrentHP.ToString();
 
                 if (fNextHP >= 0)
                 {
-                    text2 = "+" + (fNextHP - fCurrentHP);
+                    deltaText = "+" + (fNextHP - fCurrentHP);
                 }
 
                 SetBarValues(m_BarsDefense, fCurrentHP, fNextHP, fMaxHp, 30f);
@@ -269,7 +269,7 @@ public class CCCEditorPopupBase : CCCPopupObjectBase
                 m_ElemDefense.RenderActive = false;
             }
             CDralaviaDebug.Log("CurrentHP: " + fCurrentHP + " UpgradedHP: " + fNextHP + " maxHP: " + fMaxHp);
-            m_TBBarDefense.SetTextParameters(new object[] { text1, text2 });
+            m_TBBarDefense.SetTextParameters(new object[] { valueText, deltaText });
 
             float fCurrentAP = -1f;
             float fNextAP = -1f;
@@ -289,17 +289,17 @@ public class CCCEditorPopupBase : CCCPopupObjectBase
                 }
             }
 
-            text1 = m_StringNA;
-            text2 = string.Empty;
+            valueText = m_StringNA;
+            deltaText = string.Empty;
 
             if (fCurrentAP >= 0f)
             {
                 SetBarValues(m_BarsAttack, fCurrentAP, fNextAP, fMaxAp, 60f);
 
-                text1 = fCurrentAP.ToString();
+                valueText = fCurrentAP.ToString();
                 if (fNextAP >= 0f)
                 {
-                    text2 = "+" + (fNextAP - fCurrentAP);
+                    deltaText = "+" + (fNextAP - fCurrentAP);
                 }
 
                 m_ElemAttack.RenderActive = true;
@@ -315,7 +315,7 @@ public class CCCEditorPopupBase : CCCPopupObjectBase
                 m_ElemReloadTime.RenderActive = false;
             }
 
-            m_TBBarAttack.SetTextParameters(new object[] { text1, text2 });
+            m_TBBarAttack.SetTextParameters(new object[] { valueText, deltaText });
 
             if (m_CurrentEditComp.Category == ComponentCategory.TreasureRoom)
             {
