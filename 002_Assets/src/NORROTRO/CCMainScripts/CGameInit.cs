@@ -88,7 +88,7 @@ public class CGameInit : MonoBehaviour
 		}));
 		CDralaviaLocaManager.SetDefaultSystemLanguage();
 		CDralaviaMasterManager.Instance.AddManager<CInputManager>("InputManager");
-		CConnectionManager connectionManager = (CConnectionManager)CDralaviaMasterManager.Instance.AddManager<CConnectionManager>("ConnectionManager");
+		CConnectionManager connectionManager = CDralaviaMasterManager.Instance.AddManager<CConnectionManager>("ConnectionManager");
 		CDralaviaMasterManager.Instance.AddManager<CCCNewsManager>("NewsManager");
 		connectionManager.RegisterFactory(new CPluginMessageFactory(new Action<CPluginMessageFactory>(this.RegisterPluginMessages)));
 		CDralaviaMasterManager.Instance.AddManager<CGuiManager>("GuiManager");
