@@ -170,8 +170,6 @@ public class CCCWeaponController : CCCControllerActive
         }
         else
             CDralaviaDebug.LogWarning("logicmanager doesn't exist. guimatch error");
-
-        m_LastAngles = new Dictionary<int, float>();
     }
 
     public override void OnStartController()
