@@ -624,7 +624,7 @@ public class CCCTutorialManager : CDralaviaManagerBase, IGuiButtonFilter, ILogic
                 if (CGameManager.Instance != null) {
                     CGameManager.Instance.SyncPlayerInfoWithServer();
                 }
-                CCCMemoryDB.Dirty |= (DirtyFlags)~DirtyFlags.pb_flag_tutorial_done;  //Sync attribute settings
+                CCCMemoryDB.Dirty |= DirtyFlags.pb_flag_tutorial_done;  //Sync attribute settings
                 SaveState();
                 HideCurrentWindow = true;
             }
