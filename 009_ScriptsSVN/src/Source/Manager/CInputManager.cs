@@ -202,7 +202,7 @@ public class CInputManager : CDralaviaManagerBase
 
 	public void StartTextFieldModification(string _Text)
 	{
-		StartTextFieldModification(_Text, TouchScreenKeyboardType.Default, true, false);
+		StartTextFieldModification(_Text, TouchScreenKeyboardType.Default, false, false);
 	}
 
 	public void StartTextFieldModification(string _Text, TouchScreenKeyboardType _Type, bool _Secure)

@@ -1195,7 +1195,7 @@ public class CCCGuiEditor : CCCLogicGuiTutorial
 	{
 	}
 	
-	private void SaveData()
+	private bool SaveData()
 	{
 		if( !CCCFortressEditorManager.Instance.SaveConfiguration() )
 		{
@@ -1205,7 +1205,9 @@ public class CCCGuiEditor : CCCLogicGuiTutorial
 			requesterParams.m_PopupCancel = string.Empty;
 			requesterParams.m_Identifier = "InvalidConfiguration";
 			CLogicManager.Instance.AddLogicExclusive<CCCPopupRequester>(requesterParams);
+			return false;
 		}
+		return true;
 	}
 	
 	public override void OnGuiButtonReleased(CGuiButton _Button, string _EventIdentifier)
@@ -1595,10 +1597,9 @@ public class CCCGuiEditor : CCCLogicGuiTutorial
 		{
 			CCCFortressEditorManager.Instance.ShowInvalidFortressConfigurationDialog();
 		}
-		else if (CCCEnergyManager.Instance.CheckEnergy())
+		else if (CCCEnergyManager.Instance.CheckEnergy() && this.SaveData())
 		{
 			
-			this.SaveData();
 			removeDestroyables();
 			this.LeaveEditor();
 		}
